@@ -1,0 +1,7 @@
+using UnityEngine;
+
+using RalbeVex.Public;
+
+public class AppDebug : MonoBehaviour {
+  
+}
