@@ -1079,7 +1079,7 @@ public class CoreController : MonoBehaviour {
     private void OnWinSaveRecordInfo() {
         bool tryToSave = false;
 
-        if (gameMode == GameMode.Puzzle && isNewLevel) {
+        if (gameMode == GameMode.Normal && isNewLevel) {
             tryToSave = true;
         } else if (gameMode == GameMode.Daily && IsSolved()) {
             tryToSave = true;
@@ -1093,7 +1093,7 @@ public class CoreController : MonoBehaviour {
     }
 
     void SaveRecordInfo() {
-        if (gameMode == GameMode.Puzzle) {
+        if (gameMode == GameMode.Normal) {
             AY_Data.SetString("hintrecorder", _level.ToString(), FromatRecordInfo(), true);
         } else if (gameMode == GameMode.Daily) {
             AY_Data.SetString("dailyrecorder", _level.ToString(), FromatRecordInfo(), true);
@@ -1137,7 +1137,7 @@ public class CoreController : MonoBehaviour {
     void LoadRecordInfo() {
         recordInfo = new RecordInfo();
         string str = null;
-        if (gameMode == GameMode.Puzzle) {
+        if (gameMode == GameMode.Normal) {
             str = AY_Data.GetString("hintrecorder", _level.ToString(), "n");
         } else if (gameMode == GameMode.Daily) {
             str = AY_Data.GetString("dailyrecorder", _level.ToString(), "n");
@@ -1210,7 +1210,7 @@ public class CoreController : MonoBehaviour {
         recordInfo.hinted = new int[_levelInfo.words.Length];
         int hintNum = 0;
         for (int i = 0; i < recordInfo.hinted.Length; i++) {
-            if (gameMode == GameMode.Puzzle) {
+            if (gameMode == GameMode.Normal) {
                 hintNum = int.Parse(splittedInfo[i + 1]);
                 if (hintNum > _levelInfo.words[i].Length) {
                     return false;

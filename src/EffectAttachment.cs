@@ -11,7 +11,7 @@ using SYVORIX;
 /// <summary>
 /// Effect play when view enter and stop when exit.
 /// </summary>
-public class EffectAttachment : MonoBehaviour, UIFrame.IAY_ViewAttachment
+public class EffectAttachment : MonoBehaviour, SYVORIX.UIFrame.IAY_ViewAttachment
 {
 	[SerializeField]
 	ISimpleEffect[] m_OnEnterEffects = new ISimpleEffect[0];

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SYVORIX.UIFrame;
-using RalbeVex.Common;
 using RalbeVex.Public;
 
 public class FinishDailyDialog : AY_DialogView

@@ -1,5 +1,5 @@
 using RalbeVex;
-using RalbeVex.Metadata.User;
+using RalbeVex.Public;
 using SYVORIX.UIFrame;
 using System.Collections;
 

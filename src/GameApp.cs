@@ -6,7 +6,6 @@
  * player and the current mode) and handles version updates and redeem actions.
  */
 using System;
-using LargestDictionary;
 using SimpleJSON;
 using UnityEngine;
 using RalbeVex.Public;
@@ -91,7 +90,7 @@ public class GameApp : AY_BaseGameApp
         player.InitData(false, null);
 
         //Main UIFrame
-        UIFrame.AY_ViewManager.main.Init();
+        SYVORIX.UIFrame.AY_ViewManager.main.Init();
 
         NotificationMgr.Init();
     }

@@ -7,7 +7,7 @@ using UnityEngine;
 using SYVORIX;
 
 [RequireComponent (typeof(AY_GridView))]
-public class GridViewEffect : MonoBehaviour, UIFrame.IAY_AnimClip
+public class GridViewEffect : MonoBehaviour, SYVORIX.UIFrame.IAY_AnimClip
 {
 	public void Play (string animName)
 	{

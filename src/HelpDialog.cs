@@ -1,4 +1,3 @@
-using RalbeVex.Common;
 using RalbeVex.Public;
 using SYVORIX.UIFrame;
 

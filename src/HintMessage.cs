@@ -34,7 +34,7 @@ public class HintMessage : AY_MessageView {
         
         AY_Tween.MoveTo(transform.gameObject, AY_Tween.Hash("position", curPos, "time", 0.3f, "islocal", true, "easetype", AY_Tween.EaseType.easeInSine));
         yield return new WaitForSeconds(0.2f);
-		onAnimComplete (viewName);
+		onAnimComplete.Invoke (viewName);
 
 	}
 }

@@ -70,9 +70,9 @@ public class HintMgr
 		string msg = null;
 		        
 		if (count <= 1) {
-			msg = string.Format (AY_Localization.GetText ("PlusHintsPop_Single", null), count);
+			msg = string.Format (AY_Localization.GetText ("PlusHintsPop_Single"), count);
 		} else {
-			msg = string.Format (AY_Localization.GetText ("PlusHintsPop_Plural", null), count);
+			msg = string.Format (AY_Localization.GetText ("PlusHintsPop_Plural"), count);
 		}
 
 		return msg;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SYVORIX.AY_GridView;
+using static SYVORIX.AY_GridView;
 
 /// <summary>
 /// 关卡项视图。

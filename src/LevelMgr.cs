@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using RalbeVex.Public;
 using SimpleJSON;
-using Umeng;
 using UnityEngine;
 
 public class LevelMgr

@@ -50,8 +50,8 @@ public class P_ScrollCenterOnItem : ScrollRect, IPointerDownHandler, IPointerUpH
             Icons.PageIcon[i].sprite = pageIconG;
         }
 
-        Icons.Title.text = AY_Localization.GetText(Icons.TextTpye + "A1",null);// Init Info
-        Icons.Contenet.text = AY_Localization.GetText(Icons.TextTpye + "B1", null);// Init Info
+        Icons.Title.text = AY_Localization.GetText(Icons.TextTpye + "A1");// Init Info
+        Icons.Contenet.text = AY_Localization.GetText(Icons.TextTpye + "B1");// Init Info
     }
 
     public void GetCenterInfo()
@@ -137,8 +137,8 @@ public class P_ScrollCenterOnItem : ScrollRect, IPointerDownHandler, IPointerUpH
             Icons.PageIcon[curP].sprite = pageIconG;
             Icons.PageIcon[newP].sprite = pageIconW;
 
-            Icons.Title.text = AY_Localization.GetText(Icons.TextTpye + "A" + (newP + 1), null);
-            Icons.Contenet.text = AY_Localization.GetText(Icons.TextTpye + "B" + (newP + 1), null);
+            Icons.Title.text = AY_Localization.GetText(Icons.TextTpye + "A" + (newP + 1));
+            Icons.Contenet.text = AY_Localization.GetText(Icons.TextTpye + "B" + (newP + 1));
         }
     }
 }

@@ -3,7 +3,8 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using SYVORIX.AY_GridView;
+using SYVORIX;
+using static SYVORIX.AY_GridView;
 
 /// <summary>
 /// 关卡包视项。

@@ -1,15 +1,12 @@
 using System.Collections;
 
-using RalbeVex.Metadata.User;
-
-using SYVORIX.AY_GridView;
+using static SYVORIX.AY_GridView;
 using SYVORIX.UIFrame;
 using UnityEngine;
 using UnityEngine.UI;
 
 using RalbeVex;
 using RalbeVex.Utils;
-using RalbeVex.Metadata.User.Data;
 
 public class PackItemView : AY_GridItemViewBase {
 

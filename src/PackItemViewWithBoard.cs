@@ -1,7 +1,6 @@
 using System.Collections;
 using RalbeVex;
-using RalbeVex.Metadata.User;
-using SYVORIX.AY_GridView;
+using static SYVORIX.AY_GridView;
 using SYVORIX.UIFrame;
 using UnityEngine;
 using UnityEngine.UI;

@@ -678,7 +678,7 @@ public class Player {
 				}	
 		}
 		
-		public void ConditionEvent(string eventName ,Func<bool> conditionEvent, int isBoolcallback){
+		public void ConditionEvent(string eventName ,Func<bool> conditionEvent, int isBoolcallback = 1){
 				if(!GetMeData<bool>("eventrecorder",eventName,false)){
 						if(conditionEvent()){
 								SetMeData<bool>("eventrecorder",eventName,true);

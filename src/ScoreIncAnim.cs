@@ -6,7 +6,7 @@
 using UnityEngine;
 using SYVORIX;
 
-public class ScoreIncAnim : MonoBehaviour, UIFrame.IAY_AnimClip
+public class ScoreIncAnim : MonoBehaviour, SYVORIX.UIFrame.IAY_AnimClip
 {
 	WinSubLevelDialog _winDlg;
 	WinSubLevelDialog winDlg{

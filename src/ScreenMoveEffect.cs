@@ -9,7 +9,7 @@ using UnityEngine;
 using System.Collections;
 using SYVORIX;
 
-public class ScreenMoveEffect : MonoBehaviour, UIFrame.IAY_AnimClip
+public class ScreenMoveEffect : MonoBehaviour, SYVORIX.UIFrame.IAY_AnimClip
 {
 	[SerializeField]
 	float m_Duration = 0.3f;

@@ -120,7 +120,7 @@ public class SettingDialog : AY_DialogView {
     /// 点击出去。
     /// </summary>
     void BtnOutSetting() {
-        viewManager.GotoScreen("HomeScreen", GetEffectParam("HomeScreen"));
+        viewManager.GotoScreen("HomeScreen", GetEffectParam("HomeScreen", null, 0));
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ public class SettingScreen : AY_ScreenView
 
         if(VerText != null)
         {
-            VerText.text = String.Format(AY_Localization.GetText("SettingVer", null), AY_Data.GetString("appcfg", "ver_string"));
+            VerText.text = String.Format(AY_Localization.GetText("SettingVer"), AY_Data.GetString("appcfg", "ver_string"));
         }
 
         //Sound

@@ -25,7 +25,7 @@ public class ShareHelper
 										}
 								});
 						} else {
-								AY_Share.ShareWithFacebook (null);
+								AY_Share.ShareWithFacebook ();
 								if (callback != null) {
 										callback (true, false);
 								}
@@ -41,7 +41,7 @@ public class ShareHelper
 										}
 								});
 						} else {
-								AY_Share.ShareWithTwitter (AY_Localization.GetText ("TwitterShareMessage"), null);
+								AY_Share.ShareWithTwitter (AY_Localization.GetText ("TwitterShareMessage"));
 								if (callback != null) {
 										callback (true, false);
 								}

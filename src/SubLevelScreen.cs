@@ -209,7 +209,7 @@ public class SubLevelScreen : AY_ScreenView {
                 }
             }
 
-            m_GridView.AddItem(string.Format(AY_Localization.GetText("SubLevel1", null), iSub), null, 
+            m_GridView.AddItem(string.Format(AY_Localization.GetText("SubLevel1"), iSub), null, 
                 m_DescContent == DescContent.Trace ? 
                     info.trace : 
                     GetLevelProgress(iLevel), 
@@ -229,16 +229,16 @@ public class SubLevelScreen : AY_ScreenView {
         int main, sub;
         levelMgr.ConvertToPackAndSubLevel(level, out main, out sub);
         GameApp.player.HintGetLevelUsedCount(main, sub, out pass, out uCount);
-        str = pass ? AY_Localization.GetText("SubLevelA1", null) : AY_Localization.GetText("SubLevelA2", null);
+        str = pass ? AY_Localization.GetText("SubLevelA1") : AY_Localization.GetText("SubLevelA2");
         if(uCount != 0)
         {
             if(uCount == 1)
             {
-                str += "   " + string.Format(AY_Localization.GetText("SubLevel3", null), uCount);
+                str += "   " + string.Format(AY_Localization.GetText("SubLevel3"), uCount);
             }
             else
             {
-                str += "   " + string.Format(AY_Localization.GetText("SubLevel2", null), uCount);
+                str += "   " + string.Format(AY_Localization.GetText("SubLevel2"), uCount);
 
             }
         }

@@ -38,6 +38,6 @@ public class U_InviteToggle : U_MonoSelectItem
     {
         // Sent on every set, including the reset in U_InvitePrefab.Update, so the invite button is
         // checked again each time a row is filled.
-        UIFrame.AY_ViewManager.main.Dispatch("SetDoInviteBtn");
+        SYVORIX.UIFrame.AY_ViewManager.main.Dispatch("SetDoInviteBtn");
     }
 }

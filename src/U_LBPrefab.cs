@@ -44,7 +44,7 @@ public class U_LBPrefab : MonoBehaviour
 		int.TryParse(friend.property["Level"], out temp.level);
 		int scoreamount = 0;
 		GameApp.levelMgr.ScoreGetByLevel(temp.level, out scoreamount);
-		temp.info.text = AY_Localization.GetText("LeaderBoardScore", null) + scoreamount;
+		temp.info.text = AY_Localization.GetText("LeaderBoardScore") + scoreamount;
 	}
 
 	private static void SetNameRankCup(U_LBPrefab temp, int rank)

@@ -202,7 +202,7 @@ public class WinMainLevelScreen : AY_ScreenView {
     void UpdateView()
     {
         string mainTitle = GameApp.levelMgr.GetMainLevelTitle(winInfo.SelectedMainLevel);
-        m_PackNameText.text = string.Format(AY_Localization.GetText("WinMainLevel1", null), mainTitle.ToUpper());
+        m_PackNameText.text = string.Format(AY_Localization.GetText("WinMainLevel1"), mainTitle.ToUpper());
         if(m_PackIconImage != null)
         {
             int pack = winInfo.SelectedMainLevel;
@@ -221,11 +221,11 @@ public class WinMainLevelScreen : AY_ScreenView {
         {
             if(bonus_num == 1)
             {
-                m_BonuesText.text = String.Format(AY_Localization.GetText("WinMainLevel2_Single", null), bonus_num);
+                m_BonuesText.text = String.Format(AY_Localization.GetText("WinMainLevel2_Single"), bonus_num);
             }
             else
             {
-                m_BonuesText.text = String.Format(AY_Localization.GetText("WinMainLevel2_Plural", null), bonus_num);
+                m_BonuesText.text = String.Format(AY_Localization.GetText("WinMainLevel2_Plural"), bonus_num);
             }
         }
         else
@@ -238,18 +238,18 @@ public class WinMainLevelScreen : AY_ScreenView {
         {
             if(bonus_num <= 1)
             {
-                m_ShareInfoText.text = String.Format(AY_Localization.GetText("WinMainLevel5_Single", null), bonus_num);
+                m_ShareInfoText.text = String.Format(AY_Localization.GetText("WinMainLevel5_Single"), bonus_num);
             }
             else
             {
-                m_ShareInfoText.text = String.Format(AY_Localization.GetText("WinMainLevel5_Plural", null), bonus_num);
+                m_ShareInfoText.text = String.Format(AY_Localization.GetText("WinMainLevel5_Plural"), bonus_num);
             }
         }
 
         string nextMainTitle = GameApp.levelMgr.GetMainLevelTitle(GameApp.player.SelectedMainLevel);
         if(m_NextPackNameText != null)
         {
-            m_NextPackNameText.text = string.Format(AY_Localization.GetText("WinNextMainLevel", null), nextMainTitle.ToUpper());
+            m_NextPackNameText.text = string.Format(AY_Localization.GetText("WinNextMainLevel"), nextMainTitle.ToUpper());
         }
         if(m_NextPackIconImage != null)
         {

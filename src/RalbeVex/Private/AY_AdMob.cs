@@ -33,17 +33,17 @@ namespace RalbeVex.Private
         private int rewardVideoRet = 1;
         private AdsReward rewardVideoReward = null;
 
-        public AY_AdMob(AdType _adType = AdType.BANNER | AdType.INTERSTITIAL | AdType.REWARD_BASED_VEDIO)
+        public AY_AdMob(AdType _adType = AdType.Banner | AdType.Interstitial | AdType.RewardAd)
         {
             AY_DebugForAY.LogFormat("ads", "AY_AdMob");
 			instance = this;
             supportAdType = _adType;
-            if ((supportAdType & AdType.BANNER) > 0)
+            if ((supportAdType & AdType.Banner) > 0)
             {
                 adBannerUnitId = AY_Data.GetString("appparams","ad_admob_id");
 
             }
-            if ((supportAdType & AdType.INTERSTITIAL) > 0)
+            if ((supportAdType & AdType.Interstitial) > 0)
             {
                 adInterstitialUnitId = AY_Data.GetString("appparams","ad_admob_int_id");
                 if (!AY_AdsUtils.IsRemoveAds()){
@@ -51,7 +51,7 @@ namespace RalbeVex.Private
                 }
             }
 
-            if ((supportAdType & AdType.REWARD_BASED_VEDIO) > 0)
+            if ((supportAdType & AdType.RewardAd) > 0)
 			{
 				adRewardBasedVideoUnitId = AY_Data.GetString("appparams","ad_admob_video_id");
                 rewardBasedVideo = RewardBasedVideoAd.Instance;
@@ -215,7 +215,7 @@ namespace RalbeVex.Private
 
         private void RequestBanner()
         {
-            if ((supportAdType & AdType.BANNER) <= 0) {
+            if ((supportAdType & AdType.Banner) <= 0) {
                 return;
             }
             adBannerLoading = true;
@@ -250,7 +250,7 @@ namespace RalbeVex.Private
 
         public override void RequestInterstitial()
         {
-            if ((supportAdType & AdType.INTERSTITIAL) <= 0) {
+            if ((supportAdType & AdType.Interstitial) <= 0) {
                 return;
             }
 

@@ -615,7 +615,7 @@ namespace RalbeVex.Public
 		// v4 today_count
 		// v5 isLastAdFailed
 		// v6 items
-		public static void TrackeventAdView(string adType, string adProvider, string adTag, bool isLastAdFailed)
+		public static void TrackeventAdView(string adType, string adProvider, string adTag, bool isLastAdFailed = false)
 		{
 			JSONNode eventJson = JSONNode.Parse ("{}");
 			string subType = TrackeventGetAdData ("ad_type", adType);
@@ -638,7 +638,7 @@ namespace RalbeVex.Public
 		// v3 total_count
 		// v4 today_count
 		// v5 isLastAdFailed
-		public static void TrackeventAdClick(string adType, string adProvider, string adTag, bool isLastAdFailed)
+		public static void TrackeventAdClick(string adType, string adProvider, string adTag, bool isLastAdFailed = false)
 		{
 			JSONNode eventJson = JSONNode.Parse ("{}");
 			string subType = TrackeventGetAdData ("ad_type", adType);
@@ -734,7 +734,7 @@ namespace RalbeVex.Public
 
 		// v1 event_from
 		// v2 type		insufficient or home
-		public static void TrackeventShopView(string type)
+		public static void TrackeventShopView(string type = "")
 		{
 			JSONNode eventJson = JSONNode.Parse ("{}");
 			eventJson ["event_name"] = "shop_view";

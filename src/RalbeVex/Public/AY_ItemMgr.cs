@@ -66,6 +66,9 @@ namespace RalbeVex.Public
 
 		public const int GET_ITEM_SOURCE_DAILY_TASK			= 124;
 
+		public enum BuyResult { Success = AY_IAPMgr.PURCHASE_RESULT_SUCCESSED, Cancel = AY_IAPMgr.PURCHASE_RESULT_CANCELED, Occupying = AY_IAPMgr.PURCHASE_RESULT_BUSYING, ProductNotFound = AY_IAPMgr.PURCHASE_RESULT_BILLING_UNAVAILABLE }
+		public enum ItemSource { Buy = GET_ITEM_SOURCE_PURCHASE, Gm = GET_ITEM_SOURCE_REDEEM }
+
 		private static List<string> allItemIds = new List<string>();
 		private static Dictionary<string, AY_ItemMgr.Goods> goodsDic;
 		
@@ -362,7 +365,7 @@ namespace RalbeVex.Public
 			}
 		}
 		
-		public static void ConsumeItem(string itemId, int count, Action<bool> callback, string levelStatus = "", string itemUseTag = "")
+		public static void ConsumeItem(string itemId, int count, Action<bool> callback = null, string levelStatus = "", string itemUseTag = "")
 		{
 			if(count <= 0)
 			{
@@ -391,7 +394,7 @@ namespace RalbeVex.Public
 			}
 		}
 		
-		public static void ReceiveItem(string itemId, int count, Action<bool> callback, int source = GET_ITEM_SOURCE_GIVEN, JSONNode attachMsg = null)
+		public static void ReceiveItem(string itemId, int count, Action<bool> callback = null, int source = GET_ITEM_SOURCE_GIVEN, JSONNode attachMsg = null)
 		{
 			AY_DebugForAY.Log("iap", string.Format("AY_ItemMgr ReceiveItem itemId:{0} count{1}", itemId, count));
 

@@ -105,7 +105,7 @@ namespace RalbeVex.Public {
             });
         }
 
-        public static void PassPuzzle(string puzzleId, Action<bool> callback) {
+        public static void PassPuzzle(string puzzleId, Action<bool> callback = null) {
             JSONNode jsonInfo = JSONNode.Parse("{}");
             jsonInfo["puzzle_id"] = puzzleId;
             jsonInfo["target"].AsInt = AY_Utils.GetTargetType();

@@ -165,7 +165,7 @@ namespace RalbeVex.Public {
             ShareWithEMailAndroid(subject, message, link, imagePath, callback);
         }
 
-        public static void ShareWithSMS(string message, string imagePath, Action<int> callback = null){
+        public static void ShareWithSMS(string message, string imagePath = null, Action<int> callback = null){
             AY_GTA.TrackeventShare("sms", message, string.Empty);
             callback = CreateCallback(logTag, callback);
             ShareWithSMSAndroid(message, imagePath, callback);

@@ -40,6 +40,7 @@ namespace RalbeVex.Public
         public const int TARGET_IOS = 1;
         public const int TARGET_GOOGLE = 2;
         public const int TARGET_AMAZON = 3;
+        public const int TARGET_TYPE_IOS = TARGET_IOS, TARGET_TYPE_ANDROID_GOOGLE = TARGET_GOOGLE, TARGET_TYPE_ANDROID_AMAZON = TARGET_AMAZON;
 
         private static string deviceId;
 
@@ -446,7 +447,7 @@ namespace RalbeVex.Public
             AY_Android.OpenAlertDialog(title, message, okLabel, cancelLabel, actionOK, actionCancel);
         }
 
-        public static void OpenAlertDialog(string title, string message, string cancelLabel, Action actionCancel)
+        public static void OpenAlertDialog(string title, string message, string cancelLabel, Action actionCancel = null)
         {
             AY_Android.OpenAlertDialog(title, message, cancelLabel, actionCancel);
         }

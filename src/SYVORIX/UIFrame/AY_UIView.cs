@@ -125,7 +125,7 @@ namespace SYVORIX.UIFrame
 			Text[] texts = transform.GetComponentsInChildren<Text>(true);
 			for (int i = 0; i < texts.Length; i++) {
 				if(texts[i].tag == "simText") {
-					texts[i].text = AY_Localization.GetText(texts[i].name, null);
+					texts[i].text = AY_Localization.GetText(texts[i].name);
 				}
 			}
 		}

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// 解决方案面板。
 /// </summary>
-public class SolutionDialog : AY_DialogView {
+public class SolutionConfirmDialog : AY_DialogView {
     /// <summary>
     /// 解决方案消耗提示数。
     /// </summary>

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using UnityEngine;
+using RalbeVex.Private;
+
+namespace RalbeVex.Public
+{
+    /// <summary>
+    /// Background music and sound effects, by clip name (a path under Resources, e.g. "OnClickCB/2").
+    /// The sound switch is kept in AY_Data "sys"/"sound_mute"; SetAudioMute silences everything while
+    /// any tag holds it (e.g. during a native share). On Android, PlaySound goes to the native sound
+    /// pool; every other sound is Unity audio.
+    /// </summary>
+    public class AY_AudioMgr
+    {
+        private const string logTag = "audio";
+        private const string KEY_SOUND_MUTE = "sound_mute";
+
+        private static bool initialized = false;
+        private static bool isSoundMute = false;
+        private static List<string> muteTags = new List<string>();
+
+        public static float musicVolume = 1f;
+        public static float soundVolume = 1f;
+
+        public static string currentMusic { get; private set; }
+        public static bool isMusicPlaying { get; private set; }
+        public static string currentSound { get; private set; }
+
+        public static void Init()
+        {
+            isSoundMute = AY_Data.GetBool("sys", KEY_SOUND_MUTE, false);
+            initialized = true;
+        }
+
+        public static bool soundMute {
+            get {
+                if (!initialized) {
+                    Init();
+                }
+                return isSoundMute;
+            }
+            set {
+                isSoundMute = value;
+                initialized = true;
+                AY_Data.SetBool("sys", KEY_SOUND_MUTE, value, true);
+                if (value) {
+                    StopSound();
+                }
+            }
+        }
+
+        public static void SetAudioMute(string tag, bool mute)
+        {
+            if (mute) {
+                if (!muteTags.Contains(tag)) {
+                    muteTags.Add(tag);
+                }
+            } else {
+                muteTags.Remove(tag);
+            }
+        }
+
+        private static bool IsAudioMuted()
+        {
+            return muteTags.Count > 0;
+        }
+
+        #region Music
+        public static void PlayMusic(string musicName, bool loop)
+        {
+            currentMusic = musicName;
+            isMusicPlaying = true;
+            AY_DebugForAY.LogFormat(logTag, "PlayMusic {0} loop:{1} volume:{2} muted:{3}", musicName, loop, musicVolume, IsAudioMuted());
+        }
+
+        public static void StopMusic()
+        {
+            currentMusic = null;
+            isMusicPlaying = false;
+        }
+
+        public static void PauseMusic()
+        {
+            isMusicPlaying = false;
+        }
+
+        public static void ResumeMusic()
+        {
+            if (!string.IsNullOrEmpty(currentMusic)) {
+                isMusicPlaying = true;
+            }
+        }
+        #endregion
+
+        #region Sound
+        public static void PlaySound(string soundName)
+        {
+            if (!CanPlaySound(soundName)) {
+                return;
+            }
+            currentSound = soundName;
+            if (Application.platform == RuntimePlatform.Android) {
+                AY_Android.PlaySound(soundName);
+            }
+        }
+
+        public static void PlayLongSound(string soundName)
+        {
+            PlaySoundByUnity(soundName);
+        }
+
+        public static void PlaySoundByUnity(string soundName)
+        {
+            if (!CanPlaySound(soundName)) {
+                return;
+            }
+            currentSound = soundName;
+        }
+
+        public static void StopSound()
+        {
+            currentSound = null;
+        }
+
+        private static bool CanPlaySound(string soundName)
+        {
+            return !string.IsNullOrEmpty(soundName) && !soundMute && !IsAudioMuted();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,202 @@
+// Stand-in for the game's server: answers the game's requests in-process, from in-memory state (check-in, Facebook-user data and leaderboard, puzzles, redeem codes, analytics).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using SimpleJSON;
+
+namespace GameServer
+{
+    public static class Server
+    {
+        const string CheckInUrl = "https://backend.example/a/";
+        const string FbDataUrl = "https://backend.example/fb2/";
+        const string AnalyticsUrl = "https://backend.example/g/";
+        const string PuzzleUrl = "https://game-server.example/p/";
+        const string RedeemUrl = "https://game-server.example/r/";
+
+        /// <summary>The aids each device (form field d) has checked in with.</summary>
+        static readonly Dictionary<string, SortedSet<string>> deviceAids = new Dictionary<string, SortedSet<string>>();
+        /// <summary>Facebook-user values by "aid/fbId", then by key: the value and its UTC time in seconds.</summary>
+        static readonly Dictionary<string, Dictionary<string, (string Value, long Time)>> fbData = new Dictionary<string, Dictionary<string, (string Value, long Time)>>();
+        static readonly Dictionary<int, string> puzzles = new Dictionary<int, string>();
+        static int lastPuzzleId;
+
+        /// <summary>Times each puzzle was passed.</summary>
+        public static readonly Dictionary<int, int> PuzzlePasses = new Dictionary<int, int>();
+        /// <summary>Analytics events received, in order: { "b": base params, "e": event params }.</summary>
+        public static readonly List<JSONNode> Events = new List<JSONNode>();
+
+        public static bool Serves(string url) =>
+            url == CheckInUrl || url == FbDataUrl || url == AnalyticsUrl || url == PuzzleUrl || url == RedeemUrl;
+
+        public static string Answer(string url, byte[] postData)
+        {
+            Dictionary<string, string> form = ParseForm(postData);
+            switch (url)
+            {
+                case CheckInUrl: return CheckIn(form);
+                case FbDataUrl: return form.GetValueOrDefault("a") == "set" ? SetFbData(form) : GetFbData(form);
+                case AnalyticsUrl: return KeepEvents(form);
+                case PuzzleUrl: return Puzzle(form);
+                case RedeemUrl: return Redeem(form);
+            }
+            return null;
+        }
+
+        /// <summary>Forgets everything the server was told.</summary>
+        public static void Reset()
+        {
+            deviceAids.Clear();
+            fbData.Clear();
+            puzzles.Clear();
+            lastPuzzleId = 0;
+            PuzzlePasses.Clear();
+            Events.Clear();
+        }
+
+        static Dictionary<string, string> ParseForm(byte[] postData)
+        {
+            var form = new Dictionary<string, string>();
+            if (postData == null)
+                return form;
+            foreach (string pair in Encoding.UTF8.GetString(postData).Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string name = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+                form[name] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
+            }
+            return form;
+        }
+
+        static long Now() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+        /// <summary>Session check-in: the device's aids; no "params" (the app keeps its own) and no "update".</summary>
+        static string CheckIn(Dictionary<string, string> form)
+        {
+            string device = form.GetValueOrDefault("d", "");
+            if (!deviceAids.TryGetValue(device, out SortedSet<string> aids))
+                deviceAids[device] = aids = new SortedSet<string>();
+            if (!string.IsNullOrEmpty(form.GetValueOrDefault("a")))
+                aids.Add(form["a"]);
+            JSONNode reply = new JSONClass();
+            reply["aids"] = string.Join(",", aids);
+            return reply.ToString();
+        }
+
+        /// <summary>Sets n=v[, t], n1=v1[, t1], ...; t "large" keeps the larger number.</summary>
+        static string SetFbData(Dictionary<string, string> form)
+        {
+            string userKey = form.GetValueOrDefault("aid", "") + "/" + form.GetValueOrDefault("fbu", "");
+            if (!fbData.TryGetValue(userKey, out var values))
+                fbData[userKey] = values = new Dictionary<string, (string Value, long Time)>();
+            for (int i = 0; ; i++)
+            {
+                string suffix = i == 0 ? "" : i.ToString();
+                if (!form.TryGetValue("n" + suffix, out string name))
+                    break;
+                string value = form.GetValueOrDefault("v" + suffix, "");
+                if (form.GetValueOrDefault("t" + suffix) == "large" && values.TryGetValue(name, out var old)
+                    && long.TryParse(old.Value, out long oldNumber) && long.TryParse(value, out long newNumber) && newNumber <= oldNumber)
+                    continue;
+                values[name] = (value, Now());
+            }
+            JSONNode reply = new JSONClass();
+            reply["result"].AsInt = 1;
+            return reply.ToString();
+        }
+
+        /// <summary>Gets the keys n (comma list, or "*" for all) of the users fbu (comma list), with "key_dt" times when d=1.
+        /// Users with none of the keys are left out.</summary>
+        static string GetFbData(Dictionary<string, string> form)
+        {
+            string aid = form.GetValueOrDefault("aid", "");
+            string names = form.GetValueOrDefault("n", "");
+            bool withTimes = form.GetValueOrDefault("d") == "1";
+            JSONNode response = new JSONClass();
+            foreach (string fbId in form.GetValueOrDefault("fbu", "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (!fbData.TryGetValue(aid + "/" + fbId, out var values))
+                    continue;
+                JSONNode user = new JSONClass();
+                foreach (string name in names == "*" ? values.Keys : (IEnumerable<string>)names.Split(','))
+                {
+                    if (!values.TryGetValue(name, out var entry))
+                        continue;
+                    user[name] = entry.Value;
+                    if (withTimes)
+                        user[name + "_dt"] = entry.Time.ToString();
+                }
+                if (user.Count > 0)
+                    response[fbId] = user;
+            }
+            JSONNode reply = new JSONClass();
+            reply["response"] = response;
+            return reply.ToString();
+        }
+
+        static string KeepEvents(Dictionary<string, string> form)
+        {
+            JSONNode events = JSONNode.Parse(form.GetValueOrDefault("events", ""));
+            if (events != null)
+                Events.AddRange(events.Childs);
+            JSONNode reply = new JSONClass();
+            reply["result"].AsInt = 1;
+            return reply.ToString();
+        }
+
+        /// <summary>createpuzzle, fetchpuzzle or passpuzzle: a JSON text with "puzzle" or "puzzle_id".</summary>
+        static string Puzzle(Dictionary<string, string> form)
+        {
+            JSONNode reply = new JSONClass();
+            if (form.TryGetValue("createpuzzle", out string create))
+            {
+                puzzles[++lastPuzzleId] = JSONNode.Parse(create)["puzzle"].Value;
+                reply["puzzle_id"].AsInt = lastPuzzleId;
+            }
+            else if (form.TryGetValue("fetchpuzzle", out string fetch))
+            {
+                if (int.TryParse(JSONNode.Parse(fetch)["puzzle_id"].Value, out int id) && puzzles.TryGetValue(id, out string puzzle))
+                {
+                    reply["result"].AsInt = 1;
+                    reply["puzzle"] = puzzle;
+                }
+                else
+                    reply["result"].AsInt = 0;
+            }
+            else if (form.TryGetValue("passpuzzle", out string pass))
+            {
+                if (int.TryParse(JSONNode.Parse(pass)["puzzle_id"].Value, out int id) && puzzles.ContainsKey(id))
+                {
+                    PuzzlePasses[id] = PuzzlePasses.GetValueOrDefault(id) + 1;
+                    reply["result"].AsInt = 1;
+                }
+                else
+                    reply["result"].AsInt = 0;
+            }
+            return reply.ToString();
+        }
+
+        /// <summary>fetchredeem: the code's entry of the REDEEM_CODES_FILE, a JSON object
+        /// { "CODE": { "complete_msg": "...", "actions": [ { "action": "get_item", "item_name": "hint", "value": 5 }, ... ] } }.</summary>
+        static string Redeem(Dictionary<string, string> form)
+        {
+            string code = JSONNode.Parse(form.GetValueOrDefault("fetchredeem", "{}"))["redeem_id"].Value;
+            string file = Environment.GetEnvironmentVariable("REDEEM_CODES_FILE");
+            JSONNode codes = string.IsNullOrEmpty(file) || !File.Exists(file) ? null : JSONNode.Parse(File.ReadAllText(file));
+            JSONNode entry = codes == null ? null : codes[code];
+            JSONNode reply = new JSONClass();
+            if (entry == null)
+            {
+                reply["result"].AsInt = 0;
+                reply["error_msg"] = "This redeem code is not valid.";
+                return reply.ToString();
+            }
+            reply["result"].AsInt = 1;
+            reply["redeem_data"]["complete_msg"] = entry["complete_msg"].Value;
+            reply["redeem_data"]["actions"] = entry["actions"] == null ? "[]" : entry["actions"].ToString();
+            return reply.ToString();
+        }
+    }
+}

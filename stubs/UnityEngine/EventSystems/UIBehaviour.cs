@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour: the base of UI components, its engine messages as overridable methods.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
+        public virtual bool IsActive() => isActiveAndEnabled;
+
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnCanvasGroupChanged() { }
+    }
+}
