@@ -23,6 +23,8 @@ public static class Program
         Console.WriteLine("data: " + Application.persistentDataPath);
 
         if (testScene) {
+            // the test scene's view manager opens ScreenSimple itself, with no default screen
+            Resources.Load<GameObject>("TestRoot").GetComponent<TestRoot>().defaultViewName = "";
             CreateRoot("TestRoot", "viewroot");
         } else {
             CreateRoot("GameApp", "Untagged");

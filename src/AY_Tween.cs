@@ -295,11 +295,13 @@ public class AY_Tween : MonoBehaviour
         {
             if (delayTime < delay)
             {
+                // The tween starts in the frame its delay ends and moves from the next one.
                 delayTime += Time.deltaTime;
-                if (delayTime < delay)
+                if (delayTime >= delay)
                 {
-                    return;
+                    TweenStart();
                 }
+                return;
             }
             TweenStart();
         }

@@ -286,7 +286,7 @@ namespace RalbeVex.Public
 		private static void CleanAllNotifications()
 		{
 			AY_DebugForAY.LogFormat (logTag, "CleanAllNotificationsAndorid");
-			openSource = AY_Android.GetCurrentActivity().CallStatic<string>("GetNotificationSource");
+			openSource = AY_Android.GetCurrentActivity()?.CallStatic<string>("GetNotificationSource");
 			NotificationClassCallStatic ("CleanAllNotifications");
 			NotificationClassCallStatic ("ClearIntent");
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine.EventSystems
                 if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         GameObject m_CurrentSelected;
@@ -48,10 +47,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public InputButton button { get; set; }
-        public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public int clickCount { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 }
