@@ -10,9 +10,6 @@ namespace RalbeVex.Public
     {
         private const string logTag = "ads";
 
-        // Server param: comma-separated view names; entering such a screen or closing such a dialog shows an interstitial.
-        private const string KEY_INTERSTITIAL_VIEWS = "mads_views";
-
         private static float skipInterstitialUntil = 0f;
 
         private static List<string> pauseTags = new List<string>();
@@ -99,7 +96,7 @@ namespace RalbeVex.Public
 
         public static void ShowInterstitialOnScreen(string fromScreen, string toScreen)
         {
-            if (string.IsNullOrEmpty(fromScreen) || !IsInterstitialView(toScreen)) {
+            if (string.IsNullOrEmpty(fromScreen)) {
                 return;
             }
             ShowADInterstitial(toScreen, null);
@@ -107,19 +104,10 @@ namespace RalbeVex.Public
 
         public static void ShowInterstitialOnDialog(string dialogName, bool isOpen)
         {
-            if (isOpen || !IsInterstitialView(dialogName)) {
+            if (isOpen) {
                 return;
             }
             ShowADInterstitial(dialogName, null);
-        }
-
-        private static bool IsInterstitialView(string viewName)
-        {
-            if (string.IsNullOrEmpty(viewName)) {
-                return false;
-            }
-            string views = AY_Data.GetString("appparams", KEY_INTERSTITIAL_VIEWS);
-            return Array.IndexOf(views.Split(','), viewName) >= 0;
         }
 
         // No interstitial for the next seconds (unscaled time).

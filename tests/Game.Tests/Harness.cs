@@ -1,0 +1,71 @@
+// Test helper: starts the game as the start (example/) does, on a fresh engine and a fresh data folder,
+// and reaches the views' button actions the way AY_UIView wires them by name.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using SYVORIX.UIFrame;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Harness
+{
+    public static string Src {
+        get {
+            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent) {
+                if (File.Exists(Path.Combine(dir.FullName, "src", "Game.csproj"))) return Path.Combine(dir.FullName, "src");
+            }
+            throw new DirectoryNotFoundException("src/");
+        }
+    }
+
+    // A clean engine pointed at the game's data and at a new, empty data folder (or the given one).
+    public static string Fresh(string dataDir = null)
+    {
+        Engine.Reset();
+        GameServer.Server.Reset();
+        Application.dataPath = Src;
+        Application.persistentDataPath = dataDir ?? Path.Combine(Path.GetTempPath(), "wordgame-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+        return Application.persistentDataPath;
+    }
+
+    // The main scene: GameApp and the view manager tagged "viewroot", then frames until HomeScreen is up.
+    public static AY_ViewManager StartGame(string dataDir = null)
+    {
+        Fresh(dataDir);
+        Root("GameApp", "Untagged");
+        Root("AY_ViewManager", "viewroot");
+        Engine.RunFrames(10);
+        return AY_ViewManager.main;
+    }
+
+    static void Root(string name, string tag)
+    {
+        GameObject asset = Resources.Load<GameObject>(name);
+        asset.tag = tag;
+        UnityEngine.Object.Instantiate(asset).name = name;
+    }
+
+    public static void Frames(int n) { Engine.RunFrames(n); }
+
+    // Presses the button of that name on the view, as AY_Button does through BtnActions.
+    public static void Click(AY_UIView view, string button)
+    {
+        var actions = (Dictionary<string, Action>)typeof(AY_UIView).GetField("BtnActions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+        Assert.True(actions.ContainsKey(button), view.name + " has no " + button);
+        actions[button]();
+    }
+
+    public static T Screen<T>() where T : AY_ScreenView
+    {
+        return (T)AY_ViewManager.main.GetCurrScreen();
+    }
+
+    public static T Dialog<T>(string name) where T : AY_DialogView
+    {
+        return (T)AY_ViewManager.main.GetDialog(name);
+    }
+}
