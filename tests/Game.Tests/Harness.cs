@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using SYVORIX.UIFrame;
 using UnityEngine;
 using Xunit;
@@ -12,13 +13,12 @@ using Xunit;
 
 public static class Harness
 {
-    public static string Src {
-        get {
-            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent) {
-                if (File.Exists(Path.Combine(dir.FullName, "src", "Game.csproj"))) return Path.Combine(dir.FullName, "src");
-            }
-            throw new DirectoryNotFoundException("src/");
-        }
+    // src/ of the game, found from this file's place in the tree (tests/Game.Tests/).
+    public static string Src { get { return SrcFrom(); } }
+
+    static string SrcFrom([CallerFilePath] string here = "")
+    {
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "src"));
     }
 
     // A clean engine pointed at the game's data and at a new, empty data folder (or the given one).
