@@ -346,7 +346,7 @@ public class CreatePuzzleScreen : AY_ScreenView {
         AY_Puzzle.CreatePuzzle(createdLevel.ToString(), puzzleID => {
             if (viewManager.GetCurrScreen() == this) {
                 if (IsCallbackIDEffective(puzzleID)) {
-                    this.puzzleID = puzzleID;
+                    this.puzzleID = GameUtils.Base10To32(int.Parse(puzzleID));
                     procedure = 2;      //puzzle id
                 } else {
                     procedure = 0;      //create puzzle
