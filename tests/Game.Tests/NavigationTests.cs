@@ -1,0 +1,218 @@
+using System.Linq;
+using System.Reflection;
+using RalbeVex.Public;
+using SYVORIX;
+using SYVORIX.UIFrame;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class NavigationTests
+{
+    [Fact]
+    public void PacksAndLevelsOpenUpToTheReachedLevel()
+    {
+        string dir = Harness.Fresh();
+        AY_Data.SetBool("eventrecorder", "FirstRun", true);
+        AY_Data.SetInt("apprecorder", "Level", 5);
+        AY_ViewManager views = Harness.StartGame(dir);
+        WireBoard();
+
+        Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
+        Harness.Frames(40);
+        Assert.Equal("MainLevelScreen", views.GetCurrScreenName());
+        AY_GridView packs = Grid(views);
+        Assert.True(packs.GetItem(1).interactable);
+        Assert.False(packs.GetItem(2).interactable);
+
+        ClickItem(packs, 1);
+        Harness.Frames(40);
+        Assert.Equal("SubLevelScreen", views.GetCurrScreenName());
+        AY_GridView levels = Grid(views);
+        Assert.Equal(3, levels.itemCount);
+        Assert.True(levels.GetItem(1).interactable);
+        Assert.False(levels.GetItem(2).interactable);
+
+        ClickItem(levels, 1);
+        Harness.Frames(40);
+        Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
+        Assert.Equal(GameMode.Normal, GameApp.Mode);
+        Assert.Equal(5, views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0].level);
+    }
+
+    [Fact]
+    public void DialogsMessagesAndTheLoadingHudOpenAndClose()
+    {
+        AY_ViewManager views = Harness.StartGame();
+
+        views.PopupDialogByDef("HelpDialog");
+        Harness.Frames(20);
+        AY_DialogView help = Harness.Dialog<AY_DialogView>("HelpDialog");
+        Assert.Equal("HelpDialog", views.GetCurrScreenOrDialogName());
+        Harness.Click(help, "btn_CloseDialog");
+        Harness.Frames(1);
+        Assert.Equal(1, views.GetDialogCount());
+        Harness.Frames(20);
+        Assert.Equal(0, views.GetDialogCount());
+        Assert.True(help == null);
+        Assert.Equal("HomeScreen", views.GetCurrScreenOrDialogName());
+
+        AY_ViewManager.ShowMessage("Hint", "first");
+        AY_ViewManager.ShowMessage("Hint", "second");
+        Harness.Frames(2);
+        Assert.Equal(new[] { "first" }, Messages());
+        Harness.Frames(80);
+        Assert.Equal(new[] { "second" }, Messages());
+        Harness.Frames(80);
+        Assert.Empty(Messages());
+
+        AY_ViewManager.SetLoadingHud(true, 1f);
+        LoadingHud loading = (LoadingHud)AY_ViewManager.loadingInstance;
+        Assert.True(loading.gameObject.activeInHierarchy);
+        Harness.Click(loading, "btn_StopLoading");
+        Assert.True(loading.gameObject.activeInHierarchy);
+        Harness.Frames(25);
+        Harness.Click(loading, "btn_StopLoading");
+        Assert.False(loading.gameObject.activeInHierarchy);
+        Assert.True(loading.IsCancelled());
+    }
+
+    [Fact]
+    public void TheBackKeyLeavesEachScreenAlongTheGraph()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        WireBoard();
+        Assert.Equal("HomeScreen", Back(views));
+
+        Go(views, "btn_Setting", "SettingScreen");
+        Go(views, "btn_Redeem", "RedeemScreen");
+        Assert.Equal("SettingScreen", Back(views));
+        Assert.Equal("HomeScreen", Back(views));
+
+        Go(views, "btn_Shop", "HomeScreen");
+        Assert.Equal("ShopDialog", views.GetCurrScreenOrDialogName());
+        Assert.Equal("HomeScreen", Back(views));
+
+        Go(views, "btn_MainLevel", "MainLevelScreen");
+        ClickItem(Grid(views), 0);
+        Harness.Frames(40);
+        ClickItem(Grid(views), 0);
+        Harness.Frames(80);
+        Assert.Equal("HowToPlayDialog", views.GetCurrScreenOrDialogName());
+        Assert.Equal("PlayGroundScreen", Back(views));
+        Assert.Equal("SubLevelScreen", Back(views));
+        Assert.Equal("MainLevelScreen", Back(views));
+        Assert.Equal("HomeScreen", Back(views));
+    }
+
+    [Fact]
+    public void TheTestSceneOpensScreenSimple()
+    {
+        Harness.Fresh();
+        GameObject asset = Resources.Load<GameObject>("TestRoot");
+        asset.GetComponent<TestRoot>().defaultViewName = "";
+        asset.tag = "viewroot";
+        UnityEngine.Object.Instantiate(asset).name = "TestRoot";
+        Harness.Frames(20);
+        AY_ViewManager views = AY_ViewManager.main;
+        Assert.IsType<TestRoot>(views);
+        Assert.Equal("ScreenSimple", views.GetCurrScreenName());
+
+        AY_ScreenView simple = views.GetCurrScreen();
+        views.GotoScreenForward("ScreenSimple2");
+        Harness.Frames(40);
+        Assert.Equal("ScreenSimple2", views.GetCurrScreenName());
+        views.GotoScreenBack("ScreenSimple");
+        Harness.Frames(40);
+        Assert.Same(simple, views.GetCurrScreen());
+    }
+
+    [Fact]
+    public void LevelsMapToPacksAndBack()
+    {
+        Harness.Fresh();
+        LevelMgr levels = GameApp.levelMgr;
+        levels.Init();
+        Assert.Equal(new[] { 1, 1, 2, 6 }, new[] { 1, 3, 4, 18 }.Select(levels.ConvertToPack));
+        Assert.Equal(6, levels.ConvertToPack(0));
+        Assert.Equal(6, levels.ConvertToPack(19));
+        Assert.Equal(2, levels.ConvertToSubLevel(5));
+        Assert.Equal(5, levels.ConvertToLevel(2, 2));
+        Assert.Equal(18, levels.ConvertToLevel(6, 3));
+        Assert.True(levels.IsLastLevelOfPack(3));
+        Assert.False(levels.IsLastLevelOfPack(4));
+        Assert.True(levels.IsLastLevelOfPack(18));
+    }
+
+    [Fact]
+    public void ScoresAndPackProgressFollowTheLevel()
+    {
+        Harness.Fresh();
+        LevelMgr levels = GameApp.levelMgr;
+        levels.Init();
+        int from, to, now;
+        levels.ScoreGetByLevel(1, 1, out from, out to);
+        Assert.Equal((0, 20), (from, to));
+        levels.ScoreGetByLevel(2, 2, out from, out to);
+        Assert.Equal((230, 260), (from, to));
+        levels.ScoreGetByLevel(3, 1, out from, out to);
+        Assert.Equal((500, 520), (from, to));
+        levels.ScoreGetByLevel(0, out now);
+        Assert.Equal(0, now);
+        levels.ScoreGetByLevel(3, out now);
+        Assert.Equal(60, now);
+        levels.ScoreGetByLevel(5, out now);
+        Assert.Equal(260, now);
+
+        Assert.Equal(1, levels.GetPackProcess(2, 5));
+        Assert.Equal(-2, levels.GetPackProcess(1, 5));
+        Assert.Equal(-1, levels.GetPackProcess(3, 5));
+        Assert.Equal(-2, levels.GetPackProcess(6, 19));
+    }
+
+    static string Back(AY_ViewManager views)
+    {
+        Input.PressKey(KeyCode.Escape);
+        Harness.Frames(40);
+        return views.GetCurrScreenOrDialogName();
+    }
+
+    static void Go(AY_ViewManager views, string button, string screen)
+    {
+        Harness.Click(views.GetCurrScreen(), button);
+        Harness.Frames(40);
+        Assert.Equal(screen, views.GetCurrScreenName());
+    }
+
+    static string[] Messages()
+    {
+        return UnityEngine.Object.FindObjectsOfType<HintMessage>().Where(m => m.MessageBar.activeInHierarchy).Select(m => m.Message.text).ToArray();
+    }
+
+    // What the editor wires into the PlayGroundScreen prefab: letter/answer prefabs, answer layout, solution button.
+    static void WireBoard()
+    {
+        BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
+        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
+        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
+        typeof(CoreController).GetField("m_AnswerCharPrefab", flags).SetValue(core, Resources.Load<GameObject>("AnswerBox"));
+        ((GameObject)typeof(CoreController).GetField("m_AnswerContainer", flags).GetValue(core)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
+        typeof(PlayGroundScreen).GetField("m_SolutionSprites", flags).SetValue(play, new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
+        GameObject solution = (GameObject)typeof(PlayGroundScreen).GetField("m_SolutionButton", flags).GetValue(play);
+        solution.AddComponent<UnityEngine.UI.Image>();
+        solution.AddComponent<AY_Button>();
+    }
+
+    static AY_GridView Grid(AY_ViewManager views)
+    {
+        return views.GetCurrScreen().GetComponentInChildren<AY_GridView>();
+    }
+
+    static void ClickItem(AY_GridView grid, int index)
+    {
+        GameObject item = grid.ItemToView(grid.GetItem(index)).gameObject;
+        ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+}
