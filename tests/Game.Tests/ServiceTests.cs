@@ -1,0 +1,518 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using RalbeVex.Private;
+using RalbeVex.Public;
+using SimpleJSON;
+using SYVORIX;
+using SYVORIX.UIFrame;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class ServiceTests
+{
+    const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+    const BindingFlags PrivateStatic = BindingFlags.NonPublic | BindingFlags.Static;
+    const string StoreUrl = "https://play.google.com/store/apps/details?id=com.example.wordpuzzle";
+
+    [Fact]
+    public void TheSoundToggleMutesAndTheChoiceOutlivesARestart()
+    {
+        try {
+            AY_ViewManager views = Harness.StartGame();
+            string dir = Application.persistentDataPath;
+            SettingScreen settings = OpenSettings(views);
+            Assert.True(settings.SoundToggle.isOn);
+            Assert.Equal("SOUND ON", settings.SoundText.text);
+
+            Click(settings.SoundToggle.gameObject);
+            Assert.True(AY_AudioMgr.soundMute);
+            Assert.Equal("SOUND OFF", settings.SoundText.text);
+
+            views = Restart(dir);
+            settings = OpenSettings(views);
+            Assert.True(AY_AudioMgr.soundMute);
+            Assert.False(settings.SoundToggle.isOn);
+            Assert.Equal("SOUND OFF", settings.SoundText.text);
+
+            Click(settings.SoundToggle.gameObject);
+            Assert.False(AY_AudioMgr.soundMute);
+            Assert.Equal("SOUND ON", settings.SoundText.text);
+            Assert.False(AY_Data.GetBool("sys", "sound_mute", true));
+        } finally {
+            ForgetSound();
+        }
+    }
+
+    [Fact]
+    public void FinishingARatePackAsksForStarsAndFiveOpenTheStore()
+    {
+        ForgetOpenedUrl();
+        AY_ViewManager views = WinLastLevelOfPack(3, "qu_enable", 0);
+        Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
+        Assert.Equal("RateDialog", views.GetCurrDialogName());
+
+        Harness.Click(Harness.Dialog<RateDialog>("RateDialog"), "btn_OK");
+        Harness.Frames(20);
+        Assert.Equal("RateAppDialog", views.GetCurrDialogName());
+        Harness.Click(Harness.Dialog<RateAppDialog>("RateAppDialog"), "btn_ToAppWin");
+        Harness.Frames(20);
+        Assert.Equal(StoreUrl, Application.lastOpenedURL);
+        Assert.True(AY_Data.GetBool("apprecorder", "HaveClickRate", false));
+        Assert.Equal(0, views.GetDialogCount());
+    }
+
+    [Fact]
+    public void FewerStarsLeadToTheSupportMailAndNoPromptFollows()
+    {
+        ForgetOpenedUrl();
+        AY_ViewManager views = WinLastLevelOfPack(3, "qu_enable", 0);
+        string dir = Application.persistentDataPath;
+        RateDialog rate = Harness.Dialog<RateDialog>("RateDialog");
+        Harness.Click(rate, "btn_Star3");
+        Assert.Equal(3, rate.RateStar.Count(s => s.sprite == rate.YellowStar));
+        Harness.Click(rate, "btn_OK");
+        Harness.Frames(20);
+        Assert.Equal("SendEmailDialog", views.GetCurrDialogName());
+        Harness.Click(Harness.Dialog<SendEmailDialog>("SendEmailDialog"), "btn_SendEmailWin");
+        Harness.Frames(20);
+        Assert.StartsWith("mailto:support@gamestudio.example?subject=", Application.lastOpenedURL);
+        Assert.True(AY_Data.GetBool("apprecorder", "HaveClickEmailWithRate", false));
+
+        Reload(dir);
+        views = WinLastLevelOfPack(3, "qu_enable", 0, dir);
+        Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
+        Assert.Equal(0, views.GetDialogCount());
+    }
+
+    [Fact]
+    public void OnlyAListedPackAsksForARating()
+    {
+        AY_ViewManager views = WinLastLevelOfPack(2, "qu_enable", 1);
+        Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
+        Assert.Equal(0, views.GetDialogCount());
+
+        string dir = Harness.Fresh();
+        AY_Data.SetBool("apprecorder", "QuCmpl", true);
+        views = WinLastLevelOfPack(3, "qu_enable", 1, dir);
+        Assert.Equal("RateDialog", views.GetCurrDialogName());
+    }
+
+    [Fact]
+    public void TheQuestionnaireReplacesTheRatingAndItsLastAnswerGivesHints()
+    {
+        ForgetOpenedUrl();
+        string dir = Harness.Fresh();
+        AY_Data.SetInt("appparams", "qu_reward", 7);
+        AY_ViewManager views = WinLastLevelOfPack(3, "qu_enable", 1, dir);
+        Assert.Equal("QuestionnaireDialog", views.GetCurrDialogName());
+        QuestionnaireDialog qu = Harness.Dialog<QuestionnaireDialog>("QuestionnaireDialog");
+        Assert.Equal("Help us improve", Field<UnityEngine.UI.Text>(qu, "m_StartTitleText").text);
+        Assert.Equal("Answer a few questions and get 7 free hints.", Field<UnityEngine.UI.Text>(qu, "m_StartHintText").text);
+        int hints = HintMgr.hintCount;
+
+        Harness.Click(qu, "StartBtn");
+        Harness.Frames(2);
+        GameObject[] questions = Field<GameObject[]>(qu, "m_QuestionItems");
+        for (int i = 0; i < questions.Length; i++) {
+            Assert.True(questions[i].activeInHierarchy);
+            Assert.False(AY_Data.GetBool("apprecorder", "QuCmpl", false));
+            Click(questions[i].transform.GetChild(1).gameObject);
+            Harness.Frames(10);
+        }
+        Assert.Equal(hints + 7, HintMgr.hintCount);
+        Assert.True(AY_Data.GetBool("apprecorder", "QuCmpl", false));
+        Assert.True(Field<GameObject>(qu, "m_RateObject").activeInHierarchy);
+        Assert.Equal("Thank you!", Field<UnityEngine.UI.Text>(qu, "m_RateTitleText").text);
+
+        Harness.Click(qu, "RateBtn");
+        Harness.Frames(20);
+        Assert.Equal(StoreUrl, Application.lastOpenedURL);
+        Assert.Equal(0, views.GetDialogCount());
+    }
+
+    [Fact]
+    public void HelpOpensFromThePlayGroundAndLeadsToHowToPlay()
+    {
+        AY_ViewManager views = PlayLevel(Harness.Fresh(), 1, 1);
+        Harness.Click(views.GetCurrScreen(), "btn_Help");
+        Harness.Frames(20);
+        Assert.Equal("HelpDialog", views.GetCurrDialogName());
+        Harness.Click(Harness.Dialog<HelpDialog>("HelpDialog"), "btn_HTPHelp");
+        Harness.Frames(20);
+        Assert.Equal("HowToPlayDialog", views.GetCurrDialogName());
+        Assert.Equal(2, views.GetDialogCount());
+    }
+
+    [Fact]
+    public void TheDailyReminderIsScheduledForTodayOrTheNextDailyPuzzle()
+    {
+        AY_Notification.RemoveAllNotifications();
+        Harness.StartGame();
+        object reminder = Reminder();
+        Assert.Equal(0, Get<int>(reminder, "afterDays"));
+        Assert.Equal(18, Get<int>(reminder, "hour"));
+        Assert.Equal(0, Get<int>(reminder, "minute"));
+        Assert.True(Get<bool>(reminder, "isRepeat"));
+        Assert.Equal("Daily Puzzle", Get<string>(reminder, "androidTitle"));
+        Assert.Contains(Get<string>(reminder, "androidMessage"), new[] { "Your daily puzzle is ready!", "A new daily puzzle is waiting for you." });
+
+        AY_Notification.RemoveAllNotifications();
+        string dir = Harness.Fresh();
+        GameApp.levelMgr.Init();
+        int today = GameApp.levelMgr.CurrentDailyLevel;
+        AY_Data.SetBool("eventrecorder", "FirstRun", true);
+        AY_Data.SetInt("apprecorder", "DailyTopReachedLevel", today);
+        AY_Data.SetInt("apprecorder", "DailyTopFinishedLevel", today);
+        AY_Data.SetString("appparams", "dp_nt_t", "07:45");
+        Harness.StartGame(dir);
+        reminder = Reminder();
+        Assert.Equal(1, Get<int>(reminder, "afterDays"));
+        Assert.Equal(7, Get<int>(reminder, "hour"));
+        Assert.Equal(45, Get<int>(reminder, "minute"));
+    }
+
+    [Fact]
+    public void AnInterstitialShowsOnAScreenChangeUnlessAdsAreRemoved()
+    {
+        try {
+            string dir = Harness.Fresh();
+            AY_Data.SetString("appparams", "mads", "a");
+            ForgetAdOrder();
+            AY_ViewManager views = Harness.StartGame(dir);
+            int shown = AY_Data.GetInt("sys", "screen_ad_showed_count");
+
+            OpenSettings(views);
+            Assert.Equal(shown + 1, AY_Data.GetInt("sys", "screen_ad_showed_count"));
+            Assert.Equal(1, AY_Data.GetInt("sys", "show_interstitial_count"));
+
+            AY_Data.SetInt("sys", "is_removeads", 1);
+            Harness.Click(views.GetCurrScreen(), "btn_OutSetting");
+            Harness.Frames(40);
+            Assert.Equal("HomeScreen", views.GetCurrScreenName());
+            Assert.Equal(shown + 1, AY_Data.GetInt("sys", "screen_ad_showed_count"));
+        } finally {
+            ForgetAdOrder();
+        }
+    }
+
+    [Fact]
+    public void TheBannerFollowsEachScreensMode()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        Resources.Load<GameObject>("Prefabs/Screens/SettingScreen").GetComponent<SettingScreen>().mADBannerMode = ADBannerMode.show;
+        Resources.Load<GameObject>("Prefabs/Screens/RedeemScreen").GetComponent<RedeemScreen>().mADBannerMode = ADBannerMode.hide;
+        Assert.False(AY_AdsUtils.IsADBannerShow());
+
+        OpenSettings(views);
+        Assert.True(AY_AdsUtils.IsADBannerShow());
+        Go(views, "btn_Redeem", "RedeemScreen");
+        Assert.False(AY_AdsUtils.IsADBannerShow());
+        Back(views, "SettingScreen");
+        Assert.True(AY_AdsUtils.IsADBannerShow());
+
+        Go(views, "btn_Redeem", "RedeemScreen");
+        AY_Data.SetInt("sys", "is_removeads", 1);
+        Back(views, "SettingScreen");
+        Assert.False(AY_AdsUtils.IsADBannerShow());
+    }
+
+    [Fact]
+    public void TrackedEventsReachTheServer()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        Harness.Frames(10);
+        Assert.Contains(GameServer.Server.Events, e => e["e"]["e"].Value == "screen_enter" && e["e"]["v1"].Value == "HomeScreen");
+        int before = GameServer.Server.Events.Count;
+
+        OpenSettings(views);
+        JSONNode sent = GameServer.Server.Events.Skip(before).Single(e => e["e"]["e"].Value == "screen_enter");
+        Assert.Equal("SettingScreen", sent["e"]["v1"].Value);
+        Assert.Equal("HomeScreen", sent["e"]["v2"].Value);
+        Assert.False(string.IsNullOrEmpty(sent["e"]["s"].Value));
+        Assert.Equal("1", sent["b"]["aid"].Value);
+    }
+
+    [Fact]
+    public void LevelCheatsMoveTheProgressForwardOnly()
+    {
+        Harness.StartGame();
+        GameCheat.ExecuteCheatCode("gotolevel5");
+        Assert.Equal(5, AY_Data.GetInt("apprecorder", "Level"));
+        Assert.Equal(5, GameApp.player.TopLevel);
+        GameCheat.ExecuteCheatCode("gotolevel3");
+        GameCheat.ExecuteCheatCode("gotolevelx");
+        Assert.Equal(5, GameApp.player.TopLevel);
+
+        GameCheat.ExecuteCheatCode("unlockall");
+        Assert.Equal(GameApp.levelMgr.levelCount, GameApp.player.TopLevel);
+        GameCheat.ExecuteCheatCode("GotoLevel999");
+        Assert.Equal(GameApp.levelMgr.levelCount + 1, AY_Data.GetInt("apprecorder", "Level"));
+        Assert.Equal(GameApp.levelMgr.levelCount + 1, GameApp.player.TopLevel);
+    }
+
+    [Fact]
+    public void HintPurchaseAndFriendCheatsSetTheirState()
+    {
+        try {
+            Harness.StartGame();
+            int hints = HintMgr.hintCount;
+            GameCheat.ExecuteCheatCode("rich");
+            Assert.Equal(hints + 999, HintMgr.hintCount);
+            GameCheat.ExecuteCheatCode("poor");
+            Assert.Equal(0, HintMgr.hintCount);
+
+            GameCheat.ExecuteCheatCode("buyfree");
+            Assert.True(AY_IAPMgr.isTestMode);
+            GameCheat.ExecuteCheatCode("buyfreeclose");
+            Assert.False(AY_IAPMgr.isTestMode);
+
+            GameCheat.ExecuteCheatCode("noninvitable");
+            Assert.True(GameApp.player._non_invitable_friends_test);
+            GameCheat.ExecuteCheatCode("resumeinvitable");
+            Assert.False(GameApp.player._non_invitable_friends_test);
+        } finally {
+            AY_IAPMgr.isTestMode = false;
+            GameApp.player._non_invitable_friends_test = false;
+        }
+    }
+
+    [Fact]
+    public void ShowCheatsOpenTheirPanelsOnTheNextWin()
+    {
+        AY_ViewManager views = PlayLevel(Harness.Fresh(), 1, 1);
+        GameCheat.ExecuteCheatCode("showpack");
+        SolveLevel(views);
+        Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
+        Assert.Equal(0, views.GetDialogCount());
+
+        NextPack(views);
+        GameCheat.ExecuteCheatCode("showrate");
+        SolveLevel(views);
+        Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
+        Assert.Equal("RateDialog", views.GetCurrDialogName());
+        CloseDialog(views);
+
+        NextPack(views);
+        GameCheat.ExecuteCheatCode("showqu");
+        SolveLevel(views);
+        Assert.Equal("QuestionnaireDialog", views.GetCurrDialogName());
+        CloseDialog(views);
+
+        NextPack(views);
+        GameCheat.ExecuteCheatCode("showcmpl");
+        SolveLevel(views);
+        Assert.Equal("FinishGameScreen", views.GetCurrScreenName());
+    }
+
+    [Fact]
+    public void TheCheatDialogRunsTheCodeTypedIntoIt()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        int hints = HintMgr.hintCount;
+        OpenSettings(views);
+        Harness.Click(views.GetCurrScreen(), "btn_CheatDialog");
+        Harness.Frames(20);
+        CheatDialog cheat = Harness.Dialog<CheatDialog>("CheatDialog");
+        cheat.CodeInputField.text = "rich";
+        Harness.Click(cheat, "btn_ExcuteCheat");
+        Harness.Frames(20);
+        Assert.Equal(hints + 999, HintMgr.hintCount);
+        Assert.Equal(0, views.GetDialogCount());
+    }
+
+    static SettingScreen OpenSettings(AY_ViewManager views)
+    {
+        Go(views, "btn_Setting", "SettingScreen");
+        return Harness.Screen<SettingScreen>();
+    }
+
+    static void Go(AY_ViewManager views, string button, string screen)
+    {
+        Harness.Click(views.GetCurrScreen(), button);
+        Harness.Frames(40);
+        Assert.Equal(screen, views.GetCurrScreenName());
+    }
+
+    static void Back(AY_ViewManager views, string screen)
+    {
+        Input.PressKey(KeyCode.Escape);
+        Harness.Frames(40);
+        Assert.Equal(screen, views.GetCurrScreenName());
+    }
+
+    static void Click(GameObject target)
+    {
+        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    static void CloseDialog(AY_ViewManager views)
+    {
+        Harness.Click((AY_UIView)views.GetCurrScreenOrDialog(), "btn_CloseDialog");
+        Harness.Frames(20);
+    }
+
+    static void NextPack(AY_ViewManager views)
+    {
+        Harness.Click(views.GetCurrScreen(), "btn_NextPack");
+        Harness.Frames(60);
+        Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
+    }
+
+    // Starts with the given appparams value and wins the last level of the pack as a player does.
+    static AY_ViewManager WinLastLevelOfPack(int pack, string param, int value, string dir = null)
+    {
+        dir = dir ?? Harness.Fresh();
+        AY_Data.SetInt("appparams", param, value);
+        AY_ViewManager views = PlayLevel(dir, pack, 3);
+        SolveLevel(views);
+        return views;
+    }
+
+    // PlayGroundScreen on that level with the progress up to it, reached through HomeScreen and the pack and level grids.
+    static AY_ViewManager PlayLevel(string dir, int pack, int sub)
+    {
+        AY_Data.SetBool("eventrecorder", "FirstRun", true);
+        AY_Data.SetBool("eventrecorder", "FirstHTP", true);
+        AY_Data.SetInt("apprecorder", "Level", pack * 3 - 3 + sub);
+        AY_ViewManager views = Harness.StartGame(dir);
+        WirePrefabs();
+        Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
+        Harness.Frames(40);
+        ClickItem(Grid(views), pack - 1);
+        Harness.Frames(40);
+        ClickItem(Grid(views), sub - 1);
+        Harness.Frames(60);
+        Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
+        return views;
+    }
+
+    // Swipes every word of the board along the game's own solution, then lets the win views pass.
+    static void SolveLevel(AY_ViewManager views)
+    {
+        CoreController core = views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0];
+        char[,] map = (char[,])typeof(CoreController).GetField("map", Private).GetValue(core);
+        var paths = new List<List<CharVector2>>();
+        Assert.True(LevelFactory.GetSimpleLevelSolutionEntrance(ref paths, core.levelInfo.words, LevelFactory.CopyMap(map, core.levelInfo.mapSize), core.levelInfo.mapSize));
+        foreach (List<CharVector2> path in paths) {
+            Input.SetMouseButton(0, true);
+            for (int i = 0; i < path.Count; i++) {
+                CharButton button = core.FindCharBtn(path[i].x, path[i].y);
+                if (i == 0) ExecuteEvents.Execute(button.ClickArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+                else ExecuteEvents.Execute(button.HoverArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            }
+            Input.SetMouseButton(0, false);
+            Harness.Frames(60);
+        }
+        Harness.Frames(60);
+    }
+
+    // What the editor wires into the prefabs: the board's parts, the rating stars, the questionnaire's
+    // three questions of three answers each and its progress bar.
+    static void WirePrefabs()
+    {
+        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
+        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
+        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
+        typeof(CoreController).GetField("m_AnswerCharPrefab", Private).SetValue(core, Resources.Load<GameObject>("AnswerBox"));
+        ((GameObject)typeof(CoreController).GetField("m_AnswerContainer", Private).GetValue(core)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
+        typeof(PlayGroundScreen).GetField("m_SolutionSprites", Private).SetValue(play, new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
+        GameObject solution = Field<GameObject>(play, "m_SolutionButton");
+        solution.AddComponent<UnityEngine.UI.Image>();
+        solution.AddComponent<AY_Button>();
+        Field<GameObject>(play, "m_RevealLetterParticle").AddComponent<ParticleSystem>();
+
+        GameObject rate = Resources.Load<GameObject>("Prefabs/Dialogs/RateDialog");
+        rate.GetComponent<RateDialog>().RateStar = Enumerable.Range(1, 5).Select(i => Child(rate, "Star" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
+
+        GameObject qu = Resources.Load<GameObject>("Prefabs/Dialogs/QuestionnaireDialog");
+        QuestionnaireDialog quDialog = qu.GetComponent<QuestionnaireDialog>();
+        GameObject questionParent = Field<GameObject>(quDialog, "m_QuestionObject");
+        typeof(QuestionnaireDialog).GetField("m_QuestionItems", Private).SetValue(quDialog,
+            Enumerable.Range(1, 3).Select(i => Toggles(Child(questionParent, "Question" + i), 3).gameObject).ToArray());
+        Toggles(Field<GameObject>(quDialog, "m_Bar"), 4);
+    }
+
+    static AY_ToggleGroup Toggles(GameObject owner, int count)
+    {
+        AY_ToggleGroup group = owner.AddComponent<AY_ToggleGroup>();
+        AY_Toggle[] toggles = Enumerable.Range(0, count).Select(i => Child(owner, owner.name + "_" + i).AddComponent<AY_Toggle>()).ToArray();
+        foreach (AY_Toggle toggle in toggles) {
+            typeof(AY_Toggle).GetField("m_normalState", Private).SetValue(toggle, new AY_Toggle.StateEntity());
+        }
+        typeof(AY_ToggleGroup).GetField("m_Toggles", Private).SetValue(group, toggles);
+        return group;
+    }
+
+    // A child of a prefab: parented before its components come, so it stays an asset object.
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, Private).GetValue(target);
+    }
+
+    static AY_GridView Grid(AY_ViewManager views)
+    {
+        return views.GetCurrScreen().GetComponentInChildren<AY_GridView>();
+    }
+
+    static void ClickItem(AY_GridView grid, int index)
+    {
+        Click(grid.ItemToView(grid.GetItem(index)).gameObject);
+    }
+
+    // The notification the SDK keeps for the daily puzzle (id 99); off the device nothing else records it.
+    static object Reminder()
+    {
+        var kept = (IDictionary)typeof(AY_Notification).GetField("notificationDatas", PrivateStatic).GetValue(null);
+        Assert.True(kept.Contains(99));
+        return kept[99];
+    }
+
+    static T Get<T>(object target, string property)
+    {
+        return (T)target.GetType().GetProperty(property).GetValue(target);
+    }
+
+    // A new process on the same data folder: the store lets go of what it had loaded.
+    static void Reload(string dir)
+    {
+        Harness.Fresh();
+        AY_Data.GetString("sys", "any");
+        AY_Data.GetString("appcfg", "any");
+        Harness.Fresh(dir);
+    }
+
+    static AY_ViewManager Restart(string dir)
+    {
+        Reload(dir);
+        ForgetSound();
+        return Harness.StartGame(dir);
+    }
+
+    // The audio manager reads the sound switch once per process.
+    static void ForgetSound()
+    {
+        typeof(AY_AudioMgr).GetField("initialized", PrivateStatic).SetValue(null, false);
+    }
+
+    // The ad order is read from the remote parameters once per process.
+    static void ForgetAdOrder()
+    {
+        typeof(AY_AdsMgr).GetField("interstitialAdSort", PrivateStatic).SetValue(null, null);
+    }
+
+    static void ForgetOpenedUrl()
+    {
+        typeof(Application).GetProperty("lastOpenedURL").SetValue(null, null);
+    }
+}
