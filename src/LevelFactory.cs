@@ -133,7 +133,7 @@ public class LevelFactory : MonoBehaviour {
         for (int i = -1; i <= 1; i++) {
             for (int j = -1; j <= 1; j++) {
                 // 当前判断位置在地图内
-                if (ParentPos.x + i >= 0 && ParentPos.x + i < mapSize && ParentPos.y + j >= 0 && ParentPos.y + j < mapSize) {
+                if (ParentPos.x + i >= 0 && ParentPos.x + i < mapSize && ParentPos.y + j >= 0 && ParentPos.y + j < mapSize && AccordingHexagon(ParentPos.y, i, j)) {
 
 
                     // 预备生长的位置是合理的
