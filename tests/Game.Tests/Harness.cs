@@ -25,6 +25,9 @@ public static class Harness
     public static string Fresh(string dataDir = null)
     {
         Engine.Reset();
+        // statics that a new process starts without: an upload cut off by the reset, a skip timed on the old clock
+        SetStatic(typeof(RalbeVex.Private.AY_GTA_Uploader), "isSending", false);
+        SetStatic(typeof(RalbeVex.Public.AY_AdsUtils), "skipInterstitialUntil", 0f);
         GameServer.Server.Reset();
         Application.dataPath = Src;
         Application.persistentDataPath = dataDir ?? Path.Combine(Path.GetTempPath(), "wordgame-tests", Guid.NewGuid().ToString("N"));
@@ -50,6 +53,11 @@ public static class Harness
     }
 
     public static void Frames(int n) { Engine.RunFrames(n); }
+
+    public static void SetStatic(Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
+    }
 
     // Presses the button of that name on the view, as AY_Button does through BtnActions.
     public static void Click(AY_UIView view, string button)
