@@ -16,24 +16,24 @@ public class NavigationTests
         AY_Data.SetBool("eventrecorder", "FirstRun", true);
         AY_Data.SetInt("apprecorder", "Level", 5);
         AY_ViewManager views = Harness.StartGame(dir);
-        WireBoard();
+        Harness.WireBoard();
 
         Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
         Harness.Frames(40);
         Assert.Equal("MainLevelScreen", views.GetCurrScreenName());
-        AY_GridView packs = Grid(views);
+        AY_GridView packs = Harness.Grid(views);
         Assert.True(packs.GetItem(1).interactable);
         Assert.False(packs.GetItem(2).interactable);
 
-        ClickItem(packs, 1);
+        Harness.ClickItem(packs, 1);
         Harness.Frames(40);
         Assert.Equal("SubLevelScreen", views.GetCurrScreenName());
-        AY_GridView levels = Grid(views);
+        AY_GridView levels = Harness.Grid(views);
         Assert.Equal(3, levels.itemCount);
         Assert.True(levels.GetItem(1).interactable);
         Assert.False(levels.GetItem(2).interactable);
 
-        ClickItem(levels, 1);
+        Harness.ClickItem(levels, 1);
         Harness.Frames(40);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         Assert.Equal(GameMode.Normal, GameApp.Mode);
@@ -81,7 +81,7 @@ public class NavigationTests
     public void TheBackKeyLeavesEachScreenAlongTheGraph()
     {
         AY_ViewManager views = Harness.StartGame();
-        WireBoard();
+        Harness.WireBoard();
         Assert.Equal("HomeScreen", Back(views));
 
         Go(views, "btn_Setting", "SettingScreen");
@@ -94,9 +94,9 @@ public class NavigationTests
         Assert.Equal("HomeScreen", Back(views));
 
         Go(views, "btn_MainLevel", "MainLevelScreen");
-        ClickItem(Grid(views), 0);
+        Harness.ClickItem(Harness.Grid(views), 0);
         Harness.Frames(40);
-        ClickItem(Grid(views), 0);
+        Harness.ClickItem(Harness.Grid(views), 0);
         Harness.Frames(80);
         Assert.Equal("HowToPlayDialog", views.GetCurrScreenOrDialogName());
         Assert.Equal("PlayGroundScreen", Back(views));
@@ -187,32 +187,5 @@ public class NavigationTests
     static string[] Messages()
     {
         return UnityEngine.Object.FindObjectsOfType<HintMessage>().Where(m => m.MessageBar.activeInHierarchy).Select(m => m.Message.text).ToArray();
-    }
-
-    // What the editor wires into the PlayGroundScreen prefab: letter/answer prefabs, answer layout, solution button.
-    static void WireBoard()
-    {
-        BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
-        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
-        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
-        typeof(CoreController).GetField("m_AnswerCharPrefab", flags).SetValue(core, Resources.Load<GameObject>("AnswerBox"));
-        ((GameObject)typeof(CoreController).GetField("m_AnswerContainer", flags).GetValue(core)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
-        typeof(PlayGroundScreen).GetField("m_SolutionSprites", flags).SetValue(play, new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
-        GameObject solution = (GameObject)typeof(PlayGroundScreen).GetField("m_SolutionButton", flags).GetValue(play);
-        solution.AddComponent<UnityEngine.UI.Image>();
-        solution.AddComponent<AY_Button>();
-    }
-
-    static AY_GridView Grid(AY_ViewManager views)
-    {
-        return views.GetCurrScreen().GetComponentInChildren<AY_GridView>();
-    }
-
-    static void ClickItem(AY_GridView grid, int index)
-    {
-        GameObject item = grid.ItemToView(grid.GetItem(index)).gameObject;
-        ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 }

@@ -50,7 +50,7 @@ public class OnlineTests
         AY_Data.SetBool("eventrecorder", "FirstRun", true);
         AY_Data.SetBool("eventrecorder", "FirstHTP", true);
         AY_ViewManager views = Harness.StartGame(dir);
-        WireBoard();
+        Harness.WireBoard();
         string id = null;
         AY_Puzzle.CreatePuzzle("{\"queue\":\"UPOG\",\"words\":[\"GO\",\"UP\"]}", created => id = created);
 
@@ -418,22 +418,5 @@ public class OnlineTests
         screen.CPImage = Enumerable.Range(0, 8).Select(i => Resources.Load<Sprite>("cp" + i)).ToArray();
         screen.CPFontSize = new int[8];
         screen.Procedures = Enumerable.Range(0, 3).Select(i => Resources.Load<GameObject>("CreateStep" + i)).ToArray();
-    }
-
-    // What the editor wires into the PlayGroundScreen prefab: the letter and answer prefabs, the answer layout and the letter particle.
-    static void WireBoard()
-    {
-        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
-        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
-        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
-        typeof(CoreController).GetField("m_AnswerCharPrefab", Private).SetValue(core, Resources.Load<GameObject>("AnswerBox"));
-        typeof(CoreController).GetField("m_GuideHandSize", Private).SetValue(core, new float[] { 1, 1, 1, 1, 1, 1, 1 });
-        ((GameObject)typeof(CoreController).GetField("m_AnswerContainer", Private).GetValue(core)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
-        typeof(PlayGroundScreen).GetField("m_SolutionSprites", Private).SetValue(play, new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
-        GameObject solution = (GameObject)typeof(PlayGroundScreen).GetField("m_SolutionButton", Private).GetValue(play);
-        solution.AddComponent<UnityEngine.UI.Image>();
-        solution.AddComponent<AY_Button>();
-        ((GameObject)typeof(PlayGroundScreen).GetField("m_RevealLetterParticle", Private).GetValue(play)).AddComponent<ParticleSystem>();
     }
 }

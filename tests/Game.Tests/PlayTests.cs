@@ -43,8 +43,8 @@ public class PlayTests
         AY_ViewManager views = OpenLevel(1, 1, hints: 1);
         CoreController core = Core(views);
         PlayGroundScreen screen = Harness.Screen<PlayGroundScreen>();
-        Assert.True(Part(screen, "m_HintButton").activeSelf);
-        Assert.False(Part(screen, "m_MoreHintButton").activeSelf);
+        Assert.True(Harness.Part(screen, "m_HintButton").activeSelf);
+        Assert.False(Harness.Part(screen, "m_MoreHintButton").activeSelf);
 
         Harness.Click(screen, "btn_Hint");
         Harness.Frames(5);
@@ -52,8 +52,8 @@ public class PlayTests
         Assert.Equal(0, core.GetAnswerBox(0, 1).state);
         Assert.Equal("q_1_0_0_0_0_0", AY_Data.GetString("hintrecorder", "1", "n"));
         Assert.Equal(0, HintMgr.hintCount);
-        Assert.False(Part(screen, "m_HintButton").activeSelf);
-        Assert.True(Part(screen, "m_MoreHintButton").activeSelf);
+        Assert.False(Harness.Part(screen, "m_HintButton").activeSelf);
+        Assert.True(Harness.Part(screen, "m_MoreHintButton").activeSelf);
     }
 
     [Fact]
@@ -89,7 +89,7 @@ public class PlayTests
         Assert.True(core.IsSolutioned());
         Assert.True(core.inSolution);
         Assert.Equal("q_0_0_0_0_1_0", AY_Data.GetString("hintrecorder", "1", "n"));
-        Assert.False(Part(screen, "m_SolutionButton").GetComponent<AY_Button>().interactable);
+        Assert.False(Harness.Part(screen, "m_SolutionButton").GetComponent<AY_Button>().interactable);
 
         Harness.Click(screen, "btn_Solution");
         Harness.Frames(20);
@@ -102,7 +102,7 @@ public class PlayTests
     {
         AY_ViewManager views = OpenLevel(3, 2, reached: 8);
         CoreController core = Core(views);
-        PromptBar stuck = Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
+        PromptBar stuck = Harness.Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
         Assert.Equal("WNDA/IWHS/NION/RALI", Board(core));
 
         Swipe(core, "00", "10", "01", "02");
@@ -129,7 +129,7 @@ public class PlayTests
         Harness.Click(views.GetCurrScreen(), "btn_Back");
         Harness.Frames(40);
         Assert.Equal("SubLevelScreen", views.GetCurrScreenName());
-        ClickItem(Grid(views), 0);
+        Harness.ClickItem(Harness.Grid(views), 0);
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         Assert.Equal(0, views.GetDialogCount());
@@ -172,7 +172,7 @@ public class PlayTests
         AY_Data.SetInt("apprecorder", "DailyTopReachedLevel", 1);
         AY_Data.SetInt("apprecorder", "DailyTopFinishedLevel", 0);
         AY_ViewManager views = Harness.StartGame(dir);
-        WireBoard();
+        Harness.WireBoard();
         // The daily calendar starts three days ago, so today is daily level 3 whatever the date.
         AY_Data.SetString("gameparams", "dp_begin", DateTime.Now.AddDays(-3).ToString("yyyy-MM-dd"), false);
         GameApp.levelMgr.Init();
@@ -305,14 +305,14 @@ public class PlayTests
     static AY_ViewManager Enter(string dir, int pack, int sub)
     {
         AY_ViewManager views = Harness.StartGame(dir);
-        WireBoard();
+        Harness.WireBoard();
         Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
         Harness.Frames(40);
-        Grid(views).ScrollTo(pack - 1);
+        Harness.Grid(views).ScrollTo(pack - 1);
         Harness.Frames(5);
-        ClickItem(Grid(views), pack - 1);
+        Harness.ClickItem(Harness.Grid(views), pack - 1);
         Harness.Frames(40);
-        ClickItem(Grid(views), sub - 1);
+        Harness.ClickItem(Harness.Grid(views), sub - 1);
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         return views;
@@ -321,12 +321,6 @@ public class PlayTests
     static CoreController Core(AY_ViewManager views)
     {
         return views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0];
-    }
-
-    static GameObject Part(PlayGroundScreen screen, string field)
-    {
-        object part = typeof(PlayGroundScreen).GetField(field, Private).GetValue(screen);
-        return part as GameObject ?? ((Component)part).gameObject;
     }
 
     // The letters on the board's buttons, row by row from the bottom.
@@ -377,36 +371,4 @@ public class PlayTests
         return done();
     }
 
-    // The board's parts that the editor wires into the PlayGroundScreen prefab: the letter and answer prefabs
-    // with their scripts, the answer layout, the guide hand's sizes, the particle, the hidden stuck prompt and
-    // the solution button's art, and the daily win dialog's buttons.
-    static void WireBoard()
-    {
-        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
-        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
-        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
-        typeof(CoreController).GetField("m_AnswerCharPrefab", Private).SetValue(core, Resources.Load<GameObject>("AnswerBox"));
-        typeof(CoreController).GetField("m_GuideHandSize", Private).SetValue(core, new float[] { 1, 1, 1, 1, 1, 1, 1 });
-        ((GameObject)typeof(CoreController).GetField("m_AnswerContainer", Private).GetValue(core)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
-        typeof(PlayGroundScreen).GetField("m_SolutionSprites", Private).SetValue(play, new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
-        Part(play, "m_SolutionButton").AddComponent<UnityEngine.UI.Image>();
-        Part(play, "m_SolutionButton").AddComponent<AY_Button>();
-        Part(play, "m_RevealLetterParticle").AddComponent<ParticleSystem>();
-        Part(play, "m_StuckPrompt").SetActive(false);
-        FinishDailyDialog finish = Resources.Load<GameObject>("Prefabs/Dialogs/FinishDailyDialog").GetComponent<FinishDailyDialog>();
-        foreach (string button in new[] { "m_HomeButton", "m_NewDailyButton" })
-            ((GameObject)typeof(FinishDailyDialog).GetField(button, Private).GetValue(finish)).AddComponent<AY_Button>();
-    }
-
-    static AY_GridView Grid(AY_ViewManager views)
-    {
-        return views.GetCurrScreen().GetComponentInChildren<AY_GridView>();
-    }
-
-    static void ClickItem(AY_GridView grid, int index)
-    {
-        GameObject item = grid.ItemToView(grid.GetItem(index)).gameObject;
-        ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
 }

@@ -81,7 +81,7 @@ public class ServiceTests
         Assert.StartsWith("mailto:support@gamestudio.example?subject=", Application.lastOpenedURL);
         Assert.True(AY_Data.GetBool("apprecorder", "HaveClickEmailWithRate", false));
 
-        Reload(dir);
+        Harness.Reload(dir);
         views = WinLastLevelOfPack(3, "qu_enable", 0, dir);
         Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
         Assert.Equal(0, views.GetDialogCount());
@@ -413,17 +413,7 @@ public class ServiceTests
     // three questions of three answers each and its progress bar.
     static void WirePrefabs()
     {
-        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
-        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
-        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
-        typeof(CoreController).GetField("m_AnswerCharPrefab", Private).SetValue(core, Resources.Load<GameObject>("AnswerBox"));
-        ((GameObject)typeof(CoreController).GetField("m_AnswerContainer", Private).GetValue(core)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
-        typeof(PlayGroundScreen).GetField("m_SolutionSprites", Private).SetValue(play, new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
-        GameObject solution = Field<GameObject>(play, "m_SolutionButton");
-        solution.AddComponent<UnityEngine.UI.Image>();
-        solution.AddComponent<AY_Button>();
-        Field<GameObject>(play, "m_RevealLetterParticle").AddComponent<ParticleSystem>();
+        Harness.WireBoard();
 
         GameObject rate = Resources.Load<GameObject>("Prefabs/Dialogs/RateDialog");
         rate.GetComponent<RateDialog>().RateStar = Enumerable.Range(1, 5).Select(i => Child(rate, "Star" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
@@ -483,18 +473,9 @@ public class ServiceTests
         return (T)target.GetType().GetProperty(property).GetValue(target);
     }
 
-    // A new process on the same data folder: the store lets go of what it had loaded.
-    static void Reload(string dir)
-    {
-        Harness.Fresh();
-        AY_Data.GetString("sys", "any");
-        AY_Data.GetString("appcfg", "any");
-        Harness.Fresh(dir);
-    }
-
     static AY_ViewManager Restart(string dir)
     {
-        Reload(dir);
+        Harness.Reload(dir);
         ForgetSound();
         return Harness.StartGame(dir);
     }

@@ -25,7 +25,7 @@ public class StartTests
         int opens = AY_Data.GetInt("sys", "open_times");
         string firstStart = AY_Data.GetString("sys", "appstarttime");
 
-        AY_ViewManager views = Restart(dir);
+        AY_ViewManager views = Harness.Restart(dir);
         Assert.Equal("HomeScreen", views.GetCurrScreenName());
         Assert.Equal(opens + 1, AY_Data.GetInt("sys", "open_times"));
         Assert.Equal(firstStart, AY_Data.GetString("sys", "appstarttime"));
@@ -42,14 +42,14 @@ public class StartTests
             int level = AY_Data.GetInt("apprecorder", "Level");
             AY_Data.SetInt("sys", "cur_ver", 80);
 
-            AY_ViewManager views = Restart(dir);
+            AY_ViewManager views = Harness.Restart(dir);
             Assert.Equal(level + 1, AY_Data.GetInt("apprecorder", "Level"));
             Assert.Equal(level + 1, GameApp.player.TopLevel);
             Assert.True(AY_Data.GetBool("apprecorder", "VersionRun100", false));
             Assert.Equal("NewVersionDialog", views.GetCurrDialogName());
 
             AY_Data.SetInt("sys", "cur_ver", 80);
-            Restart(dir);
+            Harness.Restart(dir);
             Assert.Equal(level + 1, AY_Data.GetInt("apprecorder", "Level"));
         } finally {
             ForgetUpdate();
@@ -81,7 +81,7 @@ public class StartTests
         Assert.Equal(9, AY_Data.GetInt("store", "word", 9));
         Assert.False(AY_Data.GetBool("store", "word", false));
 
-        Reload(dir);
+        Harness.Reload(dir);
         Assert.Equal(5, AY_Data.GetInt("store", "count"));
         Assert.Equal(2.5f, AY_Data.GetFloat("store", "half", 0f));
         Assert.Equal("abc", AY_Data.GetString("store", "word"));
@@ -109,7 +109,7 @@ public class StartTests
         Assert.Equal("help@project.example", AY_Data.GetString("appparams", "support_mail"));
         AY_Data.SetJsonNode("appparams", JSONNode.Parse("{\"qu_enable\":\"0\"}"));
 
-        Reload(dir);
+        Harness.Reload(dir);
         Application.dataPath = project;
         Assert.Equal(3, AY_Data.GetInt("rules", "size"));
         Assert.Equal("a", AY_Data.GetString("appparams", "mads"));
@@ -117,21 +117,6 @@ public class StartTests
         JSONNode all = AY_Data.GetJsonNode("appparams");
         Assert.Equal("help@project.example", all["support_mail"].Value);
         Assert.Equal("0", all["qu_enable"].Value);
-    }
-
-    // A new process on the same data folder: the store lets go of what it had loaded.
-    static void Reload(string dir)
-    {
-        Harness.Fresh();
-        AY_Data.GetString("sys", "any");
-        AY_Data.GetString("appcfg", "any");
-        Harness.Fresh(dir);
-    }
-
-    static AY_ViewManager Restart(string dir)
-    {
-        Reload(dir);
-        return Harness.StartGame(dir);
     }
 
     // The SDK keeps "just updated" for the life of the process; a test that simulates an update clears it.
