@@ -54,7 +54,7 @@ public class FetchPuzzleDialog : AY_DialogView {
                 m_ErrorText.text = AY_Localization.GetText("FetchPuzzleFailed");
                 return;
             }
-            GameApp.player.fetchedPuzzleID = GameUtils.Base10To32(puzzleId);
+            GameApp.player.fetchedPuzzleID = code;
             GameApp.player.fetchedPuzzle = level;
             NormalClose();
             GameApp.Mode = GameMode.Fetched;
