@@ -1,4 +1,8 @@
-// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin): draws nothing and reports no press; controls return their input value.
+// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin): draws nothing; it records the labels and
+// buttons of each frame's GUI pass in GUI.drawn, and a button reports a press when the host has pressed its label (GUI.Press).
+// Other controls return their input value.
+
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,8 +41,30 @@ namespace UnityEngine
         public static int depth { get; set; }
         public static GUISkin skin { get; set; } = new GUISkin();
 
+        /// <summary>What the last GUI pass drew: "label: text" and "button: text", in order.</summary>
+        public static readonly List<string> drawn = new List<string>();
+        static int s_Frame = -1;
+        static string s_Pressed;
+
+        /// <summary>The host presses the button of that label: the next button drawn with it reports the press.</summary>
+        public static void Press(string label) { s_Pressed = label; }
+
+        internal static void Draw(string kind, string text)
+        {
+            if (s_Frame != Time.frameCount) { drawn.Clear(); s_Frame = Time.frameCount; }
+            drawn.Add(kind + ": " + text);
+        }
+
+        internal static bool Pressed(string text)
+        {
+            Draw("button", text);
+            if (s_Pressed != text) return false;
+            s_Pressed = null;
+            return true;
+        }
+
         public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) => false;
+        public static bool Button(Rect position, string text) => Pressed(text);
     }
 
     public static class GUILayout
@@ -52,9 +78,9 @@ namespace UnityEngine
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void Space(float pixels) { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw("label", text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Draw("label", text); }
+        public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
     }
