@@ -1,7 +1,8 @@
 // The start: plays the engine's part for the game's main scene (or, with "test", the test scene).
-// It creates the scene's root objects as the engine would load them, runs frames through the engine
-// stand-in and prints each view as it opens, with the texts on it.
-// Usage: dotnet run --project example [-- [test] [frames]]
+// It loads the scene (SceneLoader), runs frames through the engine stand-in and prints each view as it opens,
+// with the texts on it, and the IMGUI labels and buttons as they are drawn. With no input it runs the given
+// number of frames; each line of input is one player's action (Actions), followed by frames.
+// Usage: dotnet run --project example [-- [test] [frames]] [< actions]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,19 +23,30 @@ public static class Program
         Application.dataPath = FindSrc();
         Console.WriteLine("data: " + Application.persistentDataPath);
 
-        if (testScene) {
-            // the test scene's view manager opens ScreenSimple itself, with no default screen
-            Resources.Load<GameObject>("TestRoot").GetComponent<TestRoot>().defaultViewName = "";
-            CreateRoot("TestRoot", "viewroot");
-        } else {
-            CreateRoot("GameApp", "Untagged");
-            CreateRoot("AY_ViewManager", "viewroot");
+        SceneLoader.Load(testScene);
+        Run(20);
+        string line;
+        bool acted = false;
+        while ((line = Console.ReadLine()) != null) {
+            if (line.Trim() == "") continue;
+            acted = true;
+            Console.WriteLine("> " + Actions.Do(line));
+            Run(60);
         }
+        if (!acted) Run(frames - 20);
+        Console.WriteLine("stopped after " + Time.frameCount + " frames");
+        return 0;
+    }
 
-        var shown = new HashSet<AY_UIView>();
-        var seen = new Dictionary<AY_UIView, int>();
-        for (int frame = 1; frame <= frames; frame++) {
+    static readonly HashSet<AY_UIView> shown = new HashSet<AY_UIView>();
+    static readonly Dictionary<AY_UIView, int> seen = new Dictionary<AY_UIView, int>();
+    static string gui = "";
+
+    static void Run(int frames)
+    {
+        for (int i = 0; i < frames; i++) {
             Engine.RunFrame();
+            int frame = Time.frameCount;
             foreach (AY_UIView view in UnityEngine.Object.FindObjectsOfType<AY_UIView>()) {
                 if (shown.Contains(view)) continue;
                 // a view is printed once it has been open two frames, when its texts are set
@@ -43,18 +55,10 @@ public static class Program
                 shown.Add(view);
                 Print(frame, view);
             }
+            string drawn = string.Join("\n    ", GUI.drawn);
+            if (drawn != gui && GUI.drawn.Count > 0) Console.WriteLine("[frame " + frame + "] gui\n    " + drawn);
+            gui = drawn;
         }
-        Console.WriteLine("stopped after " + frames + " frames");
-        return 0;
-    }
-
-    // A scene's root object, as the engine loads it: the object of that name with its script.
-    static void CreateRoot(string name, string tag)
-    {
-        GameObject asset = Resources.Load<GameObject>(name);
-        asset.tag = tag;
-        GameObject go = UnityEngine.Object.Instantiate(asset);
-        go.name = name;
     }
 
     static void Print(int frame, AY_UIView view)

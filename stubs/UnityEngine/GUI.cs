@@ -41,8 +41,9 @@ namespace UnityEngine
         public static int depth { get; set; }
         public static GUISkin skin { get; set; } = new GUISkin();
 
-        /// <summary>What the last GUI pass drew: "label: text" and "button: text", in order.</summary>
-        public static readonly List<string> drawn = new List<string>();
+        static readonly List<string> s_Drawn = new List<string>();
+        /// <summary>What this frame's GUI pass drew: "label: text" and "button: text", in order.</summary>
+        public static List<string> drawn => s_Frame == Time.frameCount ? s_Drawn : new List<string>();
         static int s_Frame = -1;
         static string s_Pressed;
 
@@ -51,7 +52,7 @@ namespace UnityEngine
 
         internal static void Draw(string kind, string text)
         {
-            if (s_Frame != Time.frameCount) { drawn.Clear(); s_Frame = Time.frameCount; }
+            if (s_Frame != Time.frameCount) { s_Drawn.Clear(); s_Frame = Time.frameCount; }
             drawn.Add(kind + ": " + text);
         }
 

@@ -1,8 +1,9 @@
-// Test helper: starts the game as the start (example/) does, on a fresh engine and a fresh data folder,
-// and reaches the views' button actions the way AY_UIView wires them by name.
+// Test helper: starts the game through the start (example/: its scene data and the player's actions), on a fresh
+// engine and a fresh data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using SYVORIX;
@@ -37,12 +38,16 @@ public static class Harness
         return Application.persistentDataPath;
     }
 
-    // The main scene: GameApp and the view manager tagged "viewroot", then frames until HomeScreen is up.
+    // The main scene as the start loads it, then frames until HomeScreen is up.
     public static AY_ViewManager StartGame(string dataDir = null)
     {
         Fresh(dataDir);
-        Root("GameApp", "Untagged");
-        Root("AY_ViewManager", "viewroot");
+        return Load();
+    }
+
+    public static AY_ViewManager Load(bool testScene = false)
+    {
+        SceneLoader.Load(testScene);
         Engine.RunFrames(10);
         return AY_ViewManager.main;
     }
@@ -62,26 +67,11 @@ public static class Harness
         return StartGame(dir);
     }
 
-    static void Root(string name, string tag)
-    {
-        GameObject asset = Resources.Load<GameObject>(name);
-        asset.tag = tag;
-        UnityEngine.Object.Instantiate(asset).name = name;
-    }
-
     public static void Frames(int n) { Engine.RunFrames(n); }
 
     public static void SetStatic(Type type, string field, object value)
     {
         type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
-    }
-
-    // Presses the button of that name on the view, as AY_Button does through BtnActions.
-    public static void Click(AY_UIView view, string button)
-    {
-        var actions = (Dictionary<string, Action>)typeof(AY_UIView).GetField("BtnActions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
-        Assert.True(actions.ContainsKey(button), view.name + " has no " + button);
-        actions[button]();
     }
 
     public static T Screen<T>() where T : AY_ScreenView
@@ -94,48 +84,14 @@ public static class Harness
         return (T)AY_ViewManager.main.GetDialog(name);
     }
 
-    // The board's parts that the editor wires into the PlayGroundScreen prefab: the letter and answer prefabs
-    // with their scripts, the answer layout, the guide hand's sizes, the particle, the hidden stuck prompt and
-    // the solution button's art, and the daily win dialog's buttons.
-    public static void WireBoard()
+    // The messages on show.
+    public static string[] Messages()
     {
-        GameObject screen = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
-        CoreController core = screen.GetComponentsInChildren<CoreController>(true)[0];
-        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
-        SetField(core, "m_AnswerCharPrefab", Resources.Load<GameObject>("AnswerBox"));
-        SetField(core, "m_GuideHandSize", new float[] { 1, 1, 1, 1, 1, 1, 1 });
-        Part(core, "m_AnswerContainer").AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-        PlayGroundScreen play = screen.GetComponent<PlayGroundScreen>();
-        SetField(play, "m_SolutionSprites", new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
-        Part(play, "m_SolutionButton").AddComponent<UnityEngine.UI.Image>();
-        Part(play, "m_SolutionButton").AddComponent<AY_Button>();
-        Part(play, "m_RevealLetterParticle").AddComponent<ParticleSystem>();
-        Part(play, "m_StuckPrompt").SetActive(false);
-        FinishDailyDialog finish = Resources.Load<GameObject>("Prefabs/Dialogs/FinishDailyDialog").GetComponent<FinishDailyDialog>();
-        foreach (string button in new[] { "m_HomeButton", "m_NewDailyButton" })
-            Part(finish, button).AddComponent<AY_Button>();
-    }
-
-    static void SetField(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
-    }
-
-    // A serialized part of a view or script, as the GameObject it stands on.
-    public static GameObject Part(object owner, string field)
-    {
-        object part = owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        return part as GameObject ?? ((Component)part).gameObject;
+        return UnityEngine.Object.FindObjectsOfType<HintMessage>().Where(m => m.MessageBar.activeInHierarchy).Select(m => m.Message.text).ToArray();
     }
 
     public static AY_GridView Grid(AY_ViewManager views)
     {
         return views.GetCurrScreen().GetComponentInChildren<AY_GridView>();
-    }
-
-    public static void ClickItem(AY_GridView grid, int index)
-    {
-        GameObject item = grid.ItemToView(grid.GetItem(index)).gameObject;
-        ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 }

@@ -16,16 +16,15 @@ public class NavigationTests
         AY_Data.SetBool("eventrecorder", "FirstRun", true);
         AY_Data.SetInt("apprecorder", "Level", 5);
         AY_ViewManager views = Harness.StartGame(dir);
-        Harness.WireBoard();
 
-        Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
+        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
         Harness.Frames(40);
         Assert.Equal("MainLevelScreen", views.GetCurrScreenName());
         AY_GridView packs = Harness.Grid(views);
         Assert.True(packs.GetItem(1).interactable);
         Assert.False(packs.GetItem(2).interactable);
 
-        Harness.ClickItem(packs, 1);
+        Actions.TapItem(1);
         Harness.Frames(40);
         Assert.Equal("SubLevelScreen", views.GetCurrScreenName());
         AY_GridView levels = Harness.Grid(views);
@@ -33,7 +32,7 @@ public class NavigationTests
         Assert.True(levels.GetItem(1).interactable);
         Assert.False(levels.GetItem(2).interactable);
 
-        Harness.ClickItem(levels, 1);
+        Actions.TapItem(1);
         Harness.Frames(40);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         Assert.Equal(GameMode.Normal, GameApp.Mode);
@@ -49,7 +48,7 @@ public class NavigationTests
         Harness.Frames(20);
         AY_DialogView help = Harness.Dialog<AY_DialogView>("HelpDialog");
         Assert.Equal("HelpDialog", views.GetCurrScreenOrDialogName());
-        Harness.Click(help, "btn_CloseDialog");
+        Actions.Tap(help, "btn_CloseDialog");
         Harness.Frames(1);
         Assert.Equal(1, views.GetDialogCount());
         Harness.Frames(20);
@@ -60,19 +59,19 @@ public class NavigationTests
         AY_ViewManager.ShowMessage("Hint", "first");
         AY_ViewManager.ShowMessage("Hint", "second");
         Harness.Frames(2);
-        Assert.Equal(new[] { "first" }, Messages());
+        Assert.Equal(new[] { "first" }, Harness.Messages());
         Harness.Frames(80);
-        Assert.Equal(new[] { "second" }, Messages());
+        Assert.Equal(new[] { "second" }, Harness.Messages());
         Harness.Frames(80);
-        Assert.Empty(Messages());
+        Assert.Empty(Harness.Messages());
 
         AY_ViewManager.SetLoadingHud(true, 1f);
         LoadingHud loading = (LoadingHud)AY_ViewManager.loadingInstance;
         Assert.True(loading.gameObject.activeInHierarchy);
-        Harness.Click(loading, "btn_StopLoading");
+        Actions.Tap(loading, "btn_StopLoading");
         Assert.True(loading.gameObject.activeInHierarchy);
         Harness.Frames(25);
-        Harness.Click(loading, "btn_StopLoading");
+        Actions.Tap(loading, "btn_StopLoading");
         Assert.False(loading.gameObject.activeInHierarchy);
         Assert.True(loading.IsCancelled());
     }
@@ -81,7 +80,6 @@ public class NavigationTests
     public void TheBackKeyLeavesEachScreenAlongTheGraph()
     {
         AY_ViewManager views = Harness.StartGame();
-        Harness.WireBoard();
         Assert.Equal("HomeScreen", Back(views));
 
         Go(views, "btn_Setting", "SettingScreen");
@@ -94,9 +92,9 @@ public class NavigationTests
         Assert.Equal("HomeScreen", Back(views));
 
         Go(views, "btn_MainLevel", "MainLevelScreen");
-        Harness.ClickItem(Harness.Grid(views), 0);
+        Actions.TapItem(0);
         Harness.Frames(40);
-        Harness.ClickItem(Harness.Grid(views), 0);
+        Actions.TapItem(0);
         Harness.Frames(80);
         Assert.Equal("HowToPlayDialog", views.GetCurrScreenOrDialogName());
         Assert.Equal("PlayGroundScreen", Back(views));
@@ -109,12 +107,8 @@ public class NavigationTests
     public void TheTestSceneOpensScreenSimple()
     {
         Harness.Fresh();
-        GameObject asset = Resources.Load<GameObject>("TestRoot");
-        asset.GetComponent<TestRoot>().defaultViewName = "";
-        asset.tag = "viewroot";
-        UnityEngine.Object.Instantiate(asset).name = "TestRoot";
-        Harness.Frames(20);
-        AY_ViewManager views = AY_ViewManager.main;
+        AY_ViewManager views = Harness.Load(true);
+        Harness.Frames(10);
         Assert.IsType<TestRoot>(views);
         Assert.Equal("ScreenSimple", views.GetCurrScreenName());
 
@@ -179,13 +173,8 @@ public class NavigationTests
 
     static void Go(AY_ViewManager views, string button, string screen)
     {
-        Harness.Click(views.GetCurrScreen(), button);
+        Actions.Tap(views.GetCurrScreen(), button);
         Harness.Frames(40);
         Assert.Equal(screen, views.GetCurrScreenName());
-    }
-
-    static string[] Messages()
-    {
-        return UnityEngine.Object.FindObjectsOfType<HintMessage>().Where(m => m.MessageBar.activeInHierarchy).Select(m => m.Message.text).ToArray();
     }
 }

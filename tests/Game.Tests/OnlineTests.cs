@@ -22,8 +22,7 @@ public class OnlineTests
     public void ACreatedPuzzleShowsTheCodeThatFetchesItBack()
     {
         AY_ViewManager views = Harness.StartGame();
-        WireCreateScreen();
-        Harness.Click(views.GetCurrScreen(), "btn_CreatePuzzle");
+        Actions.Tap(views.GetCurrScreen(), "btn_CreatePuzzle");
         Harness.Frames(40);
         CreatePuzzleScreen create = Harness.Screen<CreatePuzzleScreen>();
 
@@ -31,7 +30,7 @@ public class OnlineTests
         Harness.Frames(2);
         Assert.Equal("GO UP", create.CreateInputField.text);
         Assert.True(create.Btns.activeSelf);
-        Harness.Click(create, "btn_CreatePuzzleSend");
+        Actions.Tap(create, "btn_CreatePuzzleSend");
         Harness.Frames(5);
 
         Assert.True(create.Procedures[2].activeSelf);
@@ -50,29 +49,31 @@ public class OnlineTests
         AY_Data.SetBool("eventrecorder", "FirstRun", true);
         AY_Data.SetBool("eventrecorder", "FirstHTP", true);
         AY_ViewManager views = Harness.StartGame(dir);
-        Harness.WireBoard();
         string id = null;
         AY_Puzzle.CreatePuzzle("{\"queue\":\"UPOG\",\"words\":[\"GO\",\"UP\"]}", created => id = created);
 
-        Harness.Click(views.GetCurrScreen(), "btn_FetchPuzzle");
+        Actions.Tap(views.GetCurrScreen(), "btn_FetchPuzzle");
         Harness.Frames(20);
         FetchPuzzleDialog fetch = Harness.Dialog<FetchPuzzleDialog>("FetchPuzzleDialog");
         fetch.CodeInputField.text = "ZZZ";
-        Harness.Click(fetch, "btn_ExcuteFetch");
+        Actions.Tap(fetch, "btn_ExcuteFetch");
         Harness.Frames(5);
         Assert.Equal("FetchPuzzleDialog", views.GetCurrScreenOrDialogName());
         Assert.NotEqual("", fetch.m_ErrorText.text);
 
         fetch.CodeInputField.text = GameUtils.Base10To32(int.Parse(id));
-        Harness.Click(fetch, "btn_ExcuteFetch");
+        Actions.Tap(fetch, "btn_ExcuteFetch");
         Harness.Frames(80);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenOrDialogName());
         CoreController core = views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0];
         Assert.Equal(GameMode.Fetched, core.gameMode);
 
-        Swipe(core, "00", "01");
+        Actions.Swipe(core, "00", "01");
+
+        Harness.Frames(60);
         Assert.Empty(GameServer.Server.PuzzlePasses);
-        Swipe(core, "01", "00");
+        Actions.Swipe(core, "01", "00");
+        Harness.Frames(60);
         Assert.Equal(1, GameServer.Server.PuzzlePasses[int.Parse(id)]);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<FinishCreatePuzzleDialog>());
     }
@@ -84,9 +85,8 @@ public class OnlineTests
             AY_ViewManager views = StartSignedIn("100", "Me", "200:Ann;300:Bob");
             AY_Api.SetLargeFBData("200", new Dictionary<string, int> { { "Level", 9 } });
             AY_Api.SetLargeFBData("100", new Dictionary<string, int> { { "Level", 4 } });
-            Resources.Load<GameObject>("Prefabs/Screens/LeaderBoardScreen").GetComponent<LeaderBoardScreen>().LBPrefab = Resources.Load<GameObject>("U_LBPrefab");
 
-            Harness.Click(views.GetCurrScreen(), "btn_LeaderBoard");
+            Actions.Tap(views.GetCurrScreen(), "btn_LeaderBoard");
             Harness.Frames(40);
             Assert.Equal("LeaderBoardScreen", views.GetCurrScreenOrDialogName());
             U_LBPrefab[] rows = Harness.Screen<LeaderBoardScreen>().LBPool.GetComponentsInChildren<U_LBPrefab>();
@@ -106,16 +106,16 @@ public class OnlineTests
     {
         try {
             AY_ViewManager views = StartSignedIn("100", "Me", "200:Ann");
-            Harness.Click(views.GetCurrScreen(), "btn_Setting");
+            Actions.Tap(views.GetCurrScreen(), "btn_Setting");
             Harness.Frames(40);
-            Harness.Click(views.GetCurrScreen(), "btn_Invite");
+            Actions.Tap(views.GetCurrScreen(), "btn_Invite");
             Harness.Frames(40);
             Assert.Equal("InviteDialog", views.GetCurrScreenOrDialogName());
             InviteDialog invite = Harness.Dialog<InviteDialog>("InviteDialog");
 
-            Harness.Click(invite, "btn_DoInvite");
+            Actions.Tap(invite, "btn_DoInvite");
             Harness.Frames(20);
-            Assert.Equal(new[] { "Invitations sent!" }, Messages());
+            Assert.Equal(new[] { "Invitations sent!" }, Harness.Messages());
             Assert.Equal("SettingScreen", views.GetCurrScreenOrDialogName());
         } finally {
             SignOut();
@@ -128,23 +128,23 @@ public class OnlineTests
         try {
             SignOut();
             AY_ViewManager views = Harness.StartGame();
-            Harness.Click(views.GetCurrScreen(), "btn_Setting");
+            Actions.Tap(views.GetCurrScreen(), "btn_Setting");
             Harness.Frames(40);
             SettingScreen settings = Harness.Screen<SettingScreen>();
             Assert.False(settings.LogoutBtn.activeSelf);
 
-            Harness.Click(settings, "btn_Invite");
+            Actions.Tap(settings, "btn_Invite");
             Harness.Frames(20);
-            Harness.Click(Harness.Dialog<FBDialog>("FBDialog"), "btn_ConnectFB");
+            Actions.Tap(Harness.Dialog<FBDialog>("FBDialog"), "btn_ConnectFB");
             Harness.Frames(40);
             Assert.Equal("SettingScreen", views.GetCurrScreenOrDialogName());
             Assert.False(AY_Facebook.IsConnected());
             Assert.False(settings.LogoutBtn.activeSelf);
 
             Environment.SetEnvironmentVariable("FB_USER_ID", "100");
-            Harness.Click(settings, "btn_Invite");
+            Actions.Tap(settings, "btn_Invite");
             Harness.Frames(20);
-            Harness.Click(Harness.Dialog<FBDialog>("FBDialog"), "btn_ConnectFB");
+            Actions.Tap(Harness.Dialog<FBDialog>("FBDialog"), "btn_ConnectFB");
             Harness.Frames(40);
             Assert.Equal("InviteDialog", views.GetCurrScreenOrDialogName());
             Assert.Equal("100", AY_Data.GetString("sys", "fb_user_id"));
@@ -152,9 +152,9 @@ public class OnlineTests
             views.CloseCurrDialog();
             Harness.Frames(20);
 
-            Harness.Click(settings, "btn_Logout");
+            Actions.Tap(settings, "btn_Logout");
             Harness.Frames(20);
-            Harness.Click(Harness.Dialog<LogoutDialog>("LogoutDialog"), "btn_LogoutFB");
+            Actions.Tap(Harness.Dialog<LogoutDialog>("LogoutDialog"), "btn_LogoutFB");
             Harness.Frames(20);
             Assert.Equal("SettingScreen", views.GetCurrScreenOrDialogName());
             Assert.False(settings.LogoutBtn.activeSelf);
@@ -170,9 +170,9 @@ public class OnlineTests
     {
         AY_ViewManager views = Harness.StartGame();
         int hints = HintMgr.hintCount;
-        Harness.Click(views.GetCurrScreen(), "btn_Shop");
+        Actions.Tap(views.GetCurrScreen(), "btn_Shop");
         Harness.Frames(20);
-        Harness.Click(Harness.Dialog<ShopDialog>("ShopDialog"), "btn_Buy1");
+        Actions.Tap(Harness.Dialog<ShopDialog>("ShopDialog"), "btn_Buy1");
         Harness.Frames(20);
         Assert.Equal(hints, HintMgr.hintCount);
         Assert.Equal("ShopDialog", views.GetCurrScreenOrDialogName());
@@ -184,7 +184,7 @@ public class OnlineTests
         using (RSA store = RSA.Create(2048)) {
             AY_ViewManager views = StartWithStoreKey(store);
             int hints = HintMgr.hintCount;
-            Harness.Click(views.GetCurrScreen(), "btn_Shop");
+            Actions.Tap(views.GetCurrScreen(), "btn_Shop");
             Harness.Frames(20);
 
             Buy(Harness.Dialog<ShopDialog>("ShopDialog"), "btn_Buy1", Purchase("hint_1", store, false));
@@ -200,7 +200,7 @@ public class OnlineTests
         using (RSA other = RSA.Create(2048)) {
             AY_ViewManager views = StartWithStoreKey(store);
             int hints = HintMgr.hintCount;
-            Harness.Click(views.GetCurrScreen(), "btn_Shop");
+            Actions.Tap(views.GetCurrScreen(), "btn_Shop");
             Harness.Frames(20);
 
             Buy(Harness.Dialog<ShopDialog>("ShopDialog"), "btn_Buy2", Purchase("hint_2", store, true));
@@ -230,20 +230,20 @@ public class OnlineTests
             Environment.SetEnvironmentVariable("REDEEM_CODES_FILE", codes);
             AY_ViewManager views = Harness.StartGame(Path.GetDirectoryName(codes));
             int hints = HintMgr.hintCount;
-            Harness.Click(views.GetCurrScreen(), "btn_Setting");
+            Actions.Tap(views.GetCurrScreen(), "btn_Setting");
             Harness.Frames(40);
-            Harness.Click(views.GetCurrScreen(), "btn_Redeem");
+            Actions.Tap(views.GetCurrScreen(), "btn_Redeem");
             Harness.Frames(40);
             RedeemScreen redeem = Harness.Screen<RedeemScreen>();
 
             redeem.CodeInputField.text = "nope";
-            Harness.Click(redeem, "btn_ExcuteRedeem");
+            Actions.Tap(redeem, "btn_ExcuteRedeem");
             Harness.Frames(5);
             Assert.Equal(hints, HintMgr.hintCount);
 
             redeem.CodeInputField.text = "gift-5";
             Assert.Equal("GIFT5", redeem.CodeInputField.text);
-            Harness.Click(redeem, "btn_ExcuteRedeem");
+            Actions.Tap(redeem, "btn_ExcuteRedeem");
             Harness.Frames(5);
             Assert.Equal(hints + 5, HintMgr.hintCount);
             Assert.Equal(4, AY_Data.GetInt("apprecorder", "Level", 1));
@@ -326,11 +326,6 @@ public class OnlineTests
         AY_Facebook.fbInvitableFriends = null;
     }
 
-    static string[] Messages()
-    {
-        return UnityEngine.Object.FindObjectsOfType<HintMessage>().Where(m => m.MessageBar.activeInHierarchy).Select(m => m.Message.text).ToArray();
-    }
-
     // A copy of the game's Resources under a new data path, with one file of Data/ replaced.
     static string CopyResources(string dataFile, string text)
     {
@@ -356,13 +351,7 @@ public class OnlineTests
             f.SetValue(null, null);
         Harness.Fresh();
         Application.dataPath = data;
-        foreach (string name in new[] { "GameApp", "AY_ViewManager" }) {
-            GameObject asset = Resources.Load<GameObject>(name);
-            asset.tag = name == "AY_ViewManager" ? "viewroot" : "Untagged";
-            UnityEngine.Object.Instantiate(asset).name = name;
-        }
-        Harness.Frames(10);
-        return AY_ViewManager.main;
+        return Harness.Load();
     }
 
     // Google Play's answer to a purchase: the purchase data and its signature by the store's key (or the data altered after signing).
@@ -387,36 +376,12 @@ public class OnlineTests
         GameObject store = GameObject.Find("OpenIABEventManager");
         store.SetActive(false);
         try {
-            Harness.Click(view, button);
+            Actions.Tap(view, button);
             Harness.Frames(5);
         } finally {
             store.SetActive(true);
         }
         store.SendMessage("OnPurchaseSucceeded", purchase);
         Harness.Frames(20);
-    }
-
-    // A finger goes down on the first letter, slides over the next ones and lifts.
-    static void Swipe(CoreController core, params string[] cells)
-    {
-        Input.SetMouseButton(0, true);
-        for (int i = 0; i < cells.Length; i++) {
-            CharButton button = core.FindCharBtn(cells[i][0] - '0', cells[i][1] - '0');
-            GameObject area = i == 0 ? button.ClickArea.gameObject : button.HoverArea.gameObject;
-            if (i == 0) ExecuteEvents.Execute(area, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            else ExecuteEvents.Execute(area, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
-        }
-        Input.SetMouseButton(0, false);
-        Harness.Frames(60);
-    }
-
-    // What the editor wires into the CreatePuzzleScreen prefab: the letter cell prefab, its art per map size and the three steps.
-    static void WireCreateScreen()
-    {
-        CreatePuzzleScreen screen = Resources.Load<GameObject>("Prefabs/Screens/CreatePuzzleScreen").GetComponent<CreatePuzzleScreen>();
-        screen.CharItemPrefab = Resources.Load<GameObject>("U_CreatePuzzle");
-        screen.CPImage = Enumerable.Range(0, 8).Select(i => Resources.Load<Sprite>("cp" + i)).ToArray();
-        screen.CPFontSize = new int[8];
-        screen.Procedures = Enumerable.Range(0, 3).Select(i => Resources.Load<GameObject>("CreateStep" + i)).ToArray();
     }
 }

@@ -20,17 +20,17 @@ public class PlayTests
         CoreController core = Core(views);
         Assert.Equal("UP/OG", Board(core));
 
-        Swipe(core, "00", "10");
+        Actions.Swipe(core, "00", "10");
         Harness.Frames(40);
         Assert.Equal("UP/OG", Board(core));
         Assert.Equal("n", AY_Data.GetString("hintrecorder", "1", "n"));
 
-        Swipe(core, "00", "01");
+        Actions.Swipe(core, "00", "01");
         Harness.Frames(40);
         Assert.Equal("OG/--", Board(core));
         Assert.Equal("q_0_0_0_1_0_0", AY_Data.GetString("hintrecorder", "1", "n"));
 
-        Swipe(core, "01", "00");
+        Actions.Swipe(core, "01", "00");
         Assert.Equal("q_0_0_1_1_0_1", AY_Data.GetString("hintrecorder", "1", "n"));
         Assert.True(Until(() => core.level == 2, 200));
         Harness.Frames(60);
@@ -43,17 +43,17 @@ public class PlayTests
         AY_ViewManager views = OpenLevel(1, 1, hints: 1);
         CoreController core = Core(views);
         PlayGroundScreen screen = Harness.Screen<PlayGroundScreen>();
-        Assert.True(Harness.Part(screen, "m_HintButton").activeSelf);
-        Assert.False(Harness.Part(screen, "m_MoreHintButton").activeSelf);
+        Assert.True(SceneLoader.Part(screen, "m_HintButton").activeSelf);
+        Assert.False(SceneLoader.Part(screen, "m_MoreHintButton").activeSelf);
 
-        Harness.Click(screen, "btn_Hint");
+        Actions.Tap(screen, "btn_Hint");
         Harness.Frames(5);
         Assert.Equal(1, core.GetAnswerBox(0, 0).state);
         Assert.Equal(0, core.GetAnswerBox(0, 1).state);
         Assert.Equal("q_1_0_0_0_0_0", AY_Data.GetString("hintrecorder", "1", "n"));
         Assert.Equal(0, HintMgr.hintCount);
-        Assert.False(Harness.Part(screen, "m_HintButton").activeSelf);
-        Assert.True(Harness.Part(screen, "m_MoreHintButton").activeSelf);
+        Assert.False(SceneLoader.Part(screen, "m_HintButton").activeSelf);
+        Assert.True(SceneLoader.Part(screen, "m_MoreHintButton").activeSelf);
     }
 
     [Fact]
@@ -62,7 +62,7 @@ public class PlayTests
         string dir = Prepare(3, true, 1);
         AY_Data.SetString("hintrecorder", "2", "q_0_0_1_1_0_1");
         AY_ViewManager views = Enter(dir, 1, 2);
-        Harness.Click(views.GetCurrScreen(), "btn_Hint");
+        Actions.Tap(views.GetCurrScreen(), "btn_Hint");
         Harness.Frames(5);
         Assert.Equal(1, Core(views).GetAnswerBox(0, 0).state);
         Assert.Equal(1, HintMgr.hintCount);
@@ -78,7 +78,7 @@ public class PlayTests
 
         UseSolution(screen);
         Assert.Equal("ShopDialog", views.GetCurrScreenOrDialogName());
-        Harness.Click(Harness.Dialog<AY_DialogView>("ShopDialog"), "btn_CloseDialog");
+        Actions.Tap(Harness.Dialog<AY_DialogView>("ShopDialog"), "btn_CloseDialog");
         Harness.Frames(30);
         Assert.False(core.IsSolutioned());
 
@@ -89,9 +89,9 @@ public class PlayTests
         Assert.True(core.IsSolutioned());
         Assert.True(core.inSolution);
         Assert.Equal("q_0_0_0_0_1_0", AY_Data.GetString("hintrecorder", "1", "n"));
-        Assert.False(Harness.Part(screen, "m_SolutionButton").GetComponent<AY_Button>().interactable);
+        Assert.False(SceneLoader.Part(screen, "m_SolutionButton").GetComponent<AY_Button>().interactable);
 
-        Harness.Click(screen, "btn_Solution");
+        Actions.Tap(screen, "btn_Solution");
         Harness.Frames(20);
         Assert.Equal(0, views.GetDialogCount());
         Assert.Equal(1, HintMgr.hintCount);
@@ -102,16 +102,16 @@ public class PlayTests
     {
         AY_ViewManager views = OpenLevel(3, 2, reached: 8);
         CoreController core = Core(views);
-        PromptBar stuck = Harness.Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
+        PromptBar stuck = SceneLoader.Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
         Assert.Equal("WNDA/IWHS/NION/RALI", Board(core));
 
-        Swipe(core, "00", "10", "01", "02");
+        Actions.Swipe(core, "00", "10", "01", "02");
         Harness.Frames(40);
         Assert.Equal("NWHA/RIOS/-ALN/---I", Board(core));
         Assert.True(stuck.gameObject.activeSelf);
         Assert.True(AY_Data.GetBool("eventrecorder", "StackMention", false));
 
-        Harness.Click(views.GetCurrScreen(), "btn_Reload");
+        Actions.Tap(views.GetCurrScreen(), "btn_Reload");
         Harness.Frames(40);
         Assert.Equal("WNDA/IWHS/NION/RALI", Board(core));
         Assert.False(stuck.gameObject.activeSelf);
@@ -123,13 +123,13 @@ public class PlayTests
         AY_ViewManager views = OpenLevel(1, 1, htpSeen: false);
         Assert.Equal("HowToPlayDialog", views.GetCurrScreenOrDialogName());
         Assert.True(AY_Data.GetBool("eventrecorder", "FirstHTP", false));
-        Harness.Click(Harness.Dialog<AY_DialogView>("HowToPlayDialog"), "btn_CloseDialog");
+        Actions.Tap(Harness.Dialog<AY_DialogView>("HowToPlayDialog"), "btn_CloseDialog");
         Harness.Frames(30);
 
-        Harness.Click(views.GetCurrScreen(), "btn_Back");
+        Actions.Tap(views.GetCurrScreen(), "btn_Back");
         Harness.Frames(40);
         Assert.Equal("SubLevelScreen", views.GetCurrScreenName());
-        Harness.ClickItem(Harness.Grid(views), 0);
+        Actions.TapItem(0);
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         Assert.Equal(0, views.GetDialogCount());
@@ -172,12 +172,11 @@ public class PlayTests
         AY_Data.SetInt("apprecorder", "DailyTopReachedLevel", 1);
         AY_Data.SetInt("apprecorder", "DailyTopFinishedLevel", 0);
         AY_ViewManager views = Harness.StartGame(dir);
-        Harness.WireBoard();
         // The daily calendar starts three days ago, so today is daily level 3 whatever the date.
         AY_Data.SetString("gameparams", "dp_begin", DateTime.Now.AddDays(-3).ToString("yyyy-MM-dd"), false);
         GameApp.levelMgr.Init();
 
-        Harness.Click(views.GetCurrScreen(), "btn_DailyLevel");
+        Actions.Tap(views.GetCurrScreen(), "btn_DailyLevel");
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         CoreController core = Core(views);
@@ -189,9 +188,9 @@ public class PlayTests
         Assert.Equal(3, AY_Data.GetInt("apprecorder", "DailyTopFinishedLevel", 0));
         Assert.Equal("q_0_0_0_1_1_1_0_1", AY_Data.GetString("dailyrecorder", "3", "n"));
 
-        Harness.Click(views.GetCurrScreen().GetComponentInChildren<FinishDailyDialog>(), "btn_AfterFinishDaily");
+        Actions.Tap(views.GetCurrScreen().GetComponentInChildren<FinishDailyDialog>(), "btn_AfterFinishDaily");
         Assert.True(Until(() => views.GetCurrScreenName() == "HomeScreen", 100));
-        Harness.Click(views.GetCurrScreen(), "btn_DailyLevel");
+        Actions.Tap(views.GetCurrScreen(), "btn_DailyLevel");
         Harness.Frames(60);
         Assert.Equal("HomeScreen", views.GetCurrScreenName());
         Assert.NotNull(views.GetCurrScreen().GetComponentInChildren<FinishDailyDialog>());
@@ -279,9 +278,9 @@ public class PlayTests
 
     static void UseSolution(PlayGroundScreen screen)
     {
-        Harness.Click(screen, "btn_Solution");
+        Actions.Tap(screen, "btn_Solution");
         Harness.Frames(20);
-        Harness.Click(Harness.Dialog<SolutionConfirmDialog>("SolutionConfirmDialog"), "btn_SolutionUse");
+        Actions.Tap(Harness.Dialog<SolutionConfirmDialog>("SolutionConfirmDialog"), "btn_SolutionUse");
         Harness.Frames(30);
     }
 
@@ -305,14 +304,11 @@ public class PlayTests
     static AY_ViewManager Enter(string dir, int pack, int sub)
     {
         AY_ViewManager views = Harness.StartGame(dir);
-        Harness.WireBoard();
-        Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
+        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
         Harness.Frames(40);
-        Harness.Grid(views).ScrollTo(pack - 1);
-        Harness.Frames(5);
-        Harness.ClickItem(Harness.Grid(views), pack - 1);
+        Actions.TapItem(pack - 1);
         Harness.Frames(40);
-        Harness.ClickItem(Harness.Grid(views), sub - 1);
+        Actions.TapItem(sub - 1);
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         return views;
@@ -337,20 +333,6 @@ public class PlayTests
         return map;
     }
 
-    // A finger goes down on the first letter, slides over the next ones and lifts; the release is seen in the next frame.
-    static void Swipe(CoreController core, params string[] cells)
-    {
-        Input.SetMouseButton(0, true);
-        for (int i = 0; i < cells.Length; i++)
-        {
-            CharButton button = core.FindCharBtn(cells[i][0] - '0', cells[i][1] - '0');
-            if (i == 0) ExecuteEvents.Execute(button.ClickArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            else ExecuteEvents.Execute(button.HoverArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
-        }
-        Input.SetMouseButton(0, false);
-        Harness.Frames(1);
-    }
-
     // Swipes every word of the level, in an order and along paths that the game's own solver finds on the board.
     static void PlayAll(CoreController core)
     {
@@ -361,7 +343,7 @@ public class PlayTests
         {
             if (i > 0) Harness.Frames(40);
             Assert.True(Until(() => core.IsInteractable(), 200));
-            Swipe(core, solution[i].Select(p => p.ToPos()).ToArray());
+            Actions.Swipe(core, solution[i].Select(p => p.ToPos()).ToArray());
         }
     }
 

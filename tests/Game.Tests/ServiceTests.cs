@@ -54,10 +54,10 @@ public class ServiceTests
         Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
         Assert.Equal("RateDialog", views.GetCurrDialogName());
 
-        Harness.Click(Harness.Dialog<RateDialog>("RateDialog"), "btn_OK");
+        Actions.Tap(Harness.Dialog<RateDialog>("RateDialog"), "btn_OK");
         Harness.Frames(20);
         Assert.Equal("RateAppDialog", views.GetCurrDialogName());
-        Harness.Click(Harness.Dialog<RateAppDialog>("RateAppDialog"), "btn_ToAppWin");
+        Actions.Tap(Harness.Dialog<RateAppDialog>("RateAppDialog"), "btn_ToAppWin");
         Harness.Frames(20);
         Assert.Equal(StoreUrl, Application.lastOpenedURL);
         Assert.True(AY_Data.GetBool("apprecorder", "HaveClickRate", false));
@@ -71,12 +71,12 @@ public class ServiceTests
         AY_ViewManager views = WinLastLevelOfPack(3, "qu_enable", 0);
         string dir = Application.persistentDataPath;
         RateDialog rate = Harness.Dialog<RateDialog>("RateDialog");
-        Harness.Click(rate, "btn_Star3");
+        Actions.Tap(rate, "btn_Star3");
         Assert.Equal(3, rate.RateStar.Count(s => s.sprite == rate.YellowStar));
-        Harness.Click(rate, "btn_OK");
+        Actions.Tap(rate, "btn_OK");
         Harness.Frames(20);
         Assert.Equal("SendEmailDialog", views.GetCurrDialogName());
-        Harness.Click(Harness.Dialog<SendEmailDialog>("SendEmailDialog"), "btn_SendEmailWin");
+        Actions.Tap(Harness.Dialog<SendEmailDialog>("SendEmailDialog"), "btn_SendEmailWin");
         Harness.Frames(20);
         Assert.StartsWith("mailto:support@gamestudio.example?subject=", Application.lastOpenedURL);
         Assert.True(AY_Data.GetBool("apprecorder", "HaveClickEmailWithRate", false));
@@ -113,7 +113,7 @@ public class ServiceTests
         Assert.Equal("Answer a few questions and get 7 free hints.", Field<UnityEngine.UI.Text>(qu, "m_StartHintText").text);
         int hints = HintMgr.hintCount;
 
-        Harness.Click(qu, "StartBtn");
+        Actions.Tap(qu, "StartBtn");
         Harness.Frames(2);
         GameObject[] questions = Field<GameObject[]>(qu, "m_QuestionItems");
         for (int i = 0; i < questions.Length; i++) {
@@ -127,7 +127,7 @@ public class ServiceTests
         Assert.True(Field<GameObject>(qu, "m_RateObject").activeInHierarchy);
         Assert.Equal("Thank you!", Field<UnityEngine.UI.Text>(qu, "m_RateTitleText").text);
 
-        Harness.Click(qu, "RateBtn");
+        Actions.Tap(qu, "RateBtn");
         Harness.Frames(20);
         Assert.Equal(StoreUrl, Application.lastOpenedURL);
         Assert.Equal(0, views.GetDialogCount());
@@ -137,10 +137,10 @@ public class ServiceTests
     public void HelpOpensFromThePlayGroundAndLeadsToHowToPlay()
     {
         AY_ViewManager views = PlayLevel(Harness.Fresh(), 1, 1);
-        Harness.Click(views.GetCurrScreen(), "btn_Help");
+        Actions.Tap(views.GetCurrScreen(), "btn_Help");
         Harness.Frames(20);
         Assert.Equal("HelpDialog", views.GetCurrDialogName());
-        Harness.Click(Harness.Dialog<HelpDialog>("HelpDialog"), "btn_HTPHelp");
+        Actions.Tap(Harness.Dialog<HelpDialog>("HelpDialog"), "btn_HTPHelp");
         Harness.Frames(20);
         Assert.Equal("HowToPlayDialog", views.GetCurrDialogName());
         Assert.Equal(2, views.GetDialogCount());
@@ -189,7 +189,7 @@ public class ServiceTests
             Assert.Equal(1, AY_Data.GetInt("sys", "show_interstitial_count"));
 
             AY_Data.SetInt("sys", "is_removeads", 1);
-            Harness.Click(views.GetCurrScreen(), "btn_OutSetting");
+            Actions.Tap(views.GetCurrScreen(), "btn_OutSetting");
             Harness.Frames(40);
             Assert.Equal("HomeScreen", views.GetCurrScreenName());
             Assert.Equal(shown + 1, AY_Data.GetInt("sys", "screen_ad_showed_count"));
@@ -202,8 +202,6 @@ public class ServiceTests
     public void TheBannerFollowsEachScreensMode()
     {
         AY_ViewManager views = Harness.StartGame();
-        Resources.Load<GameObject>("Prefabs/Screens/SettingScreen").GetComponent<SettingScreen>().mADBannerMode = ADBannerMode.show;
-        Resources.Load<GameObject>("Prefabs/Screens/RedeemScreen").GetComponent<RedeemScreen>().mADBannerMode = ADBannerMode.hide;
         Assert.False(AY_AdsUtils.IsADBannerShow());
 
         OpenSettings(views);
@@ -313,11 +311,11 @@ public class ServiceTests
         AY_ViewManager views = Harness.StartGame();
         int hints = HintMgr.hintCount;
         OpenSettings(views);
-        Harness.Click(views.GetCurrScreen(), "btn_CheatDialog");
+        Actions.Tap(views.GetCurrScreen(), "btn_CheatDialog");
         Harness.Frames(20);
         CheatDialog cheat = Harness.Dialog<CheatDialog>("CheatDialog");
         cheat.CodeInputField.text = "rich";
-        Harness.Click(cheat, "btn_ExcuteCheat");
+        Actions.Tap(cheat, "btn_ExcuteCheat");
         Harness.Frames(20);
         Assert.Equal(hints + 999, HintMgr.hintCount);
         Assert.Equal(0, views.GetDialogCount());
@@ -331,7 +329,7 @@ public class ServiceTests
 
     static void Go(AY_ViewManager views, string button, string screen)
     {
-        Harness.Click(views.GetCurrScreen(), button);
+        Actions.Tap(views.GetCurrScreen(), button);
         Harness.Frames(40);
         Assert.Equal(screen, views.GetCurrScreenName());
     }
@@ -350,13 +348,13 @@ public class ServiceTests
 
     static void CloseDialog(AY_ViewManager views)
     {
-        Harness.Click((AY_UIView)views.GetCurrScreenOrDialog(), "btn_CloseDialog");
+        Actions.Tap((AY_UIView)views.GetCurrScreenOrDialog(), "btn_CloseDialog");
         Harness.Frames(20);
     }
 
     static void NextPack(AY_ViewManager views)
     {
-        Harness.Click(views.GetCurrScreen(), "btn_NextPack");
+        Actions.Tap(views.GetCurrScreen(), "btn_NextPack");
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
     }
@@ -378,12 +376,11 @@ public class ServiceTests
         AY_Data.SetBool("eventrecorder", "FirstHTP", true);
         AY_Data.SetInt("apprecorder", "Level", pack * 3 - 3 + sub);
         AY_ViewManager views = Harness.StartGame(dir);
-        WirePrefabs();
-        Harness.Click(views.GetCurrScreen(), "btn_MainLevel");
+        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
         Harness.Frames(40);
-        ClickItem(Grid(views), pack - 1);
+        Actions.TapItem(pack - 1);
         Harness.Frames(40);
-        ClickItem(Grid(views), sub - 1);
+        Actions.TapItem(sub - 1);
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         return views;
@@ -397,67 +394,15 @@ public class ServiceTests
         var paths = new List<List<CharVector2>>();
         Assert.True(LevelFactory.GetSimpleLevelSolutionEntrance(ref paths, core.levelInfo.words, LevelFactory.CopyMap(map, core.levelInfo.mapSize), core.levelInfo.mapSize));
         foreach (List<CharVector2> path in paths) {
-            Input.SetMouseButton(0, true);
-            for (int i = 0; i < path.Count; i++) {
-                CharButton button = core.FindCharBtn(path[i].x, path[i].y);
-                if (i == 0) ExecuteEvents.Execute(button.ClickArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-                else ExecuteEvents.Execute(button.HoverArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
-            }
-            Input.SetMouseButton(0, false);
+            Actions.Swipe(core, path.Select(p => p.ToPos()).ToArray());
             Harness.Frames(60);
         }
         Harness.Frames(60);
     }
 
-    // What the editor wires into the prefabs: the board's parts, the rating stars, the questionnaire's
-    // three questions of three answers each and its progress bar.
-    static void WirePrefabs()
-    {
-        Harness.WireBoard();
-
-        GameObject rate = Resources.Load<GameObject>("Prefabs/Dialogs/RateDialog");
-        rate.GetComponent<RateDialog>().RateStar = Enumerable.Range(1, 5).Select(i => Child(rate, "Star" + i).AddComponent<UnityEngine.UI.Image>()).ToArray();
-
-        GameObject qu = Resources.Load<GameObject>("Prefabs/Dialogs/QuestionnaireDialog");
-        QuestionnaireDialog quDialog = qu.GetComponent<QuestionnaireDialog>();
-        GameObject questionParent = Field<GameObject>(quDialog, "m_QuestionObject");
-        typeof(QuestionnaireDialog).GetField("m_QuestionItems", Private).SetValue(quDialog,
-            Enumerable.Range(1, 3).Select(i => Toggles(Child(questionParent, "Question" + i), 3).gameObject).ToArray());
-        Toggles(Field<GameObject>(quDialog, "m_Bar"), 4);
-    }
-
-    static AY_ToggleGroup Toggles(GameObject owner, int count)
-    {
-        AY_ToggleGroup group = owner.AddComponent<AY_ToggleGroup>();
-        AY_Toggle[] toggles = Enumerable.Range(0, count).Select(i => Child(owner, owner.name + "_" + i).AddComponent<AY_Toggle>()).ToArray();
-        foreach (AY_Toggle toggle in toggles) {
-            typeof(AY_Toggle).GetField("m_normalState", Private).SetValue(toggle, new AY_Toggle.StateEntity());
-        }
-        typeof(AY_ToggleGroup).GetField("m_Toggles", Private).SetValue(group, toggles);
-        return group;
-    }
-
-    // A child of a prefab: parented before its components come, so it stays an asset object.
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
     static T Field<T>(object target, string name)
     {
         return (T)target.GetType().GetField(name, Private).GetValue(target);
-    }
-
-    static AY_GridView Grid(AY_ViewManager views)
-    {
-        return views.GetCurrScreen().GetComponentInChildren<AY_GridView>();
-    }
-
-    static void ClickItem(AY_GridView grid, int index)
-    {
-        Click(grid.ItemToView(grid.GetItem(index)).gameObject);
     }
 
     // The notification the SDK keeps for the daily puzzle (id 99); off the device nothing else records it.

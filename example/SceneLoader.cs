@@ -1,0 +1,135 @@
+// The start's scene data: what the engine loads with the main scene (or the test scene). The editor's serialized
+// parts of the views' prefabs (item and row prefabs, pools, art, toggles) are set on the stand-in's placeholders,
+// then the scene's root objects are created, before the first frame.
+using System.Linq;
+using System.Reflection;
+using SYVORIX;
+using SYVORIX.UIFrame;
+using RalbeVex.Public;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class SceneLoader
+{
+    const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+    // The scene's roots as the engine loads them. The test scene's view manager opens ScreenSimple itself.
+    public static void Load(bool testScene = false)
+    {
+        if (testScene) {
+            Resources.Load<GameObject>("TestRoot").GetComponent<TestRoot>().defaultViewName = "";
+            Root("TestRoot", "viewroot");
+            return;
+        }
+        WirePrefabs();
+        Root("GameApp", "Untagged");
+        Root("AY_ViewManager", "viewroot");
+        // the scene objects that views look up, made as the editor makes them
+        Root("ScreenshotCapturer", "Untagged").GetComponent<ScreenshotCapturer>().Init();
+        LevelThumbnailCreater thumbnails = Resources.Load<GameObject>("LevelThumbnailCreater").GetComponent<LevelThumbnailCreater>();
+        Set(thumbnails, "m_CharItemPrefab", Resources.Load<GameObject>("ThumbnailCharItem"));
+        Set(thumbnails, "m_LevelBg", Enumerable.Range(2, 6).Select(i => Resources.Load<Sprite>("level_bg" + i)).ToArray());
+        Root("LevelThumbnailCreater", "Untagged").GetComponent<LevelThumbnailCreater>().CreateLevelGrids();
+    }
+
+    static GameObject Root(string name, string tag)
+    {
+        GameObject asset = Resources.Load<GameObject>(name);
+        asset.tag = tag;
+        GameObject go = Object.Instantiate(asset);
+        go.name = name;
+        return go;
+    }
+
+    // The parts that the editor wires into the views' prefabs.
+    static void WirePrefabs()
+    {
+        // the board: letter and answer prefabs, the answer layout, the guide hand's sizes, the particle, the hidden
+        // stuck prompt, the solution button's art; the daily win dialog's buttons and its countdown, hidden at first
+        GameObject play = Resources.Load<GameObject>("Prefabs/Screens/PlayGroundScreen");
+        CoreController core = play.GetComponentsInChildren<CoreController>(true)[0];
+        core.GetComponentsInChildren<CharButtonPool>(true)[0].Prefab = Resources.Load<GameObject>("CharButton");
+        Set(core, "m_AnswerCharPrefab", Resources.Load<GameObject>("AnswerBox"));
+        Set(core, "m_GuideHandSize", new float[] { 1, 1, 1, 1, 1, 1, 1 });
+        Part(core, "m_AnswerContainer").AddComponent<VerticalLayoutGroup>();
+        PlayGroundScreen screen = play.GetComponent<PlayGroundScreen>();
+        Set(screen, "m_SolutionSprites", new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
+        Part(screen, "m_SolutionButton").AddComponent<Image>();
+        Part(screen, "m_SolutionButton").AddComponent<AY_Button>();
+        Part(screen, "m_RevealLetterParticle").AddComponent<ParticleSystem>();
+        Part(screen, "m_StuckPrompt").SetActive(false);
+        FinishDailyDialog finish = Resources.Load<GameObject>("Prefabs/Dialogs/FinishDailyDialog").GetComponent<FinishDailyDialog>();
+        foreach (string button in new[] { "m_HomeButton", "m_NewDailyButton" })
+            Part(finish, button).AddComponent<AY_Button>();
+        Part(finish, "m_TimeText").SetActive(false);
+
+        // the grids' item prefabs
+        Set(Grid("MainLevelScreen"), "m_itemPrefab", Resources.Load<GameObject>("PackItemView"));
+        Set(Grid("SubLevelScreen"), "m_itemPrefab", Resources.Load<GameObject>("LevelItemView"));
+        Set(Grid("PackWithBoardScreen"), "m_itemPrefab", Resources.Load<GameObject>("PackBoardItemView"));
+
+        // creating a puzzle: the letter cell, its art and font size per map size, the three steps, the share picture
+        CreatePuzzleScreen create = Resources.Load<GameObject>("Prefabs/Screens/CreatePuzzleScreen").GetComponent<CreatePuzzleScreen>();
+        create.CharItemPrefab = Resources.Load<GameObject>("U_CreatePuzzle");
+        create.CPImage = Enumerable.Range(0, 8).Select(i => Resources.Load<Sprite>("cp" + i)).ToArray();
+        create.CPFontSize = new int[8];
+        create.Procedures = Enumerable.Range(0, 3).Select(i => Resources.Load<GameObject>("CreateStep" + i)).ToArray();
+        create.ScreenshotCreaterPrefab = Resources.Load<GameObject>("PuzzleScreenshotCreater");
+
+        // the leaderboard's and the invitation's rows
+        Resources.Load<GameObject>("Prefabs/Screens/LeaderBoardScreen").GetComponent<LeaderBoardScreen>().LBPrefab = Resources.Load<GameObject>("U_LBPrefab");
+        Resources.Load<GameObject>("Prefabs/Dialogs/InviteDialog").GetComponent<InviteDialog>().InvitePrefab = Resources.Load<GameObject>("U_InvitePrefab");
+
+        // the rating stars; the questionnaire's three questions of three answers each and its progress bar
+        GameObject rate = Resources.Load<GameObject>("Prefabs/Dialogs/RateDialog");
+        rate.GetComponent<RateDialog>().RateStar = Enumerable.Range(1, 5).Select(i => Child(rate, "Star" + i).AddComponent<Image>()).ToArray();
+        QuestionnaireDialog qu = Resources.Load<GameObject>("Prefabs/Dialogs/QuestionnaireDialog").GetComponent<QuestionnaireDialog>();
+        GameObject questions = Part(qu, "m_QuestionObject");
+        Set(qu, "m_QuestionItems", Enumerable.Range(1, 3).Select(i => Toggles(Child(questions, "Question" + i), 3).gameObject).ToArray());
+        Toggles(Part(qu, "m_Bar"), 4);
+
+        // the shop's price labels, one per product, named after it
+        ShopDialog shop = Resources.Load<GameObject>("Prefabs/Dialogs/ShopDialog").GetComponent<ShopDialog>();
+        shop.PriceTag = Enumerable.Range(1, 5).Select(i => Child(shop.gameObject, "hint_" + i).AddComponent<Text>()).ToArray();
+        shop.PriceTitle = Enumerable.Range(1, 5).Select(i => Child(shop.gameObject, "title_" + i).AddComponent<Text>()).ToArray();
+
+        // the views that show the banner and those that hide it
+        Resources.Load<GameObject>("Prefabs/Screens/SettingScreen").GetComponent<SettingScreen>().mADBannerMode = ADBannerMode.show;
+        Resources.Load<GameObject>("Prefabs/Screens/RedeemScreen").GetComponent<RedeemScreen>().mADBannerMode = ADBannerMode.hide;
+    }
+
+    static AY_GridView Grid(string screen)
+    {
+        return Resources.Load<GameObject>("Prefabs/Screens/" + screen).GetComponentsInChildren<AY_GridView>(true)[0];
+    }
+
+    static AY_ToggleGroup Toggles(GameObject owner, int count)
+    {
+        AY_ToggleGroup group = owner.AddComponent<AY_ToggleGroup>();
+        AY_Toggle[] toggles = Enumerable.Range(0, count).Select(i => Child(owner, owner.name + "_" + i).AddComponent<AY_Toggle>()).ToArray();
+        foreach (AY_Toggle toggle in toggles)
+            Set(toggle, "m_normalState", new AY_Toggle.StateEntity());
+        Set(group, "m_Toggles", toggles);
+        return group;
+    }
+
+    // A child of a prefab: parented before its components come, so it stays an asset object.
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    static void Set(object owner, string field, object value)
+    {
+        owner.GetType().GetField(field, Private).SetValue(owner, value);
+    }
+
+    // A serialized part of a view or script, as the GameObject it stands on.
+    public static GameObject Part(object owner, string field)
+    {
+        object part = owner.GetType().GetField(field, Private).GetValue(owner);
+        return part as GameObject ?? ((Component)part).gameObject;
+    }
+}
