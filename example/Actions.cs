@@ -69,7 +69,11 @@ public static class Actions
         if (grid == null || index < 0 || index >= grid.itemCount) return "no grid item " + index;
         grid.ScrollTo(index);
         Engine.RunFrames(5);
-        ExecuteEvents.Execute(grid.ItemToView(grid.GetItem(index)).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        GameObject item = grid.ItemToView(grid.GetItem(index)).gameObject;
+        // a finger reaches only what takes raycasts
+        for (Transform t = item.transform; t != null; t = t.parent)
+            if (t.GetComponent<CanvasGroup>() != null && !t.GetComponent<CanvasGroup>().blocksRaycasts) return "item " + index + " takes no tap";
+        ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         return "tapped item " + index;
     }
 

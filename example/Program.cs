@@ -40,20 +40,29 @@ public static class Program
 
     static readonly HashSet<AY_UIView> shown = new HashSet<AY_UIView>();
     static readonly Dictionary<AY_UIView, int> seen = new Dictionary<AY_UIView, int>();
-    static string gui = "";
+    static string gui = "", shownMessage = "";
 
     static void Run(int frames)
     {
         for (int i = 0; i < frames; i++) {
             Engine.RunFrame();
             int frame = Time.frameCount;
-            foreach (AY_UIView view in UnityEngine.Object.FindObjectsOfType<AY_UIView>()) {
+            AY_UIView[] open = UnityEngine.Object.FindObjectsOfType<AY_UIView>();
+            // a view that was hidden is printed again when it shows again
+            shown.RemoveWhere(v => !open.Contains(v));
+            foreach (AY_UIView view in seen.Keys.Where(v => !open.Contains(v)).ToList()) seen.Remove(view);
+            foreach (AY_UIView view in open) {
                 if (shown.Contains(view)) continue;
                 // a view is printed once it has been open two frames, when its texts are set
                 if (!seen.ContainsKey(view)) { seen[view] = frame; continue; }
                 if (frame - seen[view] < 2) continue;
                 shown.Add(view);
                 Print(frame, view);
+            }
+            foreach (HintMessage message in UnityEngine.Object.FindObjectsOfType<HintMessage>()) {
+                string text = message.MessageBar.activeInHierarchy ? message.Message.text : "";
+                if (text != "" && text != shownMessage) Console.WriteLine("[frame " + frame + "] message: " + text);
+                shownMessage = text;
             }
             string drawn = string.Join("\n    ", GUI.drawn);
             if (drawn != gui && GUI.drawn.Count > 0) Console.WriteLine("[frame " + frame + "] gui\n    " + drawn);

@@ -75,6 +75,10 @@ public static class SceneLoader
         create.CPFontSize = new int[8];
         create.Procedures = Enumerable.Range(0, 3).Select(i => Resources.Load<GameObject>("CreateStep" + i)).ToArray();
         create.ScreenshotCreaterPrefab = Resources.Load<GameObject>("PuzzleScreenshotCreater");
+        PuzzleScreenshotCreater picture = create.ScreenshotCreaterPrefab.GetComponent<PuzzleScreenshotCreater>();
+        picture.CharItemPrefab = create.CharItemPrefab;
+        picture.CPImage = create.CPImage;
+        picture.CPFontSize = create.CPFontSize;
 
         // the leaderboard's and the invitation's rows
         Resources.Load<GameObject>("Prefabs/Screens/LeaderBoardScreen").GetComponent<LeaderBoardScreen>().LBPrefab = Resources.Load<GameObject>("U_LBPrefab");
