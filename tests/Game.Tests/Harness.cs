@@ -84,6 +84,21 @@ public static class Harness
         return (T)AY_ViewManager.main.GetDialog(name);
     }
 
+    // The back key, then the view that is on top.
+    public static string Back(AY_ViewManager views)
+    {
+        Input.PressKey(KeyCode.Escape);
+        Frames(40);
+        return views.GetCurrScreenOrDialogName();
+    }
+
+    public static void Go(AY_ViewManager views, string button, string screen)
+    {
+        Actions.Tap(views.GetCurrScreen(), button);
+        Frames(40);
+        Assert.Equal(screen, views.GetCurrScreenName());
+    }
+
     // The messages on show.
     public static string[] Messages()
     {

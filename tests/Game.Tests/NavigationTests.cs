@@ -80,27 +80,27 @@ public class NavigationTests
     public void TheBackKeyLeavesEachScreenAlongTheGraph()
     {
         AY_ViewManager views = Harness.StartGame();
-        Assert.Equal("HomeScreen", Back(views));
+        Assert.Equal("HomeScreen", Harness.Back(views));
 
-        Go(views, "btn_Setting", "SettingScreen");
-        Go(views, "btn_Redeem", "RedeemScreen");
-        Assert.Equal("SettingScreen", Back(views));
-        Assert.Equal("HomeScreen", Back(views));
+        Harness.Go(views, "btn_Setting", "SettingScreen");
+        Harness.Go(views, "btn_Redeem", "RedeemScreen");
+        Assert.Equal("SettingScreen", Harness.Back(views));
+        Assert.Equal("HomeScreen", Harness.Back(views));
 
-        Go(views, "btn_Shop", "HomeScreen");
+        Harness.Go(views, "btn_Shop", "HomeScreen");
         Assert.Equal("ShopDialog", views.GetCurrScreenOrDialogName());
-        Assert.Equal("HomeScreen", Back(views));
+        Assert.Equal("HomeScreen", Harness.Back(views));
 
-        Go(views, "btn_MainLevel", "MainLevelScreen");
+        Harness.Go(views, "btn_MainLevel", "MainLevelScreen");
         Actions.TapItem(0);
         Harness.Frames(40);
         Actions.TapItem(0);
         Harness.Frames(80);
         Assert.Equal("HowToPlayDialog", views.GetCurrScreenOrDialogName());
-        Assert.Equal("PlayGroundScreen", Back(views));
-        Assert.Equal("SubLevelScreen", Back(views));
-        Assert.Equal("MainLevelScreen", Back(views));
-        Assert.Equal("HomeScreen", Back(views));
+        Assert.Equal("PlayGroundScreen", Harness.Back(views));
+        Assert.Equal("SubLevelScreen", Harness.Back(views));
+        Assert.Equal("MainLevelScreen", Harness.Back(views));
+        Assert.Equal("HomeScreen", Harness.Back(views));
     }
 
     [Fact]
@@ -162,19 +162,5 @@ public class NavigationTests
         Assert.Equal(-2, levels.GetPackProcess(1, 5));
         Assert.Equal(-1, levels.GetPackProcess(3, 5));
         Assert.Equal(-2, levels.GetPackProcess(6, 19));
-    }
-
-    static string Back(AY_ViewManager views)
-    {
-        Input.PressKey(KeyCode.Escape);
-        Harness.Frames(40);
-        return views.GetCurrScreenOrDialogName();
-    }
-
-    static void Go(AY_ViewManager views, string button, string screen)
-    {
-        Actions.Tap(views.GetCurrScreen(), button);
-        Harness.Frames(40);
-        Assert.Equal(screen, views.GetCurrScreenName());
     }
 }

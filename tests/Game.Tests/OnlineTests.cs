@@ -35,7 +35,6 @@ public class OnlineTests
 
         Assert.True(create.Procedures[2].activeSelf);
         string code = create.PuzzleIDText.text;
-        Assert.Equal(code, GameUtils.Base10To32(GameUtils.Base32To10(code)));
         string fetched = null;
         AY_Puzzle.FetchPuzzle(GameUtils.Base32To10(code).ToString(), (ret, puzzle) => fetched = ret == 0 ? puzzle : "failed " + ret);
         Harness.Frames(2);

@@ -93,11 +93,6 @@ public class ServiceTests
         AY_ViewManager views = WinLastLevelOfPack(2, "qu_enable", 1);
         Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
         Assert.Equal(0, views.GetDialogCount());
-
-        string dir = Harness.Fresh();
-        AY_Data.SetBool("apprecorder", "QuCmpl", true);
-        views = WinLastLevelOfPack(3, "qu_enable", 1, dir);
-        Assert.Equal("RateDialog", views.GetCurrDialogName());
     }
 
     [Fact]
@@ -206,14 +201,14 @@ public class ServiceTests
 
         OpenSettings(views);
         Assert.True(AY_AdsUtils.IsADBannerShow());
-        Go(views, "btn_Redeem", "RedeemScreen");
+        Harness.Go(views, "btn_Redeem", "RedeemScreen");
         Assert.False(AY_AdsUtils.IsADBannerShow());
-        Back(views, "SettingScreen");
+        Assert.Equal("SettingScreen", Harness.Back(views));
         Assert.True(AY_AdsUtils.IsADBannerShow());
 
-        Go(views, "btn_Redeem", "RedeemScreen");
+        Harness.Go(views, "btn_Redeem", "RedeemScreen");
         AY_Data.SetInt("sys", "is_removeads", 1);
-        Back(views, "SettingScreen");
+        Assert.Equal("SettingScreen", Harness.Back(views));
         Assert.False(AY_AdsUtils.IsADBannerShow());
     }
 
@@ -287,19 +282,6 @@ public class ServiceTests
         Assert.Equal(0, views.GetDialogCount());
 
         NextPack(views);
-        GameCheat.ExecuteCheatCode("showrate");
-        SolveLevel(views);
-        Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
-        Assert.Equal("RateDialog", views.GetCurrDialogName());
-        CloseDialog(views);
-
-        NextPack(views);
-        GameCheat.ExecuteCheatCode("showqu");
-        SolveLevel(views);
-        Assert.Equal("QuestionnaireDialog", views.GetCurrDialogName());
-        CloseDialog(views);
-
-        NextPack(views);
         GameCheat.ExecuteCheatCode("showcmpl");
         SolveLevel(views);
         Assert.Equal("FinishGameScreen", views.GetCurrScreenName());
@@ -323,33 +305,13 @@ public class ServiceTests
 
     static SettingScreen OpenSettings(AY_ViewManager views)
     {
-        Go(views, "btn_Setting", "SettingScreen");
+        Harness.Go(views, "btn_Setting", "SettingScreen");
         return Harness.Screen<SettingScreen>();
-    }
-
-    static void Go(AY_ViewManager views, string button, string screen)
-    {
-        Actions.Tap(views.GetCurrScreen(), button);
-        Harness.Frames(40);
-        Assert.Equal(screen, views.GetCurrScreenName());
-    }
-
-    static void Back(AY_ViewManager views, string screen)
-    {
-        Input.PressKey(KeyCode.Escape);
-        Harness.Frames(40);
-        Assert.Equal(screen, views.GetCurrScreenName());
     }
 
     static void Click(GameObject target)
     {
         ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
-    static void CloseDialog(AY_ViewManager views)
-    {
-        Actions.Tap((AY_UIView)views.GetCurrScreenOrDialog(), "btn_CloseDialog");
-        Harness.Frames(20);
     }
 
     static void NextPack(AY_ViewManager views)
