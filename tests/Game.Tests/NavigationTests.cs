@@ -31,6 +31,7 @@ public class NavigationTests
         Assert.Equal(3, levels.itemCount);
         Assert.True(levels.GetItem(1).interactable);
         Assert.False(levels.GetItem(2).interactable);
+        Assert.Equal("item 2 takes no tap", Actions.TapItem(2));
 
         Actions.TapItem(1);
         Harness.Frames(40);
@@ -113,10 +114,11 @@ public class NavigationTests
         Assert.Equal("ScreenSimple", views.GetCurrScreenName());
 
         AY_ScreenView simple = views.GetCurrScreen();
-        views.GotoScreenForward("ScreenSimple2");
+        Assert.Equal(new[] { "button: Goto Screen", "button: Popup Dialog", "button: Audio Manager Test" }, GUI.drawn);
+        Actions.Do("press Goto Screen");
         Harness.Frames(40);
         Assert.Equal("ScreenSimple2", views.GetCurrScreenName());
-        views.GotoScreenBack("ScreenSimple");
+        Actions.Do("press Back");
         Harness.Frames(40);
         Assert.Same(simple, views.GetCurrScreen());
     }

@@ -16,6 +16,18 @@ public class StartTests
     }
 
     [Fact]
+    public void ThePlayersActionLinesOpenLevelOneAndWinIt()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        foreach (string line in new[] { "tap btn_MainLevel", "item 0", "item 0", "tap btn_CloseDialog", "swipe 00 01", "swipe 01 00" }) {
+            Assert.DoesNotContain("no ", Actions.Do(line));
+            Harness.Frames(60);
+        }
+        Assert.Equal(2, AY_Data.GetInt("apprecorder", "Level"));
+        Assert.Equal(2, Actions.Core().level);
+    }
+
+    [Fact]
     public void ASecondStartReadsWhatTheFirstSaved()
     {
         Harness.StartGame();
