@@ -365,12 +365,7 @@ public class AY_Tween : MonoBehaviour
                 }
                 if (args.Contains("onupdate"))
                 {
-                    GameObject target = args["onupdatetarget"] as GameObject;
-                    if (target == null)
-                    {
-                        target = gameObject;
-                    }
-                    target.SendMessage(args["onupdate"].ToString(), value, SendMessageOptions.DontRequireReceiver);
+                    gameObject.SendMessage(args["onupdate"].ToString(), value, SendMessageOptions.DontRequireReceiver);
                 }
                 Action<object> callback = args["valuecallback"] as Action<object>;
                 if (callback != null)

@@ -16,7 +16,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
-        public int sortingOrder { get; set; }
     }
 
     /// <summary>A component that decides whether a screen point hits it.</summary>

@@ -97,7 +97,6 @@ namespace UnityEngine
 
         public static void SendApplicationPause(bool paused) => SendApplication("OnApplicationPause", paused);
         public static void SendApplicationFocus(bool focused) => SendApplication("OnApplicationFocus", focused);
-        public static void SendApplicationQuit() => SendApplication("OnApplicationQuit", null);
 
         static void SendApplication(string message, object arg)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: keeps its timing and play state; no particles are simulated.
+// Stand-in for UnityEngine.ParticleSystem: keeps its timing; no particles are simulated.
 
 namespace UnityEngine
 {
@@ -7,9 +7,8 @@ namespace UnityEngine
         public float duration { get; set; } = 5f;
         public float startLifetime { get; set; } = 5f;
         public float time { get; set; }
-        public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         static readonly System.Random rng = new System.Random();
 
-        public static float value => (float)rng.NextDouble();
-
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 
         public static int Range(int min, int max)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Sprite: a rectangle of a texture with its pivot; nothing is drawn.
+// Stand-in for UnityEngine.Sprite: a rectangle of a texture; nothing is drawn.
 
 namespace UnityEngine
 {
@@ -6,15 +6,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        /// <summary>The pivot in pixels from the rect's bottom-left corner, as in Unity.</summary>
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
             Create(texture, rect, pivot, 100f, 0u, SpriteMeshType.Tight);
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            Create(texture, rect, pivot, pixelsPerUnit, 0u, SpriteMeshType.Tight);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
         {
@@ -23,7 +18,6 @@ namespace UnityEngine
             {
                 texture = texture,
                 rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 pixelsPerUnit = pixelsPerUnit,
                 name = texture.name,
             };

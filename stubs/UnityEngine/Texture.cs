@@ -22,13 +22,10 @@ namespace UnityEngine
         Color32[] m_Pixels;
         static Texture2D s_White;
 
-        public TextureFormat format { get; private set; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
-            format = textureFormat;
             Resize(width, height);
         }
 
@@ -172,18 +169,12 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
         public bool Create() => true;
-        public void Release() { }
     }
 }

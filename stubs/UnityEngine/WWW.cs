@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         Texture2D m_Texture;
 
-        public string url { get; }
         public bool isDone => true;
         public override bool keepWaiting => !isDone;
         public string error { get; }
@@ -39,7 +38,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData)
         {
-            this.url = url;
             if (GameServer.Server.Serves(url))
             {
                 bytes = Encoding.UTF8.GetBytes(GameServer.Server.Answer(url, postData) ?? "");

@@ -31,6 +31,11 @@ public static class Harness
         // statics that a new process starts without: an upload cut off by the reset, a skip timed on the old clock
         SetStatic(typeof(RalbeVex.Private.AY_GTA_Uploader), "isSending", false);
         SetStatic(typeof(RalbeVex.Public.AY_AdsUtils), "skipInterstitialUntil", 0f);
+        // and the loading hud of the old scene, the ads made at the old start, the data the store had loaded
+        SetStatic(typeof(AY_ViewManager), "loadingHudInit", false);
+        SetStatic(typeof(RalbeVex.Private.AY_AdsMgr), "adsMap", new Dictionary<string, RalbeVex.Private.AY_BaseAds>());
+        SetStatic(typeof(RalbeVex.Public.AY_Data), "projectNodes", new Dictionary<string, SimpleJSON.JSONNode>());
+        SetStatic(typeof(RalbeVex.Public.AY_Data), "persistentNodes", new Dictionary<string, SimpleJSON.JSONNode>());
         GameServer.Server.Reset();
         Application.dataPath = Src;
         Application.persistentDataPath = dataDir ?? Path.Combine(Path.GetTempPath(), "wordgame-tests", Guid.NewGuid().ToString("N"));
@@ -50,21 +55,6 @@ public static class Harness
         SceneLoader.Load(testScene);
         Engine.RunFrames(10);
         return AY_ViewManager.main;
-    }
-
-    // A new process on the same data folder: the store lets go of what it had loaded.
-    public static void Reload(string dir)
-    {
-        Fresh();
-        RalbeVex.Public.AY_Data.GetString("sys", "any");
-        RalbeVex.Public.AY_Data.GetString("appcfg", "any");
-        Fresh(dir);
-    }
-
-    public static AY_ViewManager Restart(string dir)
-    {
-        Reload(dir);
-        return StartGame(dir);
     }
 
     public static void Frames(int n) { Engine.RunFrames(n); }

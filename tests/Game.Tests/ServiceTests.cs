@@ -81,7 +81,7 @@ public class ServiceTests
         Assert.StartsWith("mailto:support@gamestudio.example?subject=", Application.lastOpenedURL);
         Assert.True(AY_Data.GetBool("apprecorder", "HaveClickEmailWithRate", false));
 
-        Harness.Reload(dir);
+        Harness.Fresh(dir);
         views = WinLastLevelOfPack(3, "qu_enable", 0, dir);
         Assert.Equal("WinMainLevelScreen", views.GetCurrScreenName());
         Assert.Equal(0, views.GetDialogCount());
@@ -382,7 +382,6 @@ public class ServiceTests
 
     static AY_ViewManager Restart(string dir)
     {
-        Harness.Reload(dir);
         ForgetSound();
         return Harness.StartGame(dir);
     }

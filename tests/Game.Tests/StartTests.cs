@@ -37,7 +37,7 @@ public class StartTests
         int opens = AY_Data.GetInt("sys", "open_times");
         string firstStart = AY_Data.GetString("sys", "appstarttime");
 
-        AY_ViewManager views = Harness.Restart(dir);
+        AY_ViewManager views = Harness.StartGame(dir);
         Assert.Equal("HomeScreen", views.GetCurrScreenName());
         Assert.Equal(opens + 1, AY_Data.GetInt("sys", "open_times"));
         Assert.Equal(firstStart, AY_Data.GetString("sys", "appstarttime"));
@@ -54,14 +54,14 @@ public class StartTests
             int level = AY_Data.GetInt("apprecorder", "Level");
             AY_Data.SetInt("sys", "cur_ver", 80);
 
-            AY_ViewManager views = Harness.Restart(dir);
+            AY_ViewManager views = Harness.StartGame(dir);
             Assert.Equal(level + 1, AY_Data.GetInt("apprecorder", "Level"));
             Assert.Equal(level + 1, GameApp.player.TopLevel);
             Assert.True(AY_Data.GetBool("apprecorder", "VersionRun100", false));
             Assert.Equal("NewVersionDialog", views.GetCurrDialogName());
 
             AY_Data.SetInt("sys", "cur_ver", 80);
-            Harness.Restart(dir);
+            Harness.StartGame(dir);
             Assert.Equal(level + 1, AY_Data.GetInt("apprecorder", "Level"));
         } finally {
             ForgetUpdate();
@@ -93,7 +93,7 @@ public class StartTests
         Assert.Equal(9, AY_Data.GetInt("store", "word", 9));
         Assert.False(AY_Data.GetBool("store", "word", false));
 
-        Harness.Reload(dir);
+        Harness.Fresh(dir);
         Assert.Equal(5, AY_Data.GetInt("store", "count"));
         Assert.Equal(2.5f, AY_Data.GetFloat("store", "half", 0f));
         Assert.Equal("abc", AY_Data.GetString("store", "word"));
@@ -121,7 +121,7 @@ public class StartTests
         Assert.Equal("help@project.example", AY_Data.GetString("appparams", "support_mail"));
         AY_Data.SetJsonNode("appparams", JSONNode.Parse("{\"qu_enable\":\"0\"}"));
 
-        Harness.Reload(dir);
+        Harness.Fresh(dir);
         Application.dataPath = project;
         Assert.Equal(3, AY_Data.GetInt("rules", "size"));
         Assert.Equal("a", AY_Data.GetString("appparams", "mads"));

@@ -40,9 +40,9 @@ namespace RalbeVex.Private
 
         private static void AddAds()
         {
-            adsMap[AY_AdMob.PROVIDER_ADMOB] = new AY_AdMob();
-            adsMap["l"] = new AY_AppLovin();
-            adsMap["c"] = new AY_Chartboost();
+            adsMap.Add(AY_AdMob.PROVIDER_ADMOB, new AY_AdMob());
+            adsMap.Add("l", new AY_AppLovin());
+            adsMap.Add("c", new AY_Chartboost());
         }
 
 		private static void OnSystem(bool pauseStatus)

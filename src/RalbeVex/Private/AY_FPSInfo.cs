@@ -5,11 +5,8 @@ namespace RalbeVex.Private
     /// </summary>
     public class AY_FPSInfo
     {
-        private static bool isShowFPS = false;
-
         public static void ShowFPS(bool isShow)
         {
-            isShowFPS = isShow;
         }
     }
 }

@@ -22,10 +22,6 @@ namespace RalbeVex.Public
         public static float musicVolume = 1f;
         public static float soundVolume = 1f;
 
-        public static string currentMusic { get; private set; }
-        public static bool isMusicPlaying { get; private set; }
-        public static string currentSound { get; private set; }
-
         public static void Init()
         {
             isSoundMute = AY_Data.GetBool("sys", KEY_SOUND_MUTE, false);
@@ -68,27 +64,19 @@ namespace RalbeVex.Public
         #region Music
         public static void PlayMusic(string musicName, bool loop)
         {
-            currentMusic = musicName;
-            isMusicPlaying = true;
             AY_DebugForAY.LogFormat(logTag, "PlayMusic {0} loop:{1} volume:{2} muted:{3}", musicName, loop, musicVolume, IsAudioMuted());
         }
 
         public static void StopMusic()
         {
-            currentMusic = null;
-            isMusicPlaying = false;
         }
 
         public static void PauseMusic()
         {
-            isMusicPlaying = false;
         }
 
         public static void ResumeMusic()
         {
-            if (!string.IsNullOrEmpty(currentMusic)) {
-                isMusicPlaying = true;
-            }
         }
         #endregion
 
@@ -98,7 +86,6 @@ namespace RalbeVex.Public
             if (!CanPlaySound(soundName)) {
                 return;
             }
-            currentSound = soundName;
             if (Application.platform == RuntimePlatform.Android) {
                 AY_Android.PlaySound(soundName);
             }
@@ -111,15 +98,10 @@ namespace RalbeVex.Public
 
         public static void PlaySoundByUnity(string soundName)
         {
-            if (!CanPlaySound(soundName)) {
-                return;
-            }
-            currentSound = soundName;
         }
 
         public static void StopSound()
         {
-            currentSound = null;
         }
 
         private static bool CanPlaySound(string soundName)

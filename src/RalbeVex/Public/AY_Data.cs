@@ -11,7 +11,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using SimpleJSON;
-using UnityEngine;
 
 namespace RalbeVex.Public
 {
@@ -29,10 +28,6 @@ namespace RalbeVex.Public
 
         private static Dictionary<string, JSONNode> projectNodes = new Dictionary<string, JSONNode>();
         private static Dictionary<string, JSONNode> persistentNodes = new Dictionary<string, JSONNode>();
-
-        // Where the loaded nodes came from; when a folder changes, its nodes are loaded again.
-        private static string projectRoot;
-        private static string storagePath;
 
         public static void AddResourceCategory(string category, string resourcePath)
         {
@@ -177,12 +172,10 @@ namespace RalbeVex.Public
 
             if (GetDataType(category) == DataType.Project)
             {
-                CheckProjectRoot();
                 projectNodes[category] = node;
             }
             else
             {
-                CheckStoragePath();
                 persistentNodes[category] = node;
             }
             if (saveNow)
@@ -197,7 +190,6 @@ namespace RalbeVex.Public
             if (GetDataType(category) == DataType.Project)
                 return;
 
-            CheckStoragePath();
             JSONNode node;
             if (persistentNodes.TryGetValue(category, out node))
             {
@@ -235,7 +227,6 @@ namespace RalbeVex.Public
 
         private static JSONNode GetProjectNode(string category)
         {
-            CheckProjectRoot();
             JSONNode node;
             if (!projectNodes.TryGetValue(category, out node))
             {
@@ -247,7 +238,6 @@ namespace RalbeVex.Public
 
         private static JSONNode GetPersistentNode(string category)
         {
-            CheckStoragePath();
             JSONNode node;
             if (!persistentNodes.TryGetValue(category, out node))
             {
@@ -268,25 +258,6 @@ namespace RalbeVex.Public
         private static string GetFileName(string category)
         {
             return DATA_FOLDER + "/" + category + ".json";
-        }
-
-        private static void CheckProjectRoot()
-        {
-            if (projectRoot != Application.dataPath)
-            {
-                projectRoot = Application.dataPath;
-                projectNodes.Clear();
-            }
-        }
-
-        private static void CheckStoragePath()
-        {
-            string path = AY_File.GetInternalStoragePath();
-            if (storagePath != path)
-            {
-                storagePath = path;
-                persistentNodes.Clear();
-            }
         }
     }
 }

@@ -248,7 +248,6 @@ public class AY_ViewManager : AY_View {
     }
 
     public void Init() {
-        loadingHudInit = false;
         ParseSettingData();
         if (m_PopupDisableHuds != null) {
             string[] splitedStr = m_PopupDisableHuds.Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries);

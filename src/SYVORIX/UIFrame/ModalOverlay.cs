@@ -9,13 +9,8 @@ namespace SYVORIX.UIFrame
 {
     public abstract class ModalOverlay : MonoBehaviour
     {
-        protected AY_ViewManager viewManager;
-        protected Hashtable args;
-
         public virtual void Init(AY_ViewManager viewManager, Hashtable args)
         {
-            this.viewManager = viewManager;
-            this.args = args;
         }
 
         public virtual void Close()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem and its event data: the current event system (made on demand), the selected object, pointer event values.
+// Stand-in for UnityEngine.EventSystems.EventSystem and its event data: the current event system (made on demand), pointer event values.
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
@@ -16,11 +16,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        GameObject m_CurrentSelected;
-
-        public GameObject currentSelectedGameObject => m_CurrentSelected;
-
-        public void SetSelectedGameObject(GameObject selected) { m_CurrentSelected = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
 
         protected override void OnEnable()
         {

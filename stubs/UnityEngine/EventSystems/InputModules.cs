@@ -4,13 +4,11 @@ namespace UnityEngine.EventSystems
     [RequireComponent(typeof(EventSystem))]
     public abstract class BaseInputModule : UIBehaviour
     {
-        public abstract void Process();
     }
 
     public abstract class PointerInputModule : BaseInputModule { }
 
     public class TouchInputModule : PointerInputModule
     {
-        public override void Process() { }
     }
 }

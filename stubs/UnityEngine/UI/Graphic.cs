@@ -7,13 +7,12 @@ namespace UnityEngine
     public struct UIVertex
     {
         public Vector3 position;
-        public Vector3 normal;
         public Color32 color;
         public Vector2 uv0;
 
         public static readonly UIVertex simpleVert = new UIVertex
         {
-            position = Vector3.zero, normal = Vector3.back, color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero
+            position = Vector3.zero, color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero
         };
     }
 }
@@ -26,8 +25,6 @@ namespace UnityEngine.UI
         readonly List<UIVertex> m_Verts = new List<UIVertex>();
         readonly List<int> m_Indices = new List<int>();
 
-        public int currentVertCount => m_Verts.Count;
-
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
         public void AddVert(UIVertex v) { m_Verts.Add(v); }
         public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
@@ -39,7 +36,6 @@ namespace UnityEngine.UI
         protected static Texture2D s_WhiteTexture => Texture2D.whiteTexture;
 
         Color m_Color = Color.white;
-        bool m_VertsDirty, m_MaterialDirty;
 
         public virtual Color color
         {
@@ -54,8 +50,8 @@ namespace UnityEngine.UI
         public virtual Texture mainTexture => s_WhiteTexture;
 
         public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
-        public virtual void SetVerticesDirty() { m_VertsDirty = true; }
-        public virtual void SetMaterialDirty() { m_MaterialDirty = true; }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
 
         public virtual void SetNativeSize() { }
 
