@@ -153,7 +153,7 @@ public class CreatePuzzleScreen : AY_ScreenView {
             Procedures[1].SetActive(false);
             Procedures[2].SetActive(true);
             PuzzleGird.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 400f);
-            PuzzleIDText.text = AY_Localization.GetText("CreatePuzzle7", puzzleID);
+            PuzzleIDText.text = string.Format(AY_Localization.GetText("CreatePuzzle7"), puzzleID);
         }
     }
 
@@ -346,7 +346,7 @@ public class CreatePuzzleScreen : AY_ScreenView {
         AY_Puzzle.CreatePuzzle(createdLevel.ToString(), puzzleID => {
             if (viewManager.GetCurrScreen() == this) {
                 if (IsCallbackIDEffective(puzzleID)) {
-                    this.puzzleID = GameUtils.Base10To32(int.Parse(puzzleID));
+                    this.puzzleID = puzzleID;
                     procedure = 2;      //puzzle id
                 } else {
                     procedure = 0;      //create puzzle

@@ -40,7 +40,7 @@ public class CreatePuzzleScreenshot : MonoBehaviour
 
     private void SetPuzzleIDText(string puzzleID)
     {
-        PuzzleIDText.text = AY_Localization.GetText("CreatePuzzle7", puzzleID);
+        PuzzleIDText.text = string.Format(AY_Localization.GetText("CreatePuzzle7"), puzzleID);
     }
 
     private void CreatePuzzlePrefabInit(int maxSize)

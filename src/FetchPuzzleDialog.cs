@@ -45,7 +45,7 @@ public class FetchPuzzleDialog : AY_DialogView {
         SetDisable();
         AY_ViewManager.SetLoadingHud(true, 0F);
 
-        AY_Puzzle.FetchPuzzle(puzzleId.ToString(), (int ret, string puzzle) => {
+        AY_Puzzle.FetchPuzzle(code, (int ret, string puzzle) => {
             SetEnable();
             AY_ViewManager.main.SetEnable();
             AY_ViewManager.SetLoadingHud(false);

@@ -429,7 +429,7 @@ public class Player {
 				
 				AY_GTA.TrackeventLevelEnd (1, mapSize, tryPressCount, 0);
 
-				AY_Puzzle.PassPuzzle(fetchedPuzzleID_Base10.ToString());
+				AY_Puzzle.PassPuzzle(fetchedPuzzleID);
 
 				ADHelper.ShowADInterstitial ("levelend");
 			

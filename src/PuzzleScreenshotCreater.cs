@@ -34,7 +34,7 @@ public class PuzzleScreenshotCreater : MonoBehaviour
 
     private void SetPuzzleIDText(string puzzleID)
     {
-        PuzzleIDText.text = AY_Localization.GetText("CreatePuzzle7", puzzleID);
+        PuzzleIDText.text = string.Format(AY_Localization.GetText("CreatePuzzle7"), puzzleID);
     }
 
     private void CreatePuzzlePrefabInit(int maxSize)

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): a local sign-in from FB_USER_ID/FB_USER_NAME/FB_FRIENDS, Graph answers from them, app events kept in memory.
+// Stand-in for the Facebook SDK (Facebook.Unity): a local sign-in from FB_USER_ID/FB_USER_NAME/FB_FRIENDS/FB_INVITABLE_FRIENDS, Graph answers from them, app events kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -184,10 +184,10 @@ namespace Facebook.Unity
         private static Dictionary<string, object> GraphError(string message, string type)
             => new Dictionary<string, object> { ["error"] = new Dictionary<string, object> { ["message"] = message, ["type"] = type } };
 
-        /// <summary>FB_FRIENDS: "id:name;id:name".</summary>
-        private static IEnumerable<(string id, string name)> Friends()
+        /// <summary>FB_FRIENDS (or FB_INVITABLE_FRIENDS): "id:name;id:name".</summary>
+        private static IEnumerable<(string id, string name)> Friends(string setting = "FB_FRIENDS")
         {
-            foreach (string entry in (Environment.GetEnvironmentVariable("FB_FRIENDS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+            foreach (string entry in (Environment.GetEnvironmentVariable(setting) ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = entry.Split(':', 2);
                 yield return (parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : parts[0].Trim());
@@ -204,7 +204,7 @@ namespace Facebook.Unity
             }
         };
 
-        /// <summary>The signed-in user with the top-level fields asked for; friends are the FB_FRIENDS friends, invitable friends none.</summary>
+        /// <summary>The signed-in user with the top-level fields asked for; friends are the FB_FRIENDS friends, invitable friends those of FB_INVITABLE_FRIENDS.</summary>
         private static Dictionary<string, object> Me(string fields)
         {
             string id = AccessToken.CurrentAccessToken.UserId;
@@ -215,7 +215,7 @@ namespace Facebook.Unity
                 if (field == "friends")
                     answer[field] = new Dictionary<string, object> { ["data"] = Friends().Select(f => (object)Person(f.id, f.name)).ToList() };
                 else if (field == "invitable_friends")
-                    answer[field] = new Dictionary<string, object> { ["data"] = new List<object>() };
+                    answer[field] = new Dictionary<string, object> { ["data"] = Friends("FB_INVITABLE_FRIENDS").Select(f => (object)Person(f.id, f.name)).ToList() };
                 else if (me.TryGetValue(field, out object value))
                     answer[field] = value;
             }

@@ -20,11 +20,11 @@ namespace GameServer
         static readonly Dictionary<string, SortedSet<string>> deviceAids = new Dictionary<string, SortedSet<string>>();
         /// <summary>Facebook-user values by "aid/fbId", then by key: the value and its UTC time in seconds.</summary>
         static readonly Dictionary<string, Dictionary<string, (string Value, long Time)>> fbData = new Dictionary<string, Dictionary<string, (string Value, long Time)>>();
-        static readonly Dictionary<int, string> puzzles = new Dictionary<int, string>();
+        static readonly Dictionary<string, string> puzzles = new Dictionary<string, string>();
         static int lastPuzzleId;
 
-        /// <summary>Times each puzzle was passed.</summary>
-        public static readonly Dictionary<int, int> PuzzlePasses = new Dictionary<int, int>();
+        /// <summary>Times each puzzle was passed, by its code.</summary>
+        public static readonly Dictionary<string, int> PuzzlePasses = new Dictionary<string, int>();
         /// <summary>Analytics events received, in order: { "b": base params, "e": event params }.</summary>
         public static readonly List<JSONNode> Events = new List<JSONNode>();
 
@@ -72,7 +72,8 @@ namespace GameServer
 
         static long Now() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-        /// <summary>Session check-in: the device's aids; no "params" (the app keeps its own) and no "update".</summary>
+        /// <summary>Session check-in: the device's aids, and the "params" (stored in appparams) and "update" (the update prompt)
+        /// of the CHECKIN_FILE, a JSON object { "params": { "support_code_btn": "1", ... }, "update": { "ver": 2, "msg": "...", ... } }.</summary>
         static string CheckIn(Dictionary<string, string> form)
         {
             string device = form.GetValueOrDefault("d", "");
@@ -82,6 +83,11 @@ namespace GameServer
                 aids.Add(form["a"]);
             JSONNode reply = new JSONClass();
             reply["aids"] = string.Join(",", aids);
+            string file = Environment.GetEnvironmentVariable("CHECKIN_FILE");
+            JSONNode answer = string.IsNullOrEmpty(file) || !File.Exists(file) ? null : JSONNode.Parse(File.ReadAllText(file));
+            foreach (string part in new[] { "params", "update" })
+                if (answer != null && answer[part] != null)
+                    reply[part] = answer[part];
             return reply.ToString();
         }
 
@@ -146,18 +152,28 @@ namespace GameServer
             return reply.ToString();
         }
 
-        /// <summary>createpuzzle, fetchpuzzle or passpuzzle: a JSON text with "puzzle" or "puzzle_id".</summary>
+        /// <summary>The code of a puzzle id: base 32 in the game's alphabet, as GameUtils.Base10To32.</summary>
+        static string PuzzleCode(int id)
+        {
+            string code = "";
+            for (; id > 0; id /= 32)
+                code = "6B4ALXQ8CJYSNPTEUD73GMK9F5RWHZIV"[id % 32] + code;
+            return code;
+        }
+
+        /// <summary>createpuzzle, fetchpuzzle or passpuzzle: a JSON text with "puzzle" or "puzzle_id", the puzzle's code.</summary>
         static string Puzzle(Dictionary<string, string> form)
         {
             JSONNode reply = new JSONClass();
             if (form.TryGetValue("createpuzzle", out string create))
             {
-                puzzles[++lastPuzzleId] = JSONNode.Parse(create)["puzzle"].Value;
-                reply["puzzle_id"].AsInt = lastPuzzleId;
+                string code = PuzzleCode(++lastPuzzleId);
+                puzzles[code] = JSONNode.Parse(create)["puzzle"].Value;
+                reply["puzzle_id"] = code;
             }
             else if (form.TryGetValue("fetchpuzzle", out string fetch))
             {
-                if (int.TryParse(JSONNode.Parse(fetch)["puzzle_id"].Value, out int id) && puzzles.TryGetValue(id, out string puzzle))
+                if (puzzles.TryGetValue(JSONNode.Parse(fetch)["puzzle_id"].Value, out string puzzle))
                 {
                     reply["result"].AsInt = 1;
                     reply["puzzle"] = puzzle;
@@ -167,9 +183,10 @@ namespace GameServer
             }
             else if (form.TryGetValue("passpuzzle", out string pass))
             {
-                if (int.TryParse(JSONNode.Parse(pass)["puzzle_id"].Value, out int id) && puzzles.ContainsKey(id))
+                string code = JSONNode.Parse(pass)["puzzle_id"].Value;
+                if (puzzles.ContainsKey(code))
                 {
-                    PuzzlePasses[id] = PuzzlePasses.GetValueOrDefault(id) + 1;
+                    PuzzlePasses[code] = PuzzlePasses.GetValueOrDefault(code) + 1;
                     reply["result"].AsInt = 1;
                 }
                 else

@@ -70,7 +70,8 @@ namespace SimpleJSON
 
         public static JSONNode Parse(string aJSON) => new Parser(aJSON).ParseRoot();
 
-        /// <summary>With nullOnError true a malformed text gives null instead of throwing. Empty text gives null either way.</summary>
+        /// <summary>With nullOnError true a malformed text gives null instead of throwing. A text that is not an object or array
+        /// (empty, a bare word such as not-json, a lone value) gives null either way, as in the library.</summary>
         public static JSONNode Parse(string aJSON, bool nullOnError)
         {
             if (!nullOnError) return Parse(aJSON);
@@ -112,7 +113,7 @@ namespace SimpleJSON
             public JSONNode ParseRoot()
             {
                 SkipSpace();
-                if (pos == text.Length) return null;
+                if (pos == text.Length || (text[pos] != '{' && text[pos] != '[')) return null;
                 JSONNode root = ParseValue();
                 SkipSpace();
                 if (pos != text.Length) throw Error("unexpected text after the end");

@@ -34,9 +34,9 @@ public class OnlineTests
         Harness.Frames(5);
 
         Assert.True(create.Procedures[2].activeSelf);
-        string code = create.PuzzleIDText.text;
+        string code = create.PuzzleIDText.text.Split(' ').Last();
         string fetched = null;
-        AY_Puzzle.FetchPuzzle(GameUtils.Base32To10(code).ToString(), (ret, puzzle) => fetched = ret == 0 ? puzzle : "failed " + ret);
+        AY_Puzzle.FetchPuzzle(code, (ret, puzzle) => fetched = ret == 0 ? puzzle : "failed " + ret);
         Harness.Frames(2);
         Assert.Equal(new[] { "GO", "UP" }, new LevelInfo(fetched).words.OrderBy(w => w));
     }
@@ -60,7 +60,7 @@ public class OnlineTests
         Assert.Equal("FetchPuzzleDialog", views.GetCurrScreenOrDialogName());
         Assert.NotEqual("", fetch.m_ErrorText.text);
 
-        fetch.CodeInputField.text = GameUtils.Base10To32(int.Parse(id));
+        fetch.CodeInputField.text = id;
         Actions.Tap(fetch, "btn_ExcuteFetch");
         Harness.Frames(80);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenOrDialogName());
@@ -73,7 +73,7 @@ public class OnlineTests
         Assert.Empty(GameServer.Server.PuzzlePasses);
         Actions.Swipe(core, "01", "00");
         Harness.Frames(60);
-        Assert.Equal(1, GameServer.Server.PuzzlePasses[int.Parse(id)]);
+        Assert.Equal(1, GameServer.Server.PuzzlePasses[id]);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<FinishCreatePuzzleDialog>());
     }
 
@@ -239,6 +239,7 @@ public class OnlineTests
             Actions.Tap(redeem, "btn_ExcuteRedeem");
             Harness.Frames(5);
             Assert.Equal(hints, HintMgr.hintCount);
+            Assert.Contains("label: This redeem code is not valid.", GUI.drawn);
 
             redeem.CodeInputField.text = "gift-5";
             Assert.Equal("GIFT5", redeem.CodeInputField.text);

@@ -75,6 +75,8 @@ namespace RalbeVex.Private
                         if(actionNeutral!=null) actionNeutral();
                     }   
                 });
+            } else {
+                AY_OnGUI.OpenAlertDialog(title, message, okLabel, cancelLabel, neutralLabel, actionOK, actionCancel, actionNeutral);
             }
         }
 
@@ -99,6 +101,8 @@ namespace RalbeVex.Private
                         if(actionOK!=null) actionOK();   
                     }
                 });
+            } else {
+                AY_OnGUI.OpenAlertDialog(title, message, okLabel, cancelLabel, actionOK, actionCancel);
             }
         }
 
@@ -119,6 +123,8 @@ namespace RalbeVex.Private
                 AY_DialogHelper.AddAction(actionId.ToString(), (statusCode) => {
                     if(actionCancel!=null) actionCancel();
                 });
+            } else {
+                AY_OnGUI.OpenAlertDialog(title, message, cancelLabel, actionCancel);
             }
         }
 

@@ -201,7 +201,7 @@ namespace RalbeVex.Private {
 			RequestInterstitial();
 			isInterstitialAlreadyShown = false;
 			isInterstitialShowing = false;
-			AY_EventDispatcher.Instance.Dispatch ("ad_interstitial_close", intersititialTag);
+			AY_EventDispatcher.Instance.Dispatch ("adinterstitial_hide", intersititialTag);
 		}
 
 		protected void OnInterstitialLeftApplication() {
