@@ -39,7 +39,7 @@ public static class Program
     }
 
     static readonly HashSet<AY_UIView> shown = new HashSet<AY_UIView>();
-    static readonly Dictionary<AY_UIView, int> seen = new Dictionary<AY_UIView, int>();
+    static readonly Dictionary<AY_UIView, (string texts, int since)> seen = new Dictionary<AY_UIView, (string, int)>();
     static string gui = "", shownMessage = "";
 
     static void Run(int frames)
@@ -53,11 +53,12 @@ public static class Program
             foreach (AY_UIView view in seen.Keys.Where(v => !open.Contains(v)).ToList()) seen.Remove(view);
             foreach (AY_UIView view in open) {
                 if (shown.Contains(view)) continue;
-                // a view is printed once it has been open two frames, when its texts are set
-                if (!seen.ContainsKey(view)) { seen[view] = frame; continue; }
-                if (frame - seen[view] < 2) continue;
+                // a view is printed once its texts have stood for 0.75 s: its entry has ended and they are set
+                string texts = string.Concat(view.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => "\n    " + t.name + ": " + t.text));
+                if (!seen.TryGetValue(view, out var last) || last.texts != texts) { seen[view] = (texts, frame); continue; }
+                if (frame - last.since < 15) continue;
                 shown.Add(view);
-                Print(frame, view);
+                Console.WriteLine("[frame " + frame + "] " + (view is AY_ScreenView ? "screen " : view is AY_DialogView ? "dialog " : "view ") + view.name + texts);
             }
             foreach (HintMessage message in UnityEngine.Object.FindObjectsOfType<HintMessage>()) {
                 string text = message.MessageBar.activeInHierarchy ? message.Message.text : "";
@@ -67,14 +68,6 @@ public static class Program
             string drawn = string.Join("\n    ", GUI.drawn);
             if (drawn != gui && GUI.drawn.Count > 0) Console.WriteLine("[frame " + frame + "] gui\n    " + drawn);
             gui = drawn;
-        }
-    }
-
-    static void Print(int frame, AY_UIView view)
-    {
-        Console.WriteLine("[frame " + frame + "] " + (view is AY_ScreenView ? "screen " : view is AY_DialogView ? "dialog " : "view ") + view.name);
-        foreach (Text text in view.GetComponentsInChildren<Text>(true)) {
-            if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("    " + text.name + ": " + text.text);
         }
     }
 
