@@ -30,7 +30,9 @@ public static class Program
         while ((line = Console.ReadLine()) != null) {
             if (line.Trim() == "") continue;
             acted = true;
-            Console.WriteLine("> " + Actions.Do(line));
+            // as the engine does with an input event's handler, an exception is logged and the frames go on
+            try { Console.WriteLine("> " + Actions.Do(line)); }
+            catch (Exception e) { Debug.LogException(e); }
             Run(60);
         }
         if (!acted) Run(frames - 20);
