@@ -38,6 +38,12 @@ public static class Actions
         return views.GetCurrScreen().GetComponentsInChildren<AY_UIView>().Reverse();
     }
 
+    // The object of that name on the top views.
+    static Transform Find(string name)
+    {
+        return TopViews().SelectMany(v => v.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name);
+    }
+
     public static string Tap(string button)
     {
         AY_UIView view = TopViews().FirstOrDefault(v => Buttons(v).ContainsKey(button));
@@ -45,7 +51,7 @@ public static class Actions
             Tap(view, button);
             return "tapped " + button + " on " + view.name;
         }
-        Transform found = TopViews().SelectMany(v => v.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == button);
+        Transform found = Find(button);
         if (found == null) return "no button " + button;
         ExecuteEvents.Execute(found.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         return "tapped " + button;
@@ -100,7 +106,7 @@ public static class Actions
     // Types into the input field of that name on the top view: an InputField takes the text, a SimpleInput its keyboard's.
     public static string Type(string name, string text)
     {
-        Transform found = TopViews().SelectMany(v => v.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name);
+        Transform found = Find(name);
         InputField field = found != null ? found.GetComponent<InputField>() : null;
         SimpleInput simple = found != null ? found.GetComponent<SimpleInput>() : null;
         if (field != null) field.text = text;

@@ -57,6 +57,21 @@ public static class Harness
         return AY_ViewManager.main;
     }
 
+    // Starts the game and opens PlayGroundScreen on that level as the player does: HomeScreen, the pack grid, the level grid.
+    public static AY_ViewManager EnterLevel(string dir, int pack, int sub)
+    {
+        AY_ViewManager views = StartGame(dir);
+        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
+        Frames(40);
+        Actions.TapItem(pack - 1);
+        Frames(40);
+        Actions.TapItem(sub - 1);
+        Frames(60);
+        Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
+        return views;
+    }
+
+
     public static void Frames(int n) { Engine.RunFrames(n); }
 
     public static void SetStatic(Type type, string field, object value)

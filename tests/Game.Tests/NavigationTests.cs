@@ -37,7 +37,7 @@ public class NavigationTests
         Harness.Frames(40);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         Assert.Equal(GameMode.Normal, GameApp.Mode);
-        Assert.Equal(5, views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0].level);
+        Assert.Equal(5, Actions.Core().level);
     }
 
     [Fact]

@@ -64,7 +64,7 @@ public class OnlineTests
         Actions.Tap(fetch, "btn_ExcuteFetch");
         Harness.Frames(80);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenOrDialogName());
-        CoreController core = views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0];
+        CoreController core = Actions.Core();
         Assert.Equal(GameMode.Fetched, core.gameMode);
 
         Actions.Swipe(core, "00", "01");

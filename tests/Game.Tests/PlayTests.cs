@@ -17,7 +17,7 @@ public class PlayTests
     public void SwipingAWordTakesItAndAllWordsWinTheLevel()
     {
         AY_ViewManager views = OpenLevel(1, 1);
-        CoreController core = Core(views);
+        CoreController core = Actions.Core();
         Assert.Equal("UP/OG", Board(core));
 
         Actions.Swipe(core, "00", "10");
@@ -41,7 +41,7 @@ public class PlayTests
     public void AHintShowsALetterAndCostsOneHint()
     {
         AY_ViewManager views = OpenLevel(1, 1, hints: 1);
-        CoreController core = Core(views);
+        CoreController core = Actions.Core();
         PlayGroundScreen screen = Harness.Screen<PlayGroundScreen>();
         Assert.True(SceneLoader.Part(screen, "m_HintButton").activeSelf);
         Assert.False(SceneLoader.Part(screen, "m_MoreHintButton").activeSelf);
@@ -61,10 +61,10 @@ public class PlayTests
     {
         string dir = Prepare(3, true, 1);
         AY_Data.SetString("hintrecorder", "2", "q_0_0_1_1_0_1");
-        AY_ViewManager views = Enter(dir, 1, 2);
+        AY_ViewManager views = Harness.EnterLevel(dir, 1, 2);
         Actions.Tap(views.GetCurrScreen(), "btn_Hint");
         Harness.Frames(5);
-        Assert.Equal(1, Core(views).GetAnswerBox(0, 0).state);
+        Assert.Equal(1, Actions.Core().GetAnswerBox(0, 0).state);
         Assert.Equal(1, HintMgr.hintCount);
         Assert.Equal("q_0_0_1_1_0_1", AY_Data.GetString("hintrecorder", "2", "n"));
     }
@@ -73,7 +73,7 @@ public class PlayTests
     public void TheSolutionCostsItsHintsOnce()
     {
         AY_ViewManager views = OpenLevel(1, 1, hints: 0);
-        CoreController core = Core(views);
+        CoreController core = Actions.Core();
         PlayGroundScreen screen = Harness.Screen<PlayGroundScreen>();
 
         UseSolution(screen);
@@ -101,7 +101,7 @@ public class PlayTests
     public void AStuckBoardIsSeenAndReloadRebuildsIt()
     {
         AY_ViewManager views = OpenLevel(3, 2, reached: 8);
-        CoreController core = Core(views);
+        CoreController core = Actions.Core();
         PromptBar stuck = SceneLoader.Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
         Assert.Equal("WNDA/IWHS/NION/RALI", Board(core));
 
@@ -139,7 +139,7 @@ public class PlayTests
     public void FinishingAPackRewardsHintsAndOpensTheNextPackAndTheLastLevelEndsTheGame()
     {
         AY_ViewManager views = OpenLevel(1, 3, reached: 3, hints: 0);
-        PlayAll(Core(views));
+        PlayAll(Actions.Core());
         Assert.True(Until(() => views.GetCurrScreen().GetComponentInChildren<WinSubLevelDialog>() != null, 100));
         Assert.True(Until(() => views.GetCurrScreenName() == "WinMainLevelScreen", 300));
         Assert.Equal(3, HintMgr.hintCount);
@@ -147,7 +147,7 @@ public class PlayTests
         Assert.Equal(2, GameApp.player.TopMainLevel);
 
         views = OpenLevel(6, 3, reached: 18, hints: 0);
-        PlayAll(Core(views));
+        PlayAll(Actions.Core());
         Assert.True(Until(() => views.GetCurrScreenName() == "FinishGameScreen", 300));
         Assert.Equal(19, AY_Data.GetInt("apprecorder", "Level", 0));
         Assert.Equal(0, HintMgr.hintCount);
@@ -157,7 +157,7 @@ public class PlayTests
     public void ReplayingAnOldLevelGivesNoRewardAndGoesOnInPlace()
     {
         AY_ViewManager views = OpenLevel(1, 3, reached: 4, hints: 0);
-        CoreController core = Core(views);
+        CoreController core = Actions.Core();
         PlayAll(core);
         Assert.True(Until(() => core.level == 4, 300));
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
@@ -179,7 +179,7 @@ public class PlayTests
         Actions.Tap(views.GetCurrScreen(), "btn_DailyLevel");
         Harness.Frames(60);
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
-        CoreController core = Core(views);
+        CoreController core = Actions.Core();
         Assert.Equal(GameMode.Daily, core.gameMode);
         Assert.Equal(3, core.level);
         PlayAll(core);
@@ -228,8 +228,8 @@ public class PlayTests
         string dir = Prepare(1, true, 0);
         AY_Data.SetString("hintrecorder", "1", "q_5_0_0_0_0_0");
         AY_Data.SetString("hintrecorder", "2", "120011");
-        AY_ViewManager views = Enter(dir, 1, 1);
-        CoreController core = Core(views);
+        AY_ViewManager views = Harness.EnterLevel(dir, 1, 1);
+        CoreController core = Actions.Core();
         bool solved;
         int used;
 
@@ -297,27 +297,9 @@ public class PlayTests
 
     static AY_ViewManager OpenLevel(int pack, int sub, int reached = 1, bool htpSeen = true, int hints = 0)
     {
-        return Enter(Prepare(reached, htpSeen, hints), pack, sub);
+        return Harness.EnterLevel(Prepare(reached, htpSeen, hints), pack, sub);
     }
 
-    // Starts the game and opens PlayGroundScreen on that level as the player does: HomeScreen, the pack grid, the level grid.
-    static AY_ViewManager Enter(string dir, int pack, int sub)
-    {
-        AY_ViewManager views = Harness.StartGame(dir);
-        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
-        Harness.Frames(40);
-        Actions.TapItem(pack - 1);
-        Harness.Frames(40);
-        Actions.TapItem(sub - 1);
-        Harness.Frames(60);
-        Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
-        return views;
-    }
-
-    static CoreController Core(AY_ViewManager views)
-    {
-        return views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0];
-    }
 
     // The letters on the board's buttons, row by row from the bottom.
     static string Board(CoreController core)

@@ -337,21 +337,13 @@ public class ServiceTests
         AY_Data.SetBool("eventrecorder", "FirstRun", true);
         AY_Data.SetBool("eventrecorder", "FirstHTP", true);
         AY_Data.SetInt("apprecorder", "Level", pack * 3 - 3 + sub);
-        AY_ViewManager views = Harness.StartGame(dir);
-        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
-        Harness.Frames(40);
-        Actions.TapItem(pack - 1);
-        Harness.Frames(40);
-        Actions.TapItem(sub - 1);
-        Harness.Frames(60);
-        Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
-        return views;
+        return Harness.EnterLevel(dir, pack, sub);
     }
 
     // Swipes every word of the board along the game's own solution, then lets the win views pass.
     static void SolveLevel(AY_ViewManager views)
     {
-        CoreController core = views.GetCurrScreen().GetComponentsInChildren<CoreController>(true)[0];
+        CoreController core = Actions.Core();
         char[,] map = (char[,])typeof(CoreController).GetField("map", Private).GetValue(core);
         var paths = new List<List<CharVector2>>();
         Assert.True(LevelFactory.GetSimpleLevelSolutionEntrance(ref paths, core.levelInfo.words, LevelFactory.CopyMap(map, core.levelInfo.mapSize), core.levelInfo.mapSize));
