@@ -13,7 +13,7 @@ using UnityEngine.UI;
 
 public static class Actions
 {
-    // One action line: "tap btn_X", "item N", "swipe 00 01 ...", "type Field text", "back", "press Label", "wait N".
+    // One action line: "tap btn_X", "item N", "swipe 00 01 ...", "type Field text", "back", "press Label", "slide N value", "wait N".
     public static string Do(string line)
     {
         string[] words = line.Trim().Split(' ', 2);
@@ -25,6 +25,7 @@ public static class Actions
             case "type": string[] field = arg.Split(' ', 2); return Type(field[0], field.Length > 1 ? field[1] : "");
             case "back": Input.PressKey(KeyCode.Escape); return "back key";
             case "press": GUI.Press(arg); return "pressed " + arg;
+            case "slide": string[] slider = arg.Split(' '); GUI.Slide(int.Parse(slider[0]), float.Parse(slider[1], System.Globalization.CultureInfo.InvariantCulture)); return "slid slider " + arg;
             case "wait": Engine.RunFrames(int.Parse(arg)); return "waited " + arg + " frames";
             default: return "unknown action: " + line;
         }

@@ -1,6 +1,6 @@
-// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin): draws nothing; it records the labels and
-// buttons of each frame's GUI pass in GUI.drawn, and a button reports a press when the host has pressed its label (GUI.Press).
-// Other controls return their input value.
+// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin): draws nothing; it records the labels,
+// buttons, toggles and sliders of each frame's GUI pass in GUI.drawn; a button reports a press and a toggle flips when the
+// host has pressed its label (GUI.Press), and a slider takes the value the host slid it to (GUI.Slide).
 
 using System.Collections.Generic;
 
@@ -46,9 +46,13 @@ namespace UnityEngine
         public static List<string> drawn => s_Frame == Time.frameCount ? s_Drawn : new List<string>();
         static int s_Frame = -1;
         static string s_Pressed;
+        static readonly Dictionary<int, float> s_Slid = new Dictionary<int, float>();
 
-        /// <summary>The host presses the button of that label: the next button drawn with it reports the press.</summary>
+        /// <summary>The host presses the button or toggle of that label: the next one drawn with it reports the press.</summary>
         public static void Press(string label) { s_Pressed = label; }
+
+        /// <summary>The host slides slider N (from 0, in the order of the pass) to the value.</summary>
+        public static void Slide(int index, float value) { s_Slid[index] = value; }
 
         internal static void Draw(string kind, string text)
         {
@@ -56,12 +60,27 @@ namespace UnityEngine
             drawn.Add(kind + ": " + text);
         }
 
-        internal static bool Pressed(string text)
+        internal static bool Pressed(string text, string kind = "button")
         {
-            Draw("button", text);
+            if (kind != null) Draw(kind, text);
             if (s_Pressed != text) return false;
             s_Pressed = null;
             return true;
+        }
+
+        internal static bool Toggle(bool value, string text)
+        {
+            if (Pressed(text, null)) value = !value;
+            Draw("toggle", text + (value ? " [on]" : " [off]"));
+            return value;
+        }
+
+        internal static float Slider(float value, float leftValue, float rightValue)
+        {
+            int index = drawn.FindAll(d => d.StartsWith("slider")).Count;
+            if (s_Slid.Remove(index, out float slid)) value = System.Math.Clamp(slid, leftValue, rightValue);
+            Draw("slider " + index, value.ToString());
+            return value;
         }
 
         public static void Box(Rect position, string text) { }
@@ -82,8 +101,8 @@ namespace UnityEngine
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw("label", text); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Draw("label", text); }
         public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.Toggle(value, text);
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => GUI.Slider(value, leftValue, rightValue);
     }
 
     public static class GL
