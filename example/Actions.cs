@@ -13,22 +13,37 @@ using UnityEngine.UI;
 
 public static class Actions
 {
-    // One action line: "tap btn_X", "item N", "swipe 00 01 ...", "type Field text", "back", "press Label", "slide N value", "wait N".
+    // The frames that an action runs between its touches; the start runs them through its printing loop.
+    public static Action<int> RunFrames = Engine.RunFrames;
+
+    // One action line: "tap btn_X [N]", "item N", "swipe 00 01 ...", "type Field text", "back", "press Label", "slide N value", "wait N".
     public static string Do(string line)
     {
         string[] words = line.Trim().Split(' ', 2);
         string arg = words.Length > 1 ? words[1].Trim() : "";
         switch (words[0]) {
-            case "tap": return Tap(arg);
+            case "tap": return TapTimes(arg.Split(' '));
             case "item": return TapItem(int.Parse(arg));
             case "swipe": return Swipe(Core(), arg.Split(' ', StringSplitOptions.RemoveEmptyEntries));
             case "type": string[] field = arg.Split(' ', 2); return Type(field[0], field.Length > 1 ? field[1] : "");
             case "back": Input.PressKey(KeyCode.Escape); return "back key";
             case "press": GUI.Press(arg); return "pressed " + arg;
             case "slide": string[] slider = arg.Split(' '); GUI.Slide(int.Parse(slider[0]), float.Parse(slider[1], System.Globalization.CultureInfo.InvariantCulture)); return "slid slider " + arg;
-            case "wait": Engine.RunFrames(int.Parse(arg)); return "waited " + arg + " frames";
+            case "wait": RunFrames(int.Parse(arg)); return "waited " + arg + " frames";
             default: return "unknown action: " + line;
         }
+    }
+
+    // "btn_X N": N taps, 8 frames (0.4 s) apart, past the 0.3 s that a tapped view takes no tap.
+    static string TapTimes(string[] words)
+    {
+        int times = words.Length > 1 ? int.Parse(words[1]) : 1;
+        string done = "";
+        for (int i = 0; i < times; i++) {
+            if (i > 0) RunFrames(8);
+            done = Tap(words[0]);
+        }
+        return times > 1 ? done + " (" + times + " times)" : done;
     }
 
     // The views on top, nearest first: the open dialog, else the current screen's views from the innermost.
@@ -42,26 +57,62 @@ public static class Actions
     // The object of that name on the top views.
     static Transform Find(string name)
     {
-        return TopViews().SelectMany(v => v.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name);
+        return TopViews().Select(v => Object(v, name)).FirstOrDefault(t => t != null);
+    }
+
+    // The object of that name on the view, shown or not.
+    static Transform Object(AY_UIView view, string name)
+    {
+        return view.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == name);
+    }
+
+    // The dialog on top: the view manager's open dialog, else one that the current screen shows on itself.
+    static AY_UIView TopDialog()
+    {
+        AY_ViewManager views = AY_ViewManager.main;
+        if (views.GetDialogCount() > 0) return (AY_UIView)views.GetCurrScreenOrDialog();
+        return views.GetCurrScreen().GetComponentsInChildren<AY_DialogView>().LastOrDefault();
+    }
+
+    // A finger reaches what is shown, takes raycasts and is not under a dialog; a button also needs to be interactable.
+    // Returns null when it does, else why not.
+    public static string Reach(Transform target, string name)
+    {
+        if (!target.gameObject.activeInHierarchy) return name + " is not shown";
+        AY_UIView top = TopDialog();
+        bool onTop = top == null;
+        for (Transform t = target; t != null; t = t.parent) {
+            if (t.GetComponent<CanvasGroup>() != null && !t.GetComponent<CanvasGroup>().blocksRaycasts) return name + " takes no tap";
+            onTop |= top != null && t == top.transform;
+        }
+        if (!onTop) return name + " is under " + top.name;
+        Selectable selectable = target.GetComponent<Selectable>();
+        return selectable != null && !selectable.IsInteractable() ? name + " is not interactable" : null;
     }
 
     public static string Tap(string button)
     {
-        AY_UIView view = TopViews().FirstOrDefault(v => Buttons(v).ContainsKey(button));
-        if (view != null) {
-            Tap(view, button);
-            return "tapped " + button + " on " + view.name;
-        }
-        Transform found = Find(button);
-        if (found == null) return "no button " + button;
-        ExecuteEvents.Execute(found.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        return "tapped " + button;
+        AY_UIView view = TopViews().FirstOrDefault(v => Buttons(v).ContainsKey(button) || Object(v, button) != null);
+        return view == null ? "no button " + button : Tap(view, button);
     }
 
-    // Presses the button of that name on the view, as its AY_Button does through the view's button actions.
-    public static void Tap(AY_UIView view, string button)
+    // Taps the button of that name on the view: the button's object, where the view has one, gets a finger's click,
+    // which runs the view's action for it; a button that has no object of its own on the view runs the action.
+    public static string Tap(AY_UIView view, string button)
     {
-        Buttons(view)[button]();
+        Transform found = Object(view, button);
+        string refused = Reach(found ?? view.transform, button);
+        if (refused != null) return refused;
+        if (found != null) ExecuteEvents.Execute(found.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        else Buttons(view)[button]();
+        return "tapped " + button + " on " + view.name;
+    }
+
+    // The buttons that the view shows: its actions' buttons and its button objects that a finger reaches.
+    public static IEnumerable<string> Shown(AY_UIView view)
+    {
+        IEnumerable<string> objects = view.GetComponentsInChildren<Button>().Where(b => b.GetComponentInParent<AY_UIView>() == view).Select(b => b.name);
+        return Buttons(view).Keys.Concat(objects).Distinct().Where(b => b != "btn_AndroidBack" && Reach(Object(view, b) ?? view.transform, b) == null);
     }
 
     static Dictionary<string, Action> Buttons(AY_UIView view)
@@ -75,11 +126,10 @@ public static class Actions
         AY_GridView grid = AY_ViewManager.main.GetCurrScreen().GetComponentInChildren<AY_GridView>();
         if (grid == null || index < 0 || index >= grid.itemCount) return "no grid item " + index;
         grid.ScrollTo(index);
-        Engine.RunFrames(5);
+        RunFrames(5);
         GameObject item = grid.ItemToView(grid.GetItem(index)).gameObject;
-        // a finger reaches only what takes raycasts
-        for (Transform t = item.transform; t != null; t = t.parent)
-            if (t.GetComponent<CanvasGroup>() != null && !t.GetComponent<CanvasGroup>().blocksRaycasts) return "item " + index + " takes no tap";
+        string refused = Reach(item.transform, "item " + index);
+        if (refused != null) return refused;
         ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         return "tapped item " + index;
     }
@@ -93,6 +143,8 @@ public static class Actions
     public static string Swipe(CoreController core, params string[] cells)
     {
         if (core == null) return "no board";
+        string refused = Reach(core.transform, "the board");
+        if (refused != null) return refused;
         Input.SetMouseButton(0, true);
         for (int i = 0; i < cells.Length; i++) {
             CharButton button = core.FindCharBtn(cells[i][0] - '0', cells[i][1] - '0');
@@ -100,7 +152,7 @@ public static class Actions
             else ExecuteEvents.Execute(button.HoverArea.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
         }
         Input.SetMouseButton(0, false);
-        Engine.RunFrame();
+        RunFrames(1);
         return "swiped " + string.Join(" ", cells);
     }
 

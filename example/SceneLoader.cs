@@ -54,14 +54,35 @@ public static class SceneLoader
         Part(core, "m_AnswerContainer").AddComponent<VerticalLayoutGroup>();
         PlayGroundScreen screen = play.GetComponent<PlayGroundScreen>();
         Set(screen, "m_SolutionSprites", new[] { Resources.Load<Sprite>("solution"), Resources.Load<Sprite>("solution_used") });
-        Part(screen, "m_SolutionButton").AddComponent<Image>();
-        Part(screen, "m_SolutionButton").AddComponent<AY_Button>();
         Part(screen, "m_RevealLetterParticle").AddComponent<ParticleSystem>();
         Part(screen, "m_StuckPrompt").SetActive(false);
         FinishDailyDialog finish = Resources.Load<GameObject>("Prefabs/Dialogs/FinishDailyDialog").GetComponent<FinishDailyDialog>();
-        foreach (string button in new[] { "m_HomeButton", "m_NewDailyButton" })
-            Part(finish, button).AddComponent<AY_Button>();
+        Button(Part(finish, "m_HomeButton"), "btn_AfterFinishDaily");
+        Button(Part(finish, "m_NewDailyButton"), "btn_NewDaily");
         Part(finish, "m_TimeText").SetActive(false);
+
+        // the buttons that views show and hide, named after the action that the view binds to them
+        Button(Part(screen, "m_HintButton"), "btn_Hint");
+        Button(Part(screen, "m_HintOverButton"), "btn_HintOver");
+        Button(Part(screen, "m_MoreHintButton"), "btn_MoreHint");
+        Button(Part(screen, "m_SolutionButton"), "btn_Solution");
+        Button(Part(screen, "m_GuidHintButton"), "btn_GuidHint");
+        SettingScreen setting = Resources.Load<GameObject>("Prefabs/Screens/SettingScreen").GetComponent<SettingScreen>();
+        Button(setting.RedeemBtn, "btn_Redeem");
+        Button(setting.LogoutBtn, "btn_Logout");
+        Button(setting.CheatBtn, "btn_CheatDialog");
+
+        // the won level's dialog counts its score up as it enters: its view animation plays ScoreIncAnim on the score text,
+        // and the view manager's effect settings name that animation as the dialog's enter animation
+        GameObject win = Resources.Load<GameObject>("Prefabs/Dialogs/WinSubLevelDialog");
+        Part(win.GetComponent<WinSubLevelDialog>(), "m_ScoreText").AddComponent<ScoreIncAnim>();
+        AY_ViewAnim anim = win.AddComponent<AY_ViewAnim>();
+        Set(anim, "m_EffectAsset", new TextAsset("<Anim><Vars/><Timeline name=\"enter\"><KeyPoint time=\"0\">"
+            + "<Element type=\"AnimClip\" target=\"m_ScoreText\" action=\"play\" animName=\"increase\" time=\"1\"/></KeyPoint></Timeline></Anim>"));
+        anim.ParseData();
+        anim.InitVars();
+        Set(Resources.Load<GameObject>("AY_ViewManager").GetComponent<AY_ViewManager>(), "m_SettingsProvider",
+            new TextAsset("{\"effectparams\":[{\"to\":\"WinSubLevelDialog\",\"from\":\"PlayGroundScreen\",\"def\":{\"enteranim\":\"enter\"}}]}"));
 
         // the grids' item prefabs
         Set(Grid("MainLevelScreen"), "m_itemPrefab", Resources.Load<GameObject>("PackItemView"));
@@ -75,6 +96,7 @@ public static class SceneLoader
         create.CPFontSize = new int[8];
         create.Procedures = Enumerable.Range(0, 3).Select(i => Resources.Load<GameObject>("CreateStep" + i)).ToArray();
         create.ScreenshotCreaterPrefab = Resources.Load<GameObject>("PuzzleScreenshotCreater");
+        Button(Child(create.Btns, "btn_CreatePuzzleSend"), "btn_CreatePuzzleSend");
         PuzzleScreenshotCreater picture = create.ScreenshotCreaterPrefab.GetComponent<PuzzleScreenshotCreater>();
         picture.CharItemPrefab = create.CharItemPrefab;
         picture.CPImage = create.CPImage;
@@ -100,6 +122,16 @@ public static class SceneLoader
         // the views that show the banner and those that hide it
         Resources.Load<GameObject>("Prefabs/Screens/SettingScreen").GetComponent<SettingScreen>().mADBannerMode = ADBannerMode.show;
         Resources.Load<GameObject>("Prefabs/Screens/RedeemScreen").GetComponent<RedeemScreen>().mADBannerMode = ADBannerMode.hide;
+    }
+
+    // A button of the prefab: the object, named as the editor names it, gets its image and its AY_Button.
+    static void Button(GameObject part, string name)
+    {
+        part.name = name;
+        if (part.GetComponent<AY_Button>() == null) {
+            part.AddComponent<Image>();
+            part.AddComponent<AY_Button>();
+        }
     }
 
     static AY_GridView Grid(string screen)

@@ -83,6 +83,11 @@ public class NavigationTests
         AY_ViewManager views = Harness.StartGame();
         Assert.Equal("HomeScreen", Harness.Back(views));
 
+        // the Redeem button shows only when the remote config turns it on
+        Harness.Go(views, "btn_Setting", "SettingScreen");
+        Assert.Equal("btn_Redeem is not shown", Actions.Tap("btn_Redeem"));
+        Assert.Equal("HomeScreen", Harness.Back(views));
+        AY_Data.SetInt("appparams", "support_code_btn", 1);
         Harness.Go(views, "btn_Setting", "SettingScreen");
         Harness.Go(views, "btn_Redeem", "RedeemScreen");
         Assert.Equal("SettingScreen", Harness.Back(views));

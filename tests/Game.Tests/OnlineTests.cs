@@ -223,14 +223,17 @@ public class OnlineTests
     [Fact]
     public void ARedeemCodeGrantsItsItemAndLevel()
     {
-        string codes = Path.Combine(Harness.Fresh(), "codes.json");
+        string codes = Path.Combine(Harness.Fresh(), "codes.json"), checkIn = Path.Combine(Path.GetDirectoryName(codes), "checkin.json");
+        File.WriteAllText(checkIn, "{\"params\":{\"support_code_btn\":\"1\"}}");
         File.WriteAllText(codes, "{\"GIFT5\":{\"complete_msg\":\"Enjoy\",\"actions\":[{\"action\":\"get_item\",\"item_name\":\"hint\",\"value\":5},{\"action\":\"restore_level\",\"value\":\"4\"}]}}");
         try {
             Environment.SetEnvironmentVariable("REDEEM_CODES_FILE", codes);
+            // the check-in, 2 s after the start, turns the Redeem button on
+            Environment.SetEnvironmentVariable("CHECKIN_FILE", checkIn);
             AY_ViewManager views = Harness.StartGame(Path.GetDirectoryName(codes));
-            int hints = HintMgr.hintCount;
-            Actions.Tap(views.GetCurrScreen(), "btn_Setting");
             Harness.Frames(40);
+            int hints = HintMgr.hintCount;
+            Harness.Go(views, "btn_Setting", "SettingScreen");
             Actions.Tap(views.GetCurrScreen(), "btn_Redeem");
             Harness.Frames(40);
             RedeemScreen redeem = Harness.Screen<RedeemScreen>();
@@ -240,6 +243,8 @@ public class OnlineTests
             Harness.Frames(5);
             Assert.Equal(hints, HintMgr.hintCount);
             Assert.Contains("label: This redeem code is not valid.", GUI.drawn);
+            Actions.Do("press OK");
+            Harness.Frames(20);
 
             redeem.CodeInputField.text = "gift-5";
             Assert.Equal("GIFT5", redeem.CodeInputField.text);
@@ -249,6 +254,7 @@ public class OnlineTests
             Assert.Equal(4, AY_Data.GetInt("apprecorder", "Level", 1));
         } finally {
             Environment.SetEnvironmentVariable("REDEEM_CODES_FILE", null);
+            Environment.SetEnvironmentVariable("CHECKIN_FILE", null);
         }
     }
 

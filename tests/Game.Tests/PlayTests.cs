@@ -72,7 +72,9 @@ public class PlayTests
     [Fact]
     public void TheSolutionCostsItsHintsOnce()
     {
-        AY_ViewManager views = OpenLevel(1, 1, hints: 0);
+        string dir = Prepare(1, true, 0);
+        AY_Data.SetString("hintrecorder", "1", "q_2_2_0_0_0_0");
+        AY_ViewManager views = Harness.EnterLevel(dir, 1, 1);
         CoreController core = Actions.Core();
         PlayGroundScreen screen = Harness.Screen<PlayGroundScreen>();
 
@@ -88,7 +90,7 @@ public class PlayTests
         Assert.Equal(1, HintMgr.hintCount);
         Assert.True(core.IsSolutioned());
         Assert.True(core.inSolution);
-        Assert.Equal("q_0_0_0_0_1_0", AY_Data.GetString("hintrecorder", "1", "n"));
+        Assert.Equal("q_2_2_0_0_1_0", AY_Data.GetString("hintrecorder", "1", "n"));
         Assert.False(SceneLoader.Part(screen, "m_SolutionButton").GetComponent<AY_Button>().interactable);
 
         Actions.Tap(screen, "btn_Solution");
@@ -187,6 +189,7 @@ public class PlayTests
         Assert.Equal(1, HintMgr.hintCount);
         Assert.Equal(3, AY_Data.GetInt("apprecorder", "DailyTopFinishedLevel", 0));
         Assert.Equal("q_0_0_0_1_1_1_0_1", AY_Data.GetString("dailyrecorder", "3", "n"));
+        Harness.Frames(30);
 
         Actions.Tap(views.GetCurrScreen().GetComponentInChildren<FinishDailyDialog>(), "btn_AfterFinishDaily");
         Assert.True(Until(() => views.GetCurrScreenName() == "HomeScreen", 100));

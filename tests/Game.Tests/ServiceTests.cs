@@ -199,6 +199,7 @@ public class ServiceTests
         AY_ViewManager views = Harness.StartGame();
         Assert.False(AY_AdsUtils.IsADBannerShow());
 
+        AY_Data.SetInt("appparams", "support_code_btn", 1);
         OpenSettings(views);
         Assert.True(AY_AdsUtils.IsADBannerShow());
         Harness.Go(views, "btn_Redeem", "RedeemScreen");
@@ -293,6 +294,8 @@ public class ServiceTests
         AY_ViewManager views = Harness.StartGame();
         int hints = HintMgr.hintCount;
         OpenSettings(views);
+        Assert.Equal("btn_CheatDialog is not shown", Actions.Tap("btn_CheatDialog"));
+        Actions.Do("tap btn_Cheat 30");
         Actions.Tap(views.GetCurrScreen(), "btn_CheatDialog");
         Harness.Frames(20);
         CheatDialog cheat = Harness.Dialog<CheatDialog>("CheatDialog");

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Reflection;
 using RalbeVex.Public;
@@ -19,12 +20,32 @@ public class StartTests
     public void ThePlayersActionLinesOpenLevelOneAndWinIt()
     {
         AY_ViewManager views = Harness.StartGame();
-        foreach (string line in new[] { "tap btn_MainLevel", "item 0", "item 0", "tap btn_CloseDialog", "swipe 00 01", "swipe 01 00" }) {
-            Assert.DoesNotContain("no ", Actions.Do(line));
-            Harness.Frames(60);
+        // a finger doesn't reach the board under How To Play
+        string[] lines = { "tap btn_MainLevel", "item 0", "item 0", "swipe 00 01", "tap btn_CloseDialog", "swipe 00 01", "swipe 01 00" };
+        string[] done = { "tapped btn_MainLevel on HomeScreen", "tapped item 0", "tapped item 0", "the board is under HowToPlayDialog",
+            "tapped btn_CloseDialog on HowToPlayDialog", "swiped 00 01", "swiped 01 00" };
+        for (int i = 0; i < lines.Length; i++) {
+            Assert.Equal(done[i], Actions.Do(lines[i]));
+            Harness.Frames(80);
         }
         Assert.Equal(2, AY_Data.GetInt("apprecorder", "Level"));
         Assert.Equal(2, Actions.Core().level);
+    }
+
+    [Fact]
+    public void TheStartPrintsTheWonLevelsScoreAfterItsCountUp()
+    {
+        Harness.Fresh();
+        StringWriter output = new StringWriter();
+        Console.SetIn(new StringReader("tap btn_MainLevel\nitem 0\nitem 0\ntap btn_CloseDialog\nswipe 00 01\nswipe 01 00\nwait 100\n"));
+        Console.SetOut(output);
+        try {
+            Program.Main(new string[0]);
+        } finally {
+            Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            Actions.RunFrames = Engine.RunFrames;
+        }
+        Assert.Matches("dialog WinSubLevelDialog\\(Clone\\)\n    m_GradeText: .*\n    m_InfoText: 33% of STARTER solved\n    m_ScoreText: Score: 20\n", output.ToString());
     }
 
     [Fact]
