@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources, TextAsset and ScriptableObject: loads <Application.dataPath>/**/Resources/<path>.<ext> files; a missing prefab or image loads as a blank placeholder.
+// Stand-in for UnityEngine.Resources, TextAsset and ScriptableObject: loads <Application.dataPath>/**/Resources/<path>.<ext> files; a missing prefab, image or audio clip loads as a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +76,8 @@ namespace UnityEngine
             if (systemTypeInstance == typeof(Sprite)) return Cached("blank-sprite:" + key, () => BlankSprite(Path.GetFileName(key)));
             if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
                 return Cached("blank-texture:" + key, () => BlankSprite(Path.GetFileName(key)).texture);
+            if (systemTypeInstance == typeof(AudioClip))
+                return Cached("blank-clip:" + key, () => new AudioClip { name = Path.GetFileName(path.Trim('/')) });
             if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
                 return Cached("prefab:" + key, () =>
                 {

@@ -124,6 +124,44 @@ public class NavigationTests
     }
 
     [Fact]
+    public void TheTestScenePlaysPausesResumesAndStopsTheMusic()
+    {
+        Harness.Fresh();
+        AY_ViewManager views = Harness.Load(true);
+        Harness.Frames(10);
+        Actions.Do("press Audio Manager Test");
+        Harness.Frames(40);
+        Assert.Equal("ScreenAudioTest", views.GetCurrScreenName());
+
+        Actions.Do("press Play music");
+        Harness.Frames(2);
+        AudioSource music = GameObject.Find("AY_Music").GetComponent<AudioSource>();
+        Assert.Equal(("bg", true, 0.5f), (music.clip.name, music.loop, music.volume));
+        Assert.True(music.isPlaying);
+        Actions.Do("press Pause music");
+        Harness.Frames(2);
+        Assert.Equal((false, true), (music.isPlaying, music.paused));
+        Actions.Do("slide 0 0.2");
+        Actions.Do("press Resume music");
+        Harness.Frames(2);
+        Assert.Equal((true, false, 0.2f), (music.isPlaying, music.paused, music.volume));
+        Actions.Do("press Stop music");
+        Harness.Frames(2);
+        Assert.Equal((false, false), (music.isPlaying, music.paused));
+
+        AudioSource sound = GameObject.Find("AY_Sound").GetComponent<AudioSource>();
+        Actions.Do("press Play sound");
+        Harness.Frames(2);
+        Assert.True(sound.isPlaying);
+        Actions.Do("press Mute");
+        Harness.Frames(2);
+        Assert.False(sound.isPlaying);
+        Actions.Do("press Play sound");
+        Harness.Frames(2);
+        Assert.False(sound.isPlaying);
+    }
+
+    [Fact]
     public void LevelsMapToPacksAndBack()
     {
         Harness.Fresh();

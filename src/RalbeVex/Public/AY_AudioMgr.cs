@@ -18,9 +18,23 @@ namespace RalbeVex.Public
         private static bool initialized = false;
         private static bool isSoundMute = false;
         private static List<string> muteTags = new List<string>();
+        private static AudioSource musicSource;
+        private static AudioSource soundSource;
+        private static float musicVol = 1f;
 
-        public static float musicVolume = 1f;
         public static float soundVolume = 1f;
+
+        public static float musicVolume {
+            get {
+                return musicVol;
+            }
+            set {
+                musicVol = value;
+                if (musicSource != null) {
+                    musicSource.volume = value;
+                }
+            }
+        }
 
         public static void Init()
         {
@@ -54,6 +68,29 @@ namespace RalbeVex.Public
             } else {
                 muteTags.Remove(tag);
             }
+            if (musicSource != null) {
+                musicSource.mute = IsAudioMuted();
+                soundSource.mute = IsAudioMuted();
+            }
+        }
+
+        // The music and sound sources live on objects of their own that outlast the scenes.
+        private static void CreateSources()
+        {
+            if (musicSource != null) {
+                return;
+            }
+            musicSource = CreateSource("AY_Music");
+            soundSource = CreateSource("AY_Sound");
+        }
+
+        private static AudioSource CreateSource(string name)
+        {
+            GameObject go = new GameObject(name);
+            Object.DontDestroyOnLoad(go);
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.mute = IsAudioMuted();
+            return source;
         }
 
         private static bool IsAudioMuted()
@@ -65,18 +102,32 @@ namespace RalbeVex.Public
         public static void PlayMusic(string musicName, bool loop)
         {
             AY_DebugForAY.LogFormat(logTag, "PlayMusic {0} loop:{1} volume:{2} muted:{3}", musicName, loop, musicVolume, IsAudioMuted());
+            CreateSources();
+            musicSource.clip = Resources.Load<AudioClip>(musicName);
+            musicSource.loop = loop;
+            musicSource.volume = musicVolume;
+            musicSource.Play();
         }
 
         public static void StopMusic()
         {
+            if (musicSource != null) {
+                musicSource.Stop();
+            }
         }
 
         public static void PauseMusic()
         {
+            if (musicSource != null) {
+                musicSource.Pause();
+            }
         }
 
         public static void ResumeMusic()
         {
+            if (musicSource != null) {
+                musicSource.UnPause();
+            }
         }
         #endregion
 
@@ -88,6 +139,8 @@ namespace RalbeVex.Public
             }
             if (Application.platform == RuntimePlatform.Android) {
                 AY_Android.PlaySound(soundName);
+            } else {
+                PlaySoundByUnity(soundName);
             }
         }
 
@@ -98,10 +151,18 @@ namespace RalbeVex.Public
 
         public static void PlaySoundByUnity(string soundName)
         {
+            if (!CanPlaySound(soundName)) {
+                return;
+            }
+            CreateSources();
+            soundSource.PlayOneShot(Resources.Load<AudioClip>(soundName), soundVolume);
         }
 
         public static void StopSound()
         {
+            if (soundSource != null) {
+                soundSource.Stop();
+            }
         }
 
         private static bool CanPlaySound(string soundName)
