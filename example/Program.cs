@@ -1,7 +1,7 @@
 // The start: plays the engine's part for the game's main scene (or, with "test", the test scene).
 // It loads the scene (SceneLoader), runs frames through the engine stand-in and prints each view as it opens and
-// whenever it changes, with the texts and the buttons on show, each message, and the IMGUI items as they are drawn. With no input it runs the given
-// number of frames; each line of input is one player's action (Actions), followed by frames.
+// whenever it changes, with the texts and the buttons on show, each message, and the IMGUI items as they are drawn.
+// With no input it runs the given number of frames; each line of input is one player's action (Actions), followed by frames.
 // Usage: dotnet run --project example [-- [test] [frames]] [< actions]
 using System;
 using System.Collections.Generic;

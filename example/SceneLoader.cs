@@ -128,10 +128,8 @@ public static class SceneLoader
     static void Button(GameObject part, string name)
     {
         part.name = name;
-        if (part.GetComponent<AY_Button>() == null) {
-            part.AddComponent<Image>();
-            part.AddComponent<AY_Button>();
-        }
+        part.AddComponent<Image>();
+        part.AddComponent<AY_Button>();
     }
 
     static AY_GridView Grid(string screen)
