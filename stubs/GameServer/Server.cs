@@ -1,7 +1,8 @@
-// Stand-in for the game's server: answers the game's requests in-process, from in-memory state (check-in, Facebook-user data and leaderboard, puzzles, redeem codes, analytics).
+// Stand-in for the game's server: answers the game's requests in-process, from in-memory state (check-in, Facebook-user data and leaderboard, puzzles, redeem codes, analytics), kept from run to run in the JSON file that SERVER_STATE_FILE names.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using SimpleJSON;
@@ -27,6 +28,8 @@ namespace GameServer
         public static readonly Dictionary<string, int> PuzzlePasses = new Dictionary<string, int>();
         /// <summary>Analytics events received, in order: { "b": base params, "e": event params }.</summary>
         public static readonly List<JSONNode> Events = new List<JSONNode>();
+        /// <summary>Whether the SERVER_STATE_FILE has been read since the start or the last Reset.</summary>
+        static bool loaded;
 
         public static bool Serves(string url) =>
             url == CheckInUrl || url == FbDataUrl || url == AnalyticsUrl || url == PuzzleUrl || url == RedeemUrl;
@@ -34,6 +37,8 @@ namespace GameServer
         public static string Answer(string url, byte[] postData)
         {
             Dictionary<string, string> form = ParseForm(postData);
+            if (!loaded)
+                Load();
             switch (url)
             {
                 case CheckInUrl: return CheckIn(form);
@@ -45,7 +50,7 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>Forgets everything the server was told.</summary>
+        /// <summary>Forgets everything the server was told; the next request reads the SERVER_STATE_FILE again.</summary>
         public static void Reset()
         {
             deviceAids.Clear();
@@ -54,6 +59,54 @@ namespace GameServer
             lastPuzzleId = 0;
             PuzzlePasses.Clear();
             Events.Clear();
+            loaded = false;
+        }
+
+        /// <summary>Reads the state kept in the SERVER_STATE_FILE, when the setting names a file that exists.</summary>
+        static void Load()
+        {
+            loaded = true;
+            string file = Environment.GetEnvironmentVariable("SERVER_STATE_FILE");
+            JSONNode state = string.IsNullOrEmpty(file) || !File.Exists(file) ? null : JSONNode.Parse(File.ReadAllText(file));
+            if (state == null)
+                return;
+            foreach (string device in state["deviceAids"].Keys)
+                deviceAids[device] = new SortedSet<string>(state["deviceAids"][device].Childs.Select(aid => aid.Value));
+            foreach (string user in state["fbData"].Keys)
+                fbData[user] = state["fbData"][user].Keys.ToDictionary(name => name,
+                    name => (state["fbData"][user][name]["value"].Value, long.Parse(state["fbData"][user][name]["time"].Value)));
+            foreach (string code in state["puzzles"].Keys)
+                puzzles[code] = state["puzzles"][code].Value;
+            lastPuzzleId = state["lastPuzzleId"].AsInt;
+            foreach (string code in state["puzzlePasses"].Keys)
+                PuzzlePasses[code] = state["puzzlePasses"][code].AsInt;
+            Events.AddRange(state["events"].Childs);
+        }
+
+        /// <summary>Writes the state to the SERVER_STATE_FILE, when the setting names one.</summary>
+        static void Save()
+        {
+            string file = Environment.GetEnvironmentVariable("SERVER_STATE_FILE");
+            if (string.IsNullOrEmpty(file))
+                return;
+            JSONNode state = new JSONClass();
+            foreach (var device in deviceAids)
+                foreach (string aid in device.Value)
+                    state["deviceAids"][device.Key].Add(aid);
+            foreach (var user in fbData)
+                foreach (var entry in user.Value)
+                {
+                    state["fbData"][user.Key][entry.Key]["value"] = entry.Value.Value;
+                    state["fbData"][user.Key][entry.Key]["time"] = entry.Value.Time.ToString();
+                }
+            foreach (var puzzle in puzzles)
+                state["puzzles"][puzzle.Key] = puzzle.Value;
+            state["lastPuzzleId"].AsInt = lastPuzzleId;
+            foreach (var passes in PuzzlePasses)
+                state["puzzlePasses"][passes.Key].AsInt = passes.Value;
+            foreach (JSONNode e in Events)
+                state["events"].Add(e);
+            File.WriteAllText(file, state.ToString());
         }
 
         static Dictionary<string, string> ParseForm(byte[] postData)
@@ -79,8 +132,8 @@ namespace GameServer
             string device = form.GetValueOrDefault("d", "");
             if (!deviceAids.TryGetValue(device, out SortedSet<string> aids))
                 deviceAids[device] = aids = new SortedSet<string>();
-            if (!string.IsNullOrEmpty(form.GetValueOrDefault("a")))
-                aids.Add(form["a"]);
+            if (!string.IsNullOrEmpty(form.GetValueOrDefault("a")) && aids.Add(form["a"]))
+                Save();
             JSONNode reply = new JSONClass();
             reply["aids"] = string.Join(",", aids);
             string file = Environment.GetEnvironmentVariable("CHECKIN_FILE");
@@ -108,6 +161,7 @@ namespace GameServer
                     continue;
                 values[name] = (value, Now());
             }
+            Save();
             JSONNode reply = new JSONClass();
             reply["result"].AsInt = 1;
             return reply.ToString();
@@ -146,7 +200,10 @@ namespace GameServer
         {
             JSONNode events = JSONNode.Parse(form.GetValueOrDefault("events", ""));
             if (events != null)
+            {
                 Events.AddRange(events.Childs);
+                Save();
+            }
             JSONNode reply = new JSONClass();
             reply["result"].AsInt = 1;
             return reply.ToString();
@@ -170,6 +227,7 @@ namespace GameServer
                 string code = PuzzleCode(++lastPuzzleId);
                 puzzles[code] = JSONNode.Parse(create)["puzzle"].Value;
                 reply["puzzle_id"] = code;
+                Save();
             }
             else if (form.TryGetValue("fetchpuzzle", out string fetch))
             {
@@ -187,6 +245,7 @@ namespace GameServer
                 if (puzzles.ContainsKey(code))
                 {
                     PuzzlePasses[code] = PuzzlePasses.GetValueOrDefault(code) + 1;
+                    Save();
                     reply["result"].AsInt = 1;
                 }
                 else

@@ -78,6 +78,27 @@ public class OnlineTests
     }
 
     [Fact]
+    public void APuzzleKeptInTheServerStateFileIsFetchedInALaterRun()
+    {
+        string state = Path.Combine(Harness.Fresh(), "server.json");
+        try {
+            Environment.SetEnvironmentVariable("SERVER_STATE_FILE", state);
+            Harness.StartGame();
+            string id = null;
+            AY_Puzzle.CreatePuzzle("{\"queue\":\"UPOG\",\"words\":[\"GO\",\"UP\"]}", created => id = created);
+            Harness.Frames(2);
+            // a new process: the server forgets, and its next request reads the file
+            Harness.StartGame();
+            string fetched = null;
+            AY_Puzzle.FetchPuzzle(id, (ret, puzzle) => fetched = ret == 0 ? puzzle : "failed " + ret);
+            Harness.Frames(2);
+            Assert.Equal("{\"queue\":\"UPOG\",\"words\":[\"GO\",\"UP\"]}", fetched);
+        } finally {
+            Environment.SetEnvironmentVariable("SERVER_STATE_FILE", null);
+        }
+    }
+
+    [Fact]
     public void TheLeaderboardRanksTheSignedInUserAmongFriendsWithALevel()
     {
         try {
