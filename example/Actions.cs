@@ -108,10 +108,10 @@ public static class Actions
         return "tapped " + button + " on " + view.name;
     }
 
-    // The buttons that the view shows: its actions' buttons and its button objects that a finger reaches.
+    // The buttons that the view shows: its actions' buttons and its button and toggle objects that a finger reaches.
     public static IEnumerable<string> Shown(AY_UIView view)
     {
-        IEnumerable<string> objects = view.GetComponentsInChildren<Button>().Where(b => b.GetComponentInParent<AY_UIView>() == view).Select(b => b.name);
+        IEnumerable<string> objects = view.GetComponentsInChildren<Selectable>().Where(b => (b is Button || b is AY_Toggle) && b.GetComponentInParent<AY_UIView>() == view).Select(b => b.name);
         return Buttons(view).Keys.Concat(objects).Distinct().Where(b => b != "btn_AndroidBack" && Reach(Object(view, b) ?? view.transform, b) == null);
     }
 

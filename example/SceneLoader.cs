@@ -71,6 +71,10 @@ public static class SceneLoader
         Button(setting.RedeemBtn, "btn_Redeem");
         Button(setting.LogoutBtn, "btn_Logout");
         Button(setting.CheatBtn, "btn_CheatDialog");
+        Button(Resources.Load<GameObject>("Prefabs/Screens/HomeScreen").GetComponent<HomeScreen>().btnDaily, "btn_DailyLevel");
+        MoreHintDialog moreHint = Resources.Load<GameObject>("Prefabs/Dialogs/MoreHintDialog").GetComponent<MoreHintDialog>();
+        Button(moreHint.FBSharebtn, "btn_ShareF");
+        Button(moreHint.TwitterSharebtn, "btn_ShareT");
 
         // the won level's dialog counts its score up as it enters: its view animation plays ScoreIncAnim on the score text,
         // and the view manager's effect settings name that animation as the dialog's enter animation
@@ -102,17 +106,25 @@ public static class SceneLoader
         picture.CPImage = create.CPImage;
         picture.CPFontSize = create.CPFontSize;
 
-        // the leaderboard's and the invitation's rows
+        // the leaderboard's and the invitation's rows, and the invite button, shown once a friend is selected
         Resources.Load<GameObject>("Prefabs/Screens/LeaderBoardScreen").GetComponent<LeaderBoardScreen>().LBPrefab = Resources.Load<GameObject>("U_LBPrefab");
-        Resources.Load<GameObject>("Prefabs/Dialogs/InviteDialog").GetComponent<InviteDialog>().InvitePrefab = Resources.Load<GameObject>("U_InvitePrefab");
+        InviteDialog invite = Resources.Load<GameObject>("Prefabs/Dialogs/InviteDialog").GetComponent<InviteDialog>();
+        invite.InvitePrefab = Resources.Load<GameObject>("U_InvitePrefab");
+        Button(invite.Invitebtn, "btn_DoInvite");
 
-        // the rating stars; the questionnaire's three questions of three answers each and its progress bar
+        // the rating stars; the questionnaire's steps: its start button, three questions of three answers each, its
+        // progress bar, which takes no tap, and its rate button, each step with its texts
         GameObject rate = Resources.Load<GameObject>("Prefabs/Dialogs/RateDialog");
         rate.GetComponent<RateDialog>().RateStar = Enumerable.Range(1, 5).Select(i => Child(rate, "Star" + i).AddComponent<Image>()).ToArray();
         QuestionnaireDialog qu = Resources.Load<GameObject>("Prefabs/Dialogs/QuestionnaireDialog").GetComponent<QuestionnaireDialog>();
         GameObject questions = Part(qu, "m_QuestionObject");
         Set(qu, "m_QuestionItems", Enumerable.Range(1, 3).Select(i => Toggles(Child(questions, "Question" + i), 3).gameObject).ToArray());
-        Toggles(Part(qu, "m_Bar"), 4);
+        foreach (AY_Toggle mark in Toggles(Part(qu, "m_Bar"), 4).GetComponentsInChildren<AY_Toggle>(true))
+            mark.interactable = false;
+        Button(Child(Part(qu, "m_StartObject"), "StartBtn"), "StartBtn");
+        Button(Child(Part(qu, "m_RateObject"), "RateBtn"), "RateBtn");
+        foreach (var (step, texts) in new[] { ("m_StartObject", "m_StartTitleText m_StartHintText"), ("m_QuestionObject", "m_QuestionTitleText"), ("m_RateObject", "m_RateTitleText m_RateInfoText m_RateHintText") })
+            foreach (string text in texts.Split(' ')) Part(qu, text).transform.SetParent(Part(qu, step).transform);
 
         // the shop's price labels, one per product, named after it
         ShopDialog shop = Resources.Load<GameObject>("Prefabs/Dialogs/ShopDialog").GetComponent<ShopDialog>();

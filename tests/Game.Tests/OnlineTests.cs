@@ -122,9 +122,10 @@ public class OnlineTests
     }
 
     [Fact]
-    public void InvitingFriendsSendsTheRequestAndSaysSo()
+    public void InvitingFriendsNeedsOneSelectedThenSendsTheRequestAndSaysSo()
     {
         try {
+            Environment.SetEnvironmentVariable("FB_INVITABLE_FRIENDS", "301:Dan;302:Eve");
             AY_ViewManager views = StartSignedIn("100", "Me", "200:Ann");
             Actions.Tap(views.GetCurrScreen(), "btn_Setting");
             Harness.Frames(40);
@@ -133,11 +134,15 @@ public class OnlineTests
             Assert.Equal("InviteDialog", views.GetCurrScreenOrDialogName());
             InviteDialog invite = Harness.Dialog<InviteDialog>("InviteDialog");
 
+            Assert.Equal("btn_DoInvite is not shown", Actions.Tap(invite, "btn_DoInvite"));
+            Actions.Tap(invite, "Trigger");
+            Harness.Frames(20);
             Actions.Tap(invite, "btn_DoInvite");
             Harness.Frames(20);
             Assert.Equal(new[] { "Invitations sent!" }, Harness.Messages());
             Assert.Equal("SettingScreen", views.GetCurrScreenOrDialogName());
         } finally {
+            Environment.SetEnvironmentVariable("FB_INVITABLE_FRIENDS", null);
             SignOut();
         }
     }

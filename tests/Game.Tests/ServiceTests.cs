@@ -108,19 +108,20 @@ public class ServiceTests
         Assert.Equal("Answer a few questions and get 7 free hints.", Field<UnityEngine.UI.Text>(qu, "m_StartHintText").text);
         int hints = HintMgr.hintCount;
 
+        Assert.Equal("RateBtn is not shown", Actions.Tap(qu, "RateBtn"));
         Actions.Tap(qu, "StartBtn");
-        Harness.Frames(2);
-        GameObject[] questions = Field<GameObject[]>(qu, "m_QuestionItems");
-        for (int i = 0; i < questions.Length; i++) {
-            Assert.True(questions[i].activeInHierarchy);
+        Harness.Frames(10);
+        for (int i = 1; i <= 3; i++) {
+            Assert.Equal(new[] { "btn_CloseDialog", "Question" + i + "_0", "Question" + i + "_1", "Question" + i + "_2" }, Actions.Shown(qu));
             Assert.False(AY_Data.GetBool("apprecorder", "QuCmpl", false));
-            Click(questions[i].transform.GetChild(1).gameObject);
+            Actions.Tap(qu, "Question" + i + "_1");
             Harness.Frames(10);
         }
         Assert.Equal(hints + 7, HintMgr.hintCount);
         Assert.True(AY_Data.GetBool("apprecorder", "QuCmpl", false));
         Assert.True(Field<GameObject>(qu, "m_RateObject").activeInHierarchy);
         Assert.Equal("Thank you!", Field<UnityEngine.UI.Text>(qu, "m_RateTitleText").text);
+        Assert.Equal("StartBtn is not shown", Actions.Tap(qu, "StartBtn"));
 
         Actions.Tap(qu, "RateBtn");
         Harness.Frames(20);
