@@ -123,8 +123,9 @@ public static class SceneLoader
             mark.interactable = false;
         Button(Child(Part(qu, "m_StartObject"), "StartBtn"), "StartBtn");
         Button(Child(Part(qu, "m_RateObject"), "RateBtn"), "RateBtn");
-        foreach (var (step, texts) in new[] { ("m_StartObject", "m_StartTitleText m_StartHintText"), ("m_QuestionObject", "m_QuestionTitleText"), ("m_RateObject", "m_RateTitleText m_RateInfoText m_RateHintText") })
-            foreach (string text in texts.Split(' ')) Part(qu, text).transform.SetParent(Part(qu, step).transform);
+        foreach (var (step, texts) in new[] { ("m_StartObject", new[] { "m_StartTitleText", "m_StartHintText" }), ("m_QuestionObject", new[] { "m_QuestionTitleText" }),
+                ("m_RateObject", new[] { "m_RateTitleText", "m_RateInfoText", "m_RateHintText" }) })
+            foreach (string text in texts) Part(qu, text).transform.SetParent(Part(qu, step).transform);
 
         // the shop's price labels, one per product, named after it
         ShopDialog shop = Resources.Load<GameObject>("Prefabs/Dialogs/ShopDialog").GetComponent<ShopDialog>();

@@ -8,7 +8,6 @@ using SimpleJSON;
 using SYVORIX;
 using SYVORIX.UIFrame;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class ServiceTests
@@ -27,7 +26,7 @@ public class ServiceTests
             Assert.True(settings.SoundToggle.isOn);
             Assert.Equal("SOUND ON", settings.SoundText.text);
 
-            Click(settings.SoundToggle.gameObject);
+            Actions.Tap(settings, "SoundToggle");
             Assert.True(AY_AudioMgr.soundMute);
             Assert.Equal("SOUND OFF", settings.SoundText.text);
 
@@ -37,7 +36,7 @@ public class ServiceTests
             Assert.False(settings.SoundToggle.isOn);
             Assert.Equal("SOUND OFF", settings.SoundText.text);
 
-            Click(settings.SoundToggle.gameObject);
+            Actions.Tap(settings, "SoundToggle");
             Assert.False(AY_AudioMgr.soundMute);
             Assert.Equal("SOUND ON", settings.SoundText.text);
             Assert.False(AY_Data.GetBool("sys", "sound_mute", true));
@@ -311,11 +310,6 @@ public class ServiceTests
     {
         Harness.Go(views, "btn_Setting", "SettingScreen");
         return Harness.Screen<SettingScreen>();
-    }
-
-    static void Click(GameObject target)
-    {
-        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
     static void NextPack(AY_ViewManager views)
