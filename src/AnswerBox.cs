@@ -108,6 +108,7 @@ public class AnswerBox : MonoBehaviour, ILayoutElement , ILayoutIgnorer
 	{
 		state = 1;
 		HintedImage.gameObject.SetActive (true);
+		HintedImage.enabled = true;
 
 		Character.enabled = true;
 		Character.color = style.hintedTextColor;

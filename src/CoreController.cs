@@ -1194,6 +1194,8 @@ public class CoreController : MonoBehaviour {
                 }
             }
         }
+        // The answers are still the last level's until CreateMap.
+        answerInfos.Clear();
         SaveRecordInfo();
     }
 

@@ -59,6 +59,9 @@ public class FBHelper {
                         callback(success);
                     }
                 }
+                else if (callback != null) {
+                    callback(false);
+                }
             });
         }
     }

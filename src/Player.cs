@@ -584,6 +584,8 @@ public class Player {
 						});
 				} else {
 						GetLocalRecoder ();
+						if (callback != null)
+								callback (true);
 				}
 		}
 

@@ -37,6 +37,9 @@ public class PromptBar : MonoBehaviour
 
     public bool Open()
     {
+        // A close or auto close still waiting would hide the bar just opened.
+        StopAllCoroutines();
+        coroutine = null;
         gameObject.SetActive( true );
         origPos = gameObject.transform.localPosition;
         gameObject.transform.localPosition = new Vector2( origPos.x + m_MoveFrom.x, origPos.y + m_MoveFrom.y );
@@ -67,6 +70,7 @@ public class PromptBar : MonoBehaviour
         if (coroutine != null)
         {
             StopCoroutine( coroutine );
+            coroutine = null;
         }
         gameObject.transform.localPosition = origPos;
         gameObject.SetActive( false );

@@ -17,7 +17,7 @@ public class RectTweenHelper
     {
         if (type == RectTweenType.LocalScale)
         {
-            ScaleTween(tran,to, easetype, time);
+            ScaleTween(tran,to, easetype, time, delay, oncomplete_callback, oncomplete_target);
             return;
         }
 
@@ -68,7 +68,7 @@ public class RectTweenHelper
     {
         if (type == RectTweenType.LocalScale)
         {
-            ScaleTween(tran, is_x, to, easetype, time);
+            ScaleTween(tran, is_x, to, easetype, time, delay, oncomplete_callback, oncomplete_target);
             return;
         }
 
@@ -114,27 +114,39 @@ public class RectTweenHelper
         AY_Tween.ValueTo(tran.gameObject, configuration);
     }
 
-    private static void ScaleTween(RectTransform tran, Vector2 to, AY_Tween.EaseType easetype = AY_Tween.EaseType.linear, float time=-1)
+    private static void ScaleTween(RectTransform tran, Vector2 to, AY_Tween.EaseType easetype = AY_Tween.EaseType.linear, float time=-1, float delay = -1f, string oncomplete_callback = null, GameObject oncomplete_target = null)
     {
         GameUtils.WaitForFramesDo(1, () =>
           {
-              AY_Tween.ScaleTo(tran.gameObject,
+              Hashtable configuration =
               AY_Tween.Hash(
               "easetype", easetype,
                                                               "scale", new Vector3(to.x,to.y, tran.localScale.z),
-                                                              "time", (time >= 0) ? time : default_time
-                                                 ));
+                                                              "time", (time >= 0) ? time : default_time,
+                                                              "delay", delay > 0f ? delay : 0f
+                                                 );
+              if(!string.IsNullOrEmpty(oncomplete_callback))
+                  configuration.Add("oncomplete", oncomplete_callback);
+              if(oncomplete_target != null)
+                  configuration.Add("oncompletetarget", oncomplete_target);
+              AY_Tween.ScaleTo(tran.gameObject, configuration);
           });
        
     }
 
-    private static void ScaleTween(RectTransform tran, bool is_x, float to, AY_Tween.EaseType easetype = AY_Tween.EaseType.linear, float time = -1)
+    private static void ScaleTween(RectTransform tran, bool is_x, float to, AY_Tween.EaseType easetype = AY_Tween.EaseType.linear, float time = -1, float delay = -1f, string oncomplete_callback = null, GameObject oncomplete_target = null)
     {
-        AY_Tween.ScaleTo(tran.gameObject, AY_Tween.Hash(
+        Hashtable configuration = AY_Tween.Hash(
                                                        "easetype", easetype,
                                                        "scale",is_x? new Vector3(to,tran.localScale.y,tran.localScale.z): new Vector3(tran.localScale.x, to, tran.localScale.z),
-                                                       "time", (time >= 0) ? time : default_time
-                                                        ));
+                                                       "time", (time >= 0) ? time : default_time,
+                                                       "delay", delay > 0f ? delay : 0f
+                                                        );
+        if (!string.IsNullOrEmpty(oncomplete_callback))
+            configuration.Add("oncomplete", oncomplete_callback);
+        if (oncomplete_target != null)
+            configuration.Add("oncompletetarget", oncomplete_target);
+        AY_Tween.ScaleTo(tran.gameObject, configuration);
     }
 
     #region update tween value

@@ -19,10 +19,12 @@ public class RotationAnim : MonoBehaviour
     private bool rotating =false;
     private Vector3 currAngle = Vector3.zero;
     private Coroutine nextCoroutine;
+    private bool loopSetting;
 
     void Start()
     {
            currAngle = m_Target.transform.localEulerAngles;
+           loopSetting = m_Loop;
     }
 
 
@@ -95,12 +97,12 @@ public class RotationAnim : MonoBehaviour
 
         if (!rotating)
         {
-            m_Loop = true;
+            m_Loop = loopSetting;
         }
         else
         {
-            yield return new WaitForSeconds(6f / m_Speed + m_LoopInterval);
-            m_Loop = true;
+            yield return new WaitWhile(() => rotating);
+            m_Loop = loopSetting;
         }
     }
 

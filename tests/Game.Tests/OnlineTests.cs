@@ -162,6 +162,9 @@ public class OnlineTests
             Harness.Frames(20);
             Actions.Tap(Harness.Dialog<FBDialog>("FBDialog"), "btn_ConnectFB");
             Harness.Frames(40);
+            Assert.Equal("FBFailedDialog", views.GetCurrScreenOrDialogName());
+            Actions.Tap(Harness.Dialog<FBFailedDialog>("FBFailedDialog"), "btn_CloseDialog");
+            Harness.Frames(20);
             Assert.Equal("SettingScreen", views.GetCurrScreenOrDialogName());
             Assert.False(AY_Facebook.IsConnected());
             Assert.False(settings.LogoutBtn.activeSelf);

@@ -57,6 +57,23 @@ public class PlayTests
     }
 
     [Fact]
+    public void AHintedCellOpenedAndClosedAgainShowsItsHintedBackground()
+    {
+        OpenLevel(1, 1, hints: 1);
+        CoreController core = Actions.Core();
+        Actions.Tap(Harness.Screen<PlayGroundScreen>(), "btn_Hint");
+        Harness.Frames(40);
+        Actions.Swipe(core, "11", "10");
+        Harness.Frames(40);
+        Assert.Equal(2, core.GetAnswerBox(0, 0).state);
+
+        core.Reset(null, false, true);
+        Harness.Frames(5);
+        Assert.Equal(1, core.GetAnswerBox(0, 0).state);
+        Assert.True(core.GetAnswerBox(0, 0).HintedImage.enabled);
+    }
+
+    [Fact]
     public void HintsAreFreeWhenReplayingASolvedLevel()
     {
         string dir = Prepare(3, true, 1);
@@ -117,6 +134,55 @@ public class PlayTests
         Harness.Frames(40);
         Assert.Equal("WNDA/IWHS/NION/RALI", Board(core));
         Assert.False(stuck.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APromptOpenedAgainIsNotHiddenByTheCloseBeforeAndStillClosesByItself()
+    {
+        OpenLevel(1, 1);
+        PromptBar bar = SceneLoader.Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
+        bar.Open();
+        Harness.Frames(10);
+        bar.Close();
+        Harness.Frames(2);
+        bar.Open();
+        Harness.Frames(20);
+        Assert.True(bar.gameObject.activeSelf);
+
+        typeof(PromptBar).GetField("m_AutoClose", Private).SetValue(bar, true);
+        bar.Close();
+        bar.CloseNow();
+        bar.Open();
+        Assert.True(Until(() => !bar.gameObject.activeSelf, 40));
+    }
+
+    [Fact]
+    public void ALetterScaleTweenWaitsItsDelayThenCallsBack()
+    {
+        OpenLevel(1, 1);
+        CharButton letter = Actions.Core().FindCharBtn(0, 0);
+        RectTweenHelper.Tween(letter.GetComponent<RectTransform>(), Vector2.zero, RectTweenType.LocalScale, 0.1f, AY_Tween.EaseType.linear, 1f, "CharacterButtonDisable");
+        Harness.Frames(10);
+        Assert.Equal(1f, letter.transform.localScale.x);
+        Harness.Frames(20);
+        Assert.Equal(0f, letter.transform.localScale.x);
+        Assert.False(letter.Content.activeSelf);
+    }
+
+    [Fact]
+    public void ASoftStopEndsTheReloadButtonsTurnAndKeepsItFromLooping()
+    {
+        OpenLevel(1, 1);
+        GameObject reload = SceneLoader.Part(Harness.Screen<PlayGroundScreen>(), "m_ReloadButton");
+        RotationAnim anim = reload.AddComponent<RotationAnim>();
+        typeof(RotationAnim).GetField("m_Target", Private).SetValue(anim, reload);
+        Harness.Frames(1);
+        anim.StartRotate();
+        Harness.Frames(5);
+        anim.StopRotate(true, false);
+        Harness.Frames(200);
+        Assert.False((bool)typeof(RotationAnim).GetField("rotating", Private).GetValue(anim));
+        Assert.False((bool)typeof(RotationAnim).GetField("m_Loop", Private).GetValue(anim));
     }
 
     [Fact]
@@ -250,6 +316,18 @@ public class PlayTests
         Assert.Equal((true, 3), (solved, used));
         GameApp.player.HintGetLevelUsedCount("hintrecorder", 3, out solved, out used);
         Assert.Equal((false, 0), (solved, used));
+    }
+
+    [Fact]
+    public void ABadRecordOfTheNextLevelIsRebuiltFromThatLevelAlone()
+    {
+        string dir = Prepare(1, true, 0);
+        AY_Data.SetString("hintrecorder", "2", "q_5_0_0_0_0_0");
+        Harness.EnterLevel(dir, 1, 1);
+        CoreController core = Actions.Core();
+        PlayAll(core);
+        Assert.True(Until(() => core.level == 2, 300));
+        Assert.Equal("q_2_2_0_0_0_0", AY_Data.GetString("hintrecorder", "2", "n"));
     }
 
     [Fact]

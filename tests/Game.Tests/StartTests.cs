@@ -17,6 +17,15 @@ public class StartTests
     }
 
     [Fact]
+    public void LoadingTheLocalRecordAnswersItsCaller()
+    {
+        Harness.StartGame();
+        bool? loaded = null;
+        GameApp.player.InitData(false, ok => loaded = ok);
+        Assert.True(loaded);
+    }
+
+    [Fact]
     public void ThePlayersActionLinesOpenLevelOneAndWinIt()
     {
         AY_ViewManager views = Harness.StartGame();
