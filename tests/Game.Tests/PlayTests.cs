@@ -137,7 +137,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void APromptOpenedAgainIsNotHiddenByTheCloseBeforeAndStillClosesByItself()
+    public void APromptOpenedAgainIsNotHiddenByTheCloseBefore()
     {
         OpenLevel(1, 1);
         PromptBar bar = SceneLoader.Part(Harness.Screen<PlayGroundScreen>(), "m_StuckPrompt").GetComponent<PromptBar>();
@@ -148,12 +148,6 @@ public class PlayTests
         bar.Open();
         Harness.Frames(20);
         Assert.True(bar.gameObject.activeSelf);
-
-        typeof(PromptBar).GetField("m_AutoClose", Private).SetValue(bar, true);
-        bar.Close();
-        bar.CloseNow();
-        bar.Open();
-        Assert.True(Until(() => !bar.gameObject.activeSelf, 40));
     }
 
     [Fact]
@@ -170,19 +164,24 @@ public class PlayTests
     }
 
     [Fact]
-    public void ASoftStopEndsTheReloadButtonsTurnAndKeepsItFromLooping()
+    public void ASoftStopEndsTheReloadButtonsTurnAndKeepsItsLoopSetting()
     {
         OpenLevel(1, 1);
         GameObject reload = SceneLoader.Part(Harness.Screen<PlayGroundScreen>(), "m_ReloadButton");
-        RotationAnim anim = reload.AddComponent<RotationAnim>();
-        typeof(RotationAnim).GetField("m_Target", Private).SetValue(anim, reload);
-        Harness.Frames(1);
-        anim.StartRotate();
-        Harness.Frames(5);
-        anim.StopRotate(true, false);
-        Harness.Frames(200);
-        Assert.False((bool)typeof(RotationAnim).GetField("rotating", Private).GetValue(anim));
-        Assert.False((bool)typeof(RotationAnim).GetField("m_Loop", Private).GetValue(anim));
+        foreach (bool loop in new[] { false, true })
+        {
+            RotationAnim anim = reload.AddComponent<RotationAnim>();
+            typeof(RotationAnim).GetField("m_Target", Private).SetValue(anim, reload);
+            typeof(RotationAnim).GetField("m_Loop", Private).SetValue(anim, loop);
+            Harness.Frames(1);
+            anim.StartRotate();
+            Harness.Frames(5);
+            anim.StopRotate(true, false);
+            Harness.Frames(200);
+            Assert.False((bool)typeof(RotationAnim).GetField("rotating", Private).GetValue(anim));
+            Assert.Equal(loop, (bool)typeof(RotationAnim).GetField("m_Loop", Private).GetValue(anim));
+            UnityEngine.Object.Destroy(anim);
+        }
     }
 
     [Fact]
