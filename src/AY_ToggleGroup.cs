@@ -65,7 +65,9 @@ public class AY_ToggleGroup : MonoBehaviour
             }
         }
 
-        m_Toggles[newIdx].isOn = true;
+        if (newIdx >= 0) {
+            m_Toggles[newIdx].isOn = true;
+        }
         m_SelectedIndex = newIdx;
 
         onValueChanged.Invoke(newIdx);

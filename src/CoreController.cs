@@ -1467,8 +1467,11 @@ public class CoreController : MonoBehaviour {
             !IsSolved()) {
             List<int> indices = new List<int>();
             GetUnrevealedAnswerIndices(ref indices);
-            int idx = indices[0];
-            simulateCoroutine = StartCoroutine(PlayGestureAnim(tutorialSln[idx], true));
+            // found again on the board as it is now: the word solved may not be the one the guide showed
+            m_solutionIndex = 0;
+            if (LevelFactory.GetSimpleLevelSolutionEntrance(ref tutorialSln, indices.ConvertAll(i => levelInfo.words[i]).ToArray(), map, levelInfo.mapSize)) {
+                simulateCoroutine = StartCoroutine(PlayGestureAnim(tutorialSln[0], true));
+            }
         }
     }
 

@@ -635,7 +635,7 @@ public class Player {
 
 
 				AY_Api.GetFBData (friends, categs, delegate(string JsnString) {
-						if (JsnString == null) {
+						if (string.IsNullOrEmpty (JsnString)) {
 								if (callback != null)
 										callback (false, default(T));          
 						} else {

@@ -43,7 +43,7 @@ public class ScreenshotCapturer : MonoBehaviour
         // move to canvas
         var captureGo = target;
         // With instantiateTarget the clone is captured and the original is left in place; the
-        // restore step below only runs for the original.
+        // restore step below puts the original back, or destroys the clone.
         if (instantiateTarget)
         {
             captureGo = Instantiate(target);
@@ -94,6 +94,10 @@ public class ScreenshotCapturer : MonoBehaviour
             captureGo.transform.localPosition = beforePos;
             captureGo.transform.localScale = beforeScale;
             captureGo.SetActive(beforeActive);
+        }
+        else
+        {
+            Destroy(captureGo);
         }
 
         // exec callback

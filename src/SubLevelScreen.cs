@@ -103,6 +103,7 @@ public class SubLevelScreen : AY_ScreenView {
         }
         else
         {
+            thumbnailsCached = false;
             CacheThumbnails(startInitGridView);
         }
     }

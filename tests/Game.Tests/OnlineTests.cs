@@ -42,6 +42,17 @@ public class OnlineTests
     }
 
     [Fact]
+    public void ACaptureOfACopyLeavesNoCopyOnTheCaptureCanvas()
+    {
+        Harness.StartGame();
+        Texture2D shot = null;
+        ScreenshotCapturer.instance.CaptureGameObject(new GameObject("Picture"), new Vector2(64, 32), true, t => shot = t);
+        Harness.Frames(5);
+        Assert.Equal(64, shot.width);
+        Assert.Equal(0, ScreenshotCapturer.instance.transform.Find("Canvas").childCount);
+    }
+
+    [Fact]
     public void AFriendsPuzzleIsFetchedByItsCodePlayedAndCountedAsPassed()
     {
         string dir = Harness.Fresh();

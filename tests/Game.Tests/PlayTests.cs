@@ -100,6 +100,23 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheSolutionsGuideShowsTheNextWordWhereItIsAfterAnotherWordIsTaken()
+    {
+        string dir = Prepare(1, true, 1);
+        AY_Data.SetString("hintrecorder", "1", "q_2_2_0_0_0_0");
+        Harness.EnterLevel(dir, 1, 1);
+        CoreController core = Actions.Core();
+        UseSolution(Harness.Screen<PlayGroundScreen>());
+        Assert.True(core.inSolution);
+
+        Actions.Swipe(core, "00", "01");
+        Harness.Frames(40);
+        Assert.Equal("OG/--", Board(core));
+        var hand = (RectTransform)typeof(CoreController).GetField("guideHand", Private).GetValue(core);
+        Assert.True(Until(() => hand.localPosition == core.FindCharBtn(0, 1).transform.localPosition, 200));
+    }
+
+    [Fact]
     public void AStuckBoardIsSeenAndReloadRebuildsIt()
     {
         AY_ViewManager views = OpenLevel(3, 2, reached: 8);

@@ -129,6 +129,18 @@ public class ServiceTests
     }
 
     [Fact]
+    public void TheQuestionnairesBarCanBeLeftWithNoMark()
+    {
+        Harness.StartGame();
+        QuestionnaireDialog qu = Resources.Load<GameObject>("Prefabs/Dialogs/QuestionnaireDialog").GetComponent<QuestionnaireDialog>();
+        AY_ToggleGroup bar = Object.Instantiate(SceneLoader.Part(qu, "m_Bar")).GetComponent<AY_ToggleGroup>();
+        bar.SelectedIndex = 1;
+        bar.SelectedIndex = -1;
+        Assert.Equal(-1, bar.SelectedIndex);
+        Assert.DoesNotContain(bar.GetComponentsInChildren<AY_Toggle>(true), t => t.isOn);
+    }
+
+    [Fact]
     public void HelpOpensFromThePlayGroundAndLeadsToHowToPlay()
     {
         AY_ViewManager views = PlayLevel(Harness.Fresh(), 1, 1);
