@@ -33,7 +33,7 @@ public class AY_Notification_Test : MonoBehaviour
             if (min >= 60)
             {
                 hour++;
-                min = 1;
+                min = 0;
             }
             AY_Notification.AddNotification(subTitle, body, title, body, interval, repeatDays, hour, min, false, sourceData);
         }
@@ -51,7 +51,7 @@ public class AY_Notification_Test : MonoBehaviour
             if (min >= 60)
             {
                 hour++;
-                min = 1;
+                min = 0;
             }
             AY_Notification.AddNotification(subTitle, body, title, body, interval, repeatDays, hour, min, true, sorceData);
         }

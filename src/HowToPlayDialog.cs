@@ -32,6 +32,9 @@ public class HowToPlayDialog : AY_DialogView
 		} else if (scroller.GetCurrIndex() >= scroller.GetItemCount() - 1) {
 			m_PrevBtn.interactable = true;
 			m_NextBtn.interactable = false;
+		} else {
+			m_PrevBtn.interactable = true;
+			m_NextBtn.interactable = true;
 		}
 	}
 
