@@ -32,7 +32,7 @@ public class AY_Notification_Test : MonoBehaviour
             string sourceData = "daily_puzzle";
             if (min >= 60)
             {
-                hour++;
+                hour = (hour + 1) % 24;
                 min = 1;
             }
             AY_Notification.AddNotification(subTitle, body, title, body, interval, repeatDays, hour, min, false, sourceData);
@@ -50,7 +50,7 @@ public class AY_Notification_Test : MonoBehaviour
             string sorceData = "normal_puzzle";
             if (min >= 60)
             {
-                hour++;
+                hour = (hour + 1) % 24;
                 min = 1;
             }
             AY_Notification.AddNotification(subTitle, body, title, body, interval, repeatDays, hour, min, true, sorceData);

@@ -50,6 +50,7 @@ public class BundleTextureLoader : MonoBehaviour
         entityDict[filePath].Add(entity);
 
         AssetBundle assetBundle;
+        bool loading = !bundleDict.ContainsKey(filePath);
         if (bundleDict.ContainsKey(filePath))
         {
             assetBundle = bundleDict[filePath];
@@ -60,6 +61,7 @@ public class BundleTextureLoader : MonoBehaviour
             bundleDict.Add(filePath, null);
             yield return www;
             assetBundle = www.assetBundle;
+            www.Dispose();
             bundleDict[filePath] = assetBundle;
         }
         else
@@ -88,6 +90,11 @@ public class BundleTextureLoader : MonoBehaviour
             entityDict.Remove(filePath);
             bundleDict.Remove(filePath);
             assetBundle.Unload(false);
+        }
+        else if (loading)
+        {
+            entityDict.Remove(filePath);
+            bundleDict.Remove(filePath);
         }
     }
 

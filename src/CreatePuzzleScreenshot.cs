@@ -116,6 +116,7 @@ public class CreatePuzzleScreenshot : MonoBehaviour
         RenderTexture.active = currentRT;
 
         var Bytes = Image.EncodeToPNG();
+        Destroy(Image);
         // The file name never changes, so each capture overwrites the previous one.
         path = Path.Combine(AY_File.GetInternalStoragePath(), "images/" + this.PicName);
 

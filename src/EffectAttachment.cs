@@ -62,6 +62,7 @@ public class EffectAttachment : MonoBehaviour, SYVORIX.UIFrame.IAY_ViewAttachmen
 
 	void OnViewExitBegin ()
 	{
+		StopAllCoroutines ();
 		foreach (ISimpleEffect effect in m_OnEnterEffects) {
 			effect.StopEffect ();
 		}

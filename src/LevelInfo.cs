@@ -196,7 +196,7 @@ public class LevelInfo
 		jsn ["queue"] = queue;
 
 		// 词
-		for (int i = 0; i < words.Length; i ++) {
+		for (int i = 0; words != null && i < words.Length; i ++) {
 			jsn ["words"] [i] = words [i];
 		}
 

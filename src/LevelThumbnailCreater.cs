@@ -92,8 +92,8 @@ public class LevelThumbnailCreater : MonoBehaviour
     private Vector2 CalcCellSize( int mapSize )
     {
         int idx = GetMapSizeIndex( mapSize );
-        // With grid 194, spacing 3 and mapSize 2: (194 - (3 * 2 - 1)) / 2 = 94.5 per side.
-        return new Vector2( (m_GridSize.x - (m_Spacing[idx].x * mapSize - 1f)) / mapSize, (m_GridSize.y - (m_Spacing[idx].y * mapSize - 1f)) / mapSize );
+        // With grid 194, spacing 3 and mapSize 2: (194 - 3 * (2 - 1)) / 2 = 95.5 per side.
+        return new Vector2( (m_GridSize.x - m_Spacing[idx].x * (mapSize - 1f)) / mapSize, (m_GridSize.y - m_Spacing[idx].y * (mapSize - 1f)) / mapSize );
     }
 
     /// <summary>

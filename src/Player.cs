@@ -562,7 +562,7 @@ public class Player {
 														callback (false);
 										} else {
 												JSONNode recordJson = JSONNode.Parse (JsnString);
-												remoteRecoder.Level = recordJson ["response"] [AY_Facebook.me.fbId] [RecordKey.Level].AsInt;
+												remoteRecoder.Level = recordJson ["response"] [AY_Facebook.me.fbId] [RecordKey.Level].AsInt + 1;
 												if (callback != null)
 														callback (true);
 										}

@@ -1,5 +1,5 @@
 /*
- * Animates a pop-up prompt bar. Open slides it in from an offset of its current local position
+ * Animates a pop-up prompt bar. Open slides it in from an offset of its local position when hidden
  * while fading a CanvasGroup from 0 to 1. With auto close on, it schedules a close after a delay
  * once that fade finishes. Close fades the bar out and, after a fixed wait, puts it back at its
  * stored position and deactivates it. CloseNow does the same at once and stops a pending close.
@@ -19,7 +19,7 @@ public class PromptBar : MonoBehaviour
 
     private Coroutine coroutine;
     /// <summary>
-    /// Captured on each Open and restored by both closing paths.
+    /// Captured on each Open of a hidden bar and restored by both closing paths.
     /// </summary>
     private Vector2 origPos;
 
@@ -37,8 +37,11 @@ public class PromptBar : MonoBehaviour
 
     public bool Open()
     {
+        if (!gameObject.activeSelf)
+        {
+            origPos = gameObject.transform.localPosition;
+        }
         gameObject.SetActive( true );
-        origPos = gameObject.transform.localPosition;
         gameObject.transform.localPosition = new Vector2( origPos.x + m_MoveFrom.x, origPos.y + m_MoveFrom.y );
         AY_Tween.MoveTo( gameObject, AY_Tween.Hash( "x", origPos.x, "y", origPos.y, "time", m_OpenDuration, "islocal", true, "easetype", AY_Tween.EaseType.easeOutSine ) );
         var canvasGroup = gameObject.GetComponent<CanvasGroup>();

@@ -22,6 +22,8 @@ public class ShareHelper
 												if (callback != null) {
 														callback (true, true);
 												}
+										} else if (callback != null) {
+												callback (false, false);
 										}
 								});
 						} else {
@@ -38,6 +40,8 @@ public class ShareHelper
 												if (callback != null) {
 														callback (true, true);
 												}
+										} else if (callback != null) {
+												callback (false, false);
 										}
 								});
 						} else {

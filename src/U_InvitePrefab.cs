@@ -37,6 +37,7 @@ public class U_InvitePrefab : MonoBehaviour {
         SetActive(temp, true);
         temp.aFriend = aFriend;
         SetName(temp);
+        temp.StopAllCoroutines();
         temp.StartCoroutine(SetPic(temp));
         U_InviteToggle.SetSelected(temp.selectToggle, false);
     }
@@ -67,7 +68,8 @@ public class U_InvitePrefab : MonoBehaviour {
             yield return new WaitForSeconds(1);
         }
 
-        Rect textureRect = new Rect(0, 0, picWWW.texture.width, picWWW.texture.width);
-        temp.pic.sprite = Sprite.Create(picWWW.texture, textureRect, new Vector2(0.5f, 0.5f));
+        Texture2D texture = picWWW.texture;
+        Rect textureRect = new Rect(0, 0, texture.width, texture.height);
+        temp.pic.sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f));
     }
 }

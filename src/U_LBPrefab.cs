@@ -84,8 +84,9 @@ public class U_LBPrefab : MonoBehaviour
 			yield return new WaitForSeconds(1);
 		}
 
-		Rect textureRect = new Rect(0, 0, picWWW.texture.width, picWWW.texture.width);
-		temp.pic.sprite = Sprite.Create(picWWW.texture, textureRect, new Vector2(0.5f, 0.5f));
+		Texture2D texture = picWWW.texture;
+		Rect textureRect = new Rect(0, 0, texture.width, texture.height);
+		temp.pic.sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f));
 		// On a failed download, the placeholder sprite replaces the one just built from the
 		// response.
 		if (!string.IsNullOrEmpty(picWWW.error))
