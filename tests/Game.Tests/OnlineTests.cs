@@ -42,6 +42,14 @@ public class OnlineTests
     }
 
     [Fact]
+    public void SharingATextureSavesItsPictureForTheShare()
+    {
+        Harness.StartGame();
+        AY_Share.ShareWithTexture("Puzzle", "Try it", "http://share-page.example", new Texture2D(8, 8));
+        Assert.Single(Directory.GetFiles(Path.Combine(AY_File.GetInternalStoragePath(), "images"), "share_image_*.png"));
+    }
+
+    [Fact]
     public void AFriendsPuzzleIsFetchedByItsCodePlayedAndCountedAsPassed()
     {
         string dir = Harness.Fresh();
@@ -188,6 +196,18 @@ public class OnlineTests
         } finally {
             SignOut();
         }
+    }
+
+    [Fact]
+    public void FacebookCallsAnswerWhenNoOneIsSignedInOrNoFriendIsChosen()
+    {
+        SignOut();
+        Harness.StartGame();
+        bool? initialized = null, sent = null;
+        AY_Facebook.Init(ok => initialized = ok);
+        AY_Facebook.SendObject("Gift", "A hint for you", new List<string>(), null, ok => sent = ok);
+        Assert.False(initialized);
+        Assert.False(sent);
     }
 
     [Fact]

@@ -1,9 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using RalbeVex.Private;
 using RalbeVex.Public;
+using GoogleMobileAds.Api;
 using SimpleJSON;
 using SYVORIX;
 using SYVORIX.UIFrame;
@@ -194,6 +196,25 @@ public class ServiceTests
     }
 
     [Fact]
+    public void ARewardWithADecimalAmountIsSettledInALocaleWithDecimalCommas()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try {
+            string dir = Harness.Fresh();
+            AY_Data.SetString("appparams", "ad_applovin_id", "key");
+            Harness.StartGame(dir);
+            int? result = null;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            AY_AppLovin.instance.ShowRewardAd(ret => result = ret, "test");
+            GameObject.Find("AY_AppLovinListener").SendMessage("onAppLovinEventReceived", "REWARDAPPROVEDINFO|2.5|coins");
+            Harness.Frames(20);
+            Assert.Equal(0, result);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void TheBannerFollowsEachScreensMode()
     {
         AY_ViewManager views = Harness.StartGame();
@@ -214,6 +235,21 @@ public class ServiceTests
     }
 
     [Fact]
+    public void ABannerThatFailsToLoadIsRequestedAgainAtTheNextShow()
+    {
+        Harness.StartGame();
+        AY_AdMob admob = AY_AdMob.instance;
+        admob.ShowBanner("test", true);
+        typeof(AY_AdMob).GetMethod("HandleBannerFailedToLoad", Private | PrivateStatic)
+            .Invoke(admob, new object[] { null, new AdFailedToLoadEventArgs { Message = "No fill" } });
+        Assert.False(admob.IsBannerLoading());
+        admob.ShowBanner("test", true);
+        Assert.True(admob.IsBannerLoading());
+        Harness.Frames(2);
+        Assert.True(admob.IsBannerShow());
+    }
+
+    [Fact]
     public void TrackedEventsReachTheServer()
     {
         AY_ViewManager views = Harness.StartGame();
@@ -227,6 +263,34 @@ public class ServiceTests
         Assert.Equal("HomeScreen", sent["e"]["v2"].Value);
         Assert.False(string.IsNullOrEmpty(sent["e"]["s"].Value));
         Assert.Equal("1", sent["b"]["aid"].Value);
+    }
+
+    [Fact]
+    public void TheInstallEventReportsTheModelAndSystemAsPlainText()
+    {
+        Harness.StartGame();
+        AY_GTA.TrackeventInstall(1);
+        Harness.Frames(10);
+        JSONNode install = GameServer.Server.Events.Last(e => e["e"]["e"].Value == "install")["e"];
+        Assert.Equal(SystemInfo.deviceModel, install["v2"].Value);
+        Assert.StartsWith(SystemInfo.deviceModel + " ", install["v3"].Value);
+    }
+
+    [Fact]
+    public void APurchasesRevenueReachesAdjustAsPricedInALocaleWithDecimalCommas()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try {
+            Harness.StartGame();
+            AY_Data.SetString("appcfg", "adj_id", "app");
+            AY_Data.SetString("appcfg", "adj_iap", "purchase");
+            AY_Adjust.Init();
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            AY_Adjust.TrackEventExtensionAdjust(JSONNode.Parse("{\"event_name\":\"iap_end\",\"v1\":1,\"v3\":\"0.99\"}"));
+            Assert.Equal(0.99, com.adjust.sdk.Adjust.TrackedEvents.Last().revenue);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -304,6 +368,19 @@ public class ServiceTests
         Harness.Frames(20);
         Assert.Equal(hints + 999, HintMgr.hintCount);
         Assert.Equal(0, views.GetDialogCount());
+    }
+
+    [Fact]
+    public void ATwoButtonAlertDrawsOkOnTheLeftAndCancelOnTheRight()
+    {
+        Harness.StartGame();
+        bool ok = false;
+        AY_Utils.OpenAlertDialog("Restore", "Restore purchases?", "Yes", "No", () => ok = true, null);
+        Harness.Frames(1);
+        Assert.Equal(new[] { "button: Yes", "button: No" }, GUI.drawn.Where(d => d.StartsWith("button")));
+        Actions.Do("press Yes");
+        Harness.Frames(1);
+        Assert.True(ok);
     }
 
     static SettingScreen OpenSettings(AY_ViewManager views)

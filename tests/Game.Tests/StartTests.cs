@@ -17,6 +17,13 @@ public class StartTests
     }
 
     [Fact]
+    public void TheFirstStartKeepsTodayAsTheLastOpenDate()
+    {
+        Harness.StartGame();
+        Assert.Equal(DateTime.UtcNow.ToString("yyyyMMdd"), AY_Data.GetString("sys", "last_open_date"));
+    }
+
+    [Fact]
     public void ThePlayersActionLinesOpenLevelOneAndWinIt()
     {
         AY_ViewManager views = Harness.StartGame();

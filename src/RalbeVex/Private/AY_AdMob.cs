@@ -345,9 +345,14 @@ namespace RalbeVex.Private
             }
         }
 
-        static void HandleBannerFailedToLoad(object sender, AdFailedToLoadEventArgs args)
+        void HandleBannerFailedToLoad(object sender, AdFailedToLoadEventArgs args)
         {
             AY_DebugForAY.Log("ads", "[Admob] HandleFailedToReceiveAd event received with message: " + args.Message);
+            if (adBannerLoading) {
+                adBannerLoading = false;
+                bannerView.Destroy();
+                bannerView = null;
+            }
         }
 
         static void HandleBannerOpened(object sender, EventArgs args)

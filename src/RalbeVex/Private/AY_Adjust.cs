@@ -59,7 +59,7 @@ namespace RalbeVex.Private
 				if ( string.IsNullOrEmpty(adjTrackID) == false )
 				{
 					AdjustEvent adjustEvent = new AdjustEvent(adjTrackID);
-					adjustEvent.setRevenue(Convert.ToDouble(eventJson["v3"].Value), "USD");
+					adjustEvent.setRevenue(Convert.ToDouble(eventJson["v3"].Value, System.Globalization.CultureInfo.InvariantCulture), "USD");
 					Adjust.trackEvent(adjustEvent);
 				}
 			}

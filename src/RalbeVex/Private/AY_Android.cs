@@ -161,7 +161,7 @@ namespace RalbeVex.Private
                         soundsDic.Add(soundName, soudId);
                     }
                 } 
-                else 
+                if (soundsDic.ContainsKey(soundName)) 
                 {
                     // Using PlaySoundWithoutRepeat does not work in Unity
                     nativeAudioObject.Call("PlaySound", soundsDic[soundName]);

@@ -261,7 +261,7 @@ namespace RalbeVex.Private
                         var sArray = adsEvent.Split(splitter);
                         if (sArray.Length >= 3)
                         {
-                            double amount = double.Parse(sArray[1]);
+                            double amount = double.Parse(sArray[1], System.Globalization.CultureInfo.InvariantCulture);
                             string currency = sArray[2];
 
                             adsReward = new AdsReward(currency, amount);

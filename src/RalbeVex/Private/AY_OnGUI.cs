@@ -191,10 +191,10 @@ namespace RalbeVex.Private
                 mGuiId = mMGuiId;
                 alertTitle = title;
                 alertMessage = message;
-                alertCancelLabel = actions.Keys.ElementAt(0);
-                alertActionCancel = actions.Values.ElementAt(0);
-                alertOkLabel = actions.Keys.ElementAt(1);
-                alertActionOk = actions.Values.ElementAt(1);
+                alertCancelLabel = actions.Keys.ElementAt(1);
+                alertActionCancel = actions.Values.ElementAt(1);
+                alertOkLabel = actions.Keys.ElementAt(0);
+                alertActionOk = actions.Values.ElementAt(0);
                 isInitialized = true;
             }
 

@@ -39,6 +39,7 @@ namespace RalbeVex.Private
                 screenAdsView.transform.SetParent(AY_Utils.GetCanvasRoot().transform, false);
             }
             screenAdsView.gameObject.SetActive(false);
+            screenAdsView.adHiding = false;
             
             // Display Ad images on popup layer
             screenAdsView.transform.SetAsLastSibling();

@@ -46,6 +46,7 @@ namespace RalbeVex.Public
                         if(callback != null) callback(ret == 0);
                     });
                 }
+                else if (callback != null) callback(false);
                 FB.ActivateApp();
 
                 string fid = GetUserId();
@@ -318,6 +319,7 @@ namespace RalbeVex.Public
                     }
                 });
             }
+            else if (callback != null) callback(false);
         }
 
         public static void SendObject(string title, string message, string objectId = null, System.Action<bool> callback = null)
@@ -388,7 +390,7 @@ namespace RalbeVex.Public
                     {
                         Dictionary<string, object> dic = data as Dictionary<string, object>;
                         if ((string)((Dictionary<string, object>)dic["application"])["id"] == FB.AppId 
-                            && (string)((Dictionary<string, object>)dic["to"])["id"] == me.fbId 
+                            && (string)((Dictionary<string, object>)dic["to"])["id"] == GetUserId() 
                             && dic.TryGetValue("action_type", out datas))
                         {
                             if ((string)datas == "send" || (string)datas == "askfor")

@@ -1300,7 +1300,7 @@ namespace RalbeVex.Public
 
 		static string GetStringFromParams(string key) {
 			if (paramsJson [key] != null) {
-				return paramsJson [key].ToString ();
+				return paramsJson [key].Value;
 			} else {
 				return string.Empty;
 			}

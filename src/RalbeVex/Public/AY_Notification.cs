@@ -113,7 +113,10 @@ namespace RalbeVex.Public
 				foreach(int id in notificationDatas.Keys)
 				{
 					AY_NotificationData data = notificationDatas[id];
-					SendNotification(data.androidTitle, data.androidMessage, data.androidTicker, id, data.afterDays, data.hour, data.minute, data.isRepeat, data.notificationSource);
+					if (string.IsNullOrEmpty(data.andoridImagePath))
+						SendNotification(data.androidTitle, data.androidMessage, data.androidTicker, id, data.afterDays, data.hour, data.minute, data.isRepeat, data.notificationSource);
+					else
+						SendNotificationWithImage(data.androidTitle, data.androidMessage, data.androidTicker, id, data.afterDays, data.hour, data.minute, data.isRepeat, data.andoridImagePath, data.andoridTextColor, data.notificationSource);
 				}
 			}
 			else
@@ -154,7 +157,7 @@ namespace RalbeVex.Public
 		private static void AddNotificationWithImage(string androidTitle, string androidMessage, string androidTicker, string androidImagePath, string androidTextColor, string iosTitle, string iosSubTitle, string iosMessage, string iosImagePath, int id, int afterDays, int hour, int minute, bool isRepeat, string notificationSource = "")
 		{
 			AY_DebugForAY.LogFormat(logTag, "AddNotificationWithImage: id:{0} afterDays:{1} hour:{2} minute:{3} isRepeat:{4}", id, afterDays, hour, minute, isRepeat.ToString());
-			AY_NotificationData data = new AY_NotificationData(androidTitle, androidMessage, androidTicker, androidImagePath, androidTextColor, iosTitle, iosSubTitle, iosMessage, iosImagePath, id, afterDays, hour, minute, isRepeat, notificationSource);
+			AY_NotificationData data = new AY_NotificationData(androidTitle, androidMessage, androidTicker, androidTextColor, androidImagePath, iosTitle, iosSubTitle, iosMessage, iosImagePath, id, afterDays, hour, minute, isRepeat, notificationSource);
 			notificationDatas[id] = data;
 			
 			if (notificationEnable > 0)

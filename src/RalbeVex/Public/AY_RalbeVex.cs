@@ -204,7 +204,7 @@ namespace RalbeVex.Public
         {
             float keyboardHeight = 0;
 
-            if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            if (Application.platform != RuntimePlatform.Android)
             {
                 keyboardHeight = TouchScreenKeyboard.area.height;
                 return keyboardHeight;
@@ -343,6 +343,7 @@ namespace RalbeVex.Public
             if (string.IsNullOrEmpty(lastPlay))
             {
                 lastPlay = curDate;
+                AY_Data.SetString("sys", "last_open_date", curDate, false);
             }
             if (lastPlay != curDate)
             {

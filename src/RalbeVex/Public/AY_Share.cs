@@ -40,13 +40,13 @@ namespace RalbeVex.Public {
         public static void ShareWithTexture(string title, string message, string url, Texture2D texture, Action<int> callback = null) {
             AY_GTA.TrackeventShare("classics", message, string.Empty);
             callback = CreateCallback("classsic", callback);
-            ShareAllContentAndroid(title, message + "\n" + url, null, null, callback);
+            ShareAllContent(title, message + "\n" + url, null, texture, callback);
         }
 
         public static void ShareWithStreamingAssets(string title, string message, string url, string imageName, Action<int> callback = null) {
             AY_GTA.TrackeventShare("classics", message, string.Empty);
             callback = CreateCallback("classsic", callback);
-            ShareAllContentAndroid(title, message + "\n" + url, null, null, callback);
+            ShareAllContentAndroid(title, message + "\n" + url, null, Path.Combine(Application.streamingAssetsPath, imageName), callback);
         }
 
         private static void ShareAllContent(string title, string message, string url, Texture2D texture, Action<int> callback = null){
