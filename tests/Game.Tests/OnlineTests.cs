@@ -42,6 +42,7 @@ public class OnlineTests
     }
 
     [Fact]
+<<<<<<< HEAD
     public void ACaptureOfACopyLeavesNoCopyOnTheCaptureCanvas()
     {
         Harness.StartGame();
@@ -50,6 +51,13 @@ public class OnlineTests
         Harness.Frames(5);
         Assert.Equal(64, shot.width);
         Assert.Equal(0, ScreenshotCapturer.instance.transform.Find("Canvas").childCount);
+=======
+    public void SharingATextureSavesItsPictureForTheShare()
+    {
+        Harness.StartGame();
+        AY_Share.ShareWithTexture("Puzzle", "Try it", "http://share-page.example", new Texture2D(8, 8));
+        Assert.Single(Directory.GetFiles(Path.Combine(AY_File.GetInternalStoragePath(), "images"), "share_image_*.png"));
+>>>>>>> h31
     }
 
     [Fact]
@@ -202,6 +210,18 @@ public class OnlineTests
         } finally {
             SignOut();
         }
+    }
+
+    [Fact]
+    public void FacebookCallsAnswerWhenNoOneIsSignedInOrNoFriendIsChosen()
+    {
+        SignOut();
+        Harness.StartGame();
+        bool? initialized = null, sent = null;
+        AY_Facebook.Init(ok => initialized = ok);
+        AY_Facebook.SendObject("Gift", "A hint for you", new List<string>(), null, ok => sent = ok);
+        Assert.False(initialized);
+        Assert.False(sent);
     }
 
     [Fact]
