@@ -42,7 +42,6 @@ public class OnlineTests
     }
 
     [Fact]
-<<<<<<< HEAD
     public void ACaptureOfACopyLeavesNoCopyOnTheCaptureCanvas()
     {
         Harness.StartGame();
@@ -51,13 +50,14 @@ public class OnlineTests
         Harness.Frames(5);
         Assert.Equal(64, shot.width);
         Assert.Equal(0, ScreenshotCapturer.instance.transform.Find("Canvas").childCount);
-=======
+    }
+
+    [Fact]
     public void SharingATextureSavesItsPictureForTheShare()
     {
         Harness.StartGame();
         AY_Share.ShareWithTexture("Puzzle", "Try it", "http://share-page.example", new Texture2D(8, 8));
         Assert.Single(Directory.GetFiles(Path.Combine(AY_File.GetInternalStoragePath(), "images"), "share_image_*.png"));
->>>>>>> h31
     }
 
     [Fact]
