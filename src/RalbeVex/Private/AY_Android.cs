@@ -267,13 +267,13 @@ namespace RalbeVex.Private
             }
         }
 
-        public static int GetElapsedRealtime()
+        public static long GetElapsedRealtime()
         {
             if (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor)
             {
                 AndroidJavaClass nativeInfoClass = new AndroidJavaClass(nativeInfoClassName);	
                 long elapsed = nativeInfoClass.CallStatic<long>("GetElapsedRealtime");
-                return (int)elapsed;
+                return elapsed;
             }
             return 0;
         }

@@ -174,6 +174,7 @@ namespace RalbeVex.Private {
 		{
 			yield return new WaitForSecondsRealtime(waitForTime);
 			if(isInterstitialAlreadyShown) {
+				AY_Helper.RemoveOnAnyKey(anyKeyActionId);
 				anyKeyActionId = AY_Helper.AddOnAnyKey(CloseInterstitialAutomatic);
 			}
 		}

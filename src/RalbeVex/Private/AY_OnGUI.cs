@@ -289,10 +289,10 @@ namespace RalbeVex.Private
                 mGuiId = mMGuiId;
                 alertTitle = title;
                 alertMessage = message;
-                alertCancelLabel = actions.Keys.ElementAt(0);
-                alertActionCancel = actions.Values.ElementAt(0);
-                alertOkLabel = actions.Keys.ElementAt(1);
-                alertActionOk = actions.Values.ElementAt(1);
+                alertCancelLabel = actions.Keys.ElementAt(1);
+                alertActionCancel = actions.Values.ElementAt(1);
+                alertOkLabel = actions.Keys.ElementAt(0);
+                alertActionOk = actions.Values.ElementAt(0);
                 alertNeutralLabel = actions.Keys.ElementAt(2);
                 alertActionNeutral = actions.Values.ElementAt(2);
                 isInitialized = true;

@@ -83,6 +83,7 @@ namespace RalbeVex.Private
                     AY_File.WriteToFileByFullPath(imageFilePath, www.bytes);
                 }
             }
+            www.Dispose();
         }
 
         private static Sprite GetCacheImage(string imageName)

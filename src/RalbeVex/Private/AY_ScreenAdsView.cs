@@ -24,6 +24,7 @@ namespace RalbeVex.Private
         private bool adHiding = false;
         private float adBannerHeight = 0;
         private int onSystemCallTime = 0;
+        private Sprite adXSprite;
 
         public AY_ScreenAdsView()
         {
@@ -108,8 +109,12 @@ namespace RalbeVex.Private
 
             adImageCloseButton.GetComponent<RectTransform>().sizeDelta = new Vector2(scaledAdImageCloseButtonWidth, scaledAdImageCloseButtonHeight);
             adImageCloseButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(scaledAdImageCloseButtonLeft, scaledAdImageCloseButtonTop);
-            TextAsset adXImage = Resources.Load<TextAsset>(string.Format("AYImages/{0}", "btn_close"));
-            adImageCloseButton.image.sprite = AY_AdsUtils.CreateSprite(adXImage.bytes);
+            if (adXSprite == null)
+            {
+                TextAsset adXImage = Resources.Load<TextAsset>(string.Format("AYImages/{0}", "btn_close"));
+                adXSprite = AY_AdsUtils.CreateSprite(adXImage.bytes);
+            }
+            adImageCloseButton.image.sprite = adXSprite;
             adImageCloseButton.onClick.RemoveListener(OnAdCloseClick);
             adImageCloseButton.onClick.AddListener(OnAdCloseClick);
 

@@ -409,9 +409,9 @@ namespace RalbeVex.Public
         public static void DeleteApprequest(string requestId, System.Action<bool> callback)
         {
             AY_DebugForAY.Log(logTag, "AY_Facebook DeleteApprequest requestId:" + requestId);
-            if (!FB.IsLoggedIn && callback != null)
+            if (!FB.IsLoggedIn)
             {
-                callback(false);
+                if (callback != null) callback(false);
                 return;
             }
             AY_DebugForAY.Log(logTag, "AY_Facebook DeleteApprequest " + requestId);
@@ -425,9 +425,9 @@ namespace RalbeVex.Public
         public static void DeleteApprequests(List<string> requestIds, System.Action<bool> callback)
         {
             AY_DebugForAY.Log(logTag, "AY_Facebook DeleteApprequests requestIdsCount:" + requestIds.Count);
-            if (!FB.IsLoggedIn && callback != null)
+            if (!FB.IsLoggedIn)
             {
-                callback(false);
+                if (callback != null) callback(false);
                 return;
             }
             AY_DebugForAY.Log(logTag, "AY_FacebookDeleteApprequest " + requestIds.Count);
@@ -458,8 +458,11 @@ namespace RalbeVex.Public
             SetBusyingTag(logTag, true);
             SetAudioMuteForiOS(true);
             FacebookDelegate<IShareResult> shareCallback;
+            bool shareDone = false;
             shareCallback = delegate(IShareResult iShareResult)
             {
+                if (shareDone) return;
+                shareDone = true;
                 SetBusyingTag(logTag, false);
                 SetAudioMuteForiOS(false);
                 processingShareDelegate = null;
@@ -788,8 +791,11 @@ namespace RalbeVex.Public
         
         private static void Login(FacebookDelegate<ILoginResult> callback)
         {
+            bool loginDone = false;
             FacebookDelegate<ILoginResult> loginCallback = delegate(ILoginResult iloginResult)
             {
+                if (loginDone) return;
+                loginDone = true;
                 SetAudioMuteForiOS(false);
                 SetBusyingTag(logTag, false);
                 processingLoginDelegate = null;

@@ -1403,9 +1403,8 @@ namespace RalbeVex.Public
 
 		public static int GetTodayPlaySeconds()
 		{
-			if (currPlaySeconds == -1) {
-				GetCurrPlaySeconds ();
-				currPlaySeconds = -1;
+			if (currPlaySeconds == -1 && paramsJson ["curr_time_session_start"] != null) {
+				return paramsJson ["curr_time_session_total"].AsInt + GetUtcDtSec () - paramsJson ["curr_time_session_start"].AsInt;
 			}
 			if (paramsJson ["curr_time_session_total"] != null) {
 				return paramsJson ["curr_time_session_total"].AsInt;
@@ -2129,7 +2128,7 @@ namespace RalbeVex.Public
 
 			paramsTrans ["level_end"] = JSONNode.Parse ("{ v1 : \"level_passed\", v2 : \"use_items\", v3 : \"level_difficulty\", v4 : \"success_num\", v5 : \"failure_num\", v7 : \"level_trynum\", v8 : \"level_score\" }");
 
-			paramsTrans ["iap_begin"] = JSONNode.Parse ("{ v2 : \"item_id\", v3 : \"item_id\", v4 : \"event_from\", v5 : \"iap_num\", v6 : \"iap_method\" }");
+			paramsTrans ["iap_begin"] = JSONNode.Parse ("{ v2 : \"item_id\", v3 : \"iap_price\", v4 : \"event_from\", v5 : \"iap_num\", v6 : \"iap_method\" }");
 
 			paramsTrans ["iap_end"] = JSONNode.Parse ("{ v1 : \"buy_result\", v2 : \"item_id\", v3 : \"iap_price\", v4 : \"event_from\", v5 : \"iap_num\", v6 : \"iap_method\", v7 : \"fail_reason\" }");
 
@@ -2213,9 +2212,9 @@ namespace RalbeVex.Public
 
 			int checkIntevalSec = 10;
 			JSONNode recDt = JSONNode.Parse ("{ hour : 23, min : 59, sec : 59 }");
+			bool didSendCheckClose = false;
 			Action di = () => {
 				DateTime dt = GetUtcDt();
-				bool didSendCheckClose = false;
 				if (AY_Data.GetBool("sys", "tclose", false)) {
 					// for Test only ===========
 					didSendCheckClose = true;
@@ -2234,7 +2233,7 @@ namespace RalbeVex.Public
 				}
 				if (dt.Hour == recDt["hour"].AsInt &&
 					dt.Minute == recDt["min"].AsInt &&
-					Mathf.Abs(dt.Second - recDt["sec"].AsInt) <= checkIntevalSec) {
+					Mathf.Abs(dt.Second - recDt["sec"].AsInt) < checkIntevalSec) {
 					TrackeventClose ();
 					SetCurrPlaySeconds (GetUtcDtSec ());
 					SetTodayPlaySecond (0);

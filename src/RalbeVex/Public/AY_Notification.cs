@@ -216,9 +216,9 @@ namespace RalbeVex.Public
 		
 		public static void RegisterLocal(Action<int> callback = null)
 		{
+            AY_Notification.SetEnableInternal(1);
             if(callback != null)
             {
-                AY_Notification.SetEnableInternal(1);
                 callback(1);
             }
 		}

@@ -290,7 +290,7 @@ namespace RalbeVex.Public
             return DateTime.Parse("1970-01-01").AddSeconds(unixEpochTime);
         }
 
-        public static int GetElapsedRealtime()
+        public static long GetElapsedRealtime()
         {
             return AY_Android.GetElapsedRealtime();
         }
