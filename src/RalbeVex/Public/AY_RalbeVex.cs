@@ -212,8 +212,9 @@ namespace RalbeVex.Public
 
             using (AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                AndroidJavaObject activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-                AndroidJavaObject view = activity.Get<AndroidJavaObject>("mUnityPlayer").Call<AndroidJavaObject>("getView");
+                using (AndroidJavaObject activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject player = activity.Get<AndroidJavaObject>("mUnityPlayer"))
+                using (AndroidJavaObject view = player.Call<AndroidJavaObject>("getView"))
                 using (AndroidJavaObject rect = new AndroidJavaObject("android.graphics.Rect"))
                 {
                     view.Call("getWindowVisibleDisplayFrame", rect);
