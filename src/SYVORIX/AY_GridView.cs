@@ -286,8 +286,14 @@ namespace SYVORIX {
 				}
 
 				if (enterItemAnimInfo.queue.Count > 0) {
+					if (enterTweenCoroutine != null) {
+						StopCoroutine (enterTweenCoroutine);
+					}
 					enterTweenCoroutine = StartCoroutine (DoItemEnterTween ());
 				} else if (exitItemAnimInfo.queue.Count > 0) {
+					if (exitTweenCoroutine != null) {
+						StopCoroutine (exitTweenCoroutine);
+					}
 					exitTweenCoroutine = StartCoroutine(DoItemExitTween ());
 				}
 
@@ -315,7 +321,9 @@ namespace SYVORIX {
 		}
 
 		public void PlayItemsExitAnim() {
-			scrollRect.enabled = false;
+			if (scrollRect != null) {
+				scrollRect.enabled = false;
+			}
 
 			if (enterTweenCoroutine != null) {
 				StopCoroutine (enterTweenCoroutine);
@@ -683,15 +691,13 @@ namespace SYVORIX {
 					List<int> indices = new List<int> (_selectedIndices);
 					if (value.index <= indices [indices.Count - 1]) {
 						int beginIndex = 0;
-						if (indices.IndexOf(value.index) != -1) {
-							for (int i = 0; i < indices.Count; i++) {
-								if (indices [i] >= value.index) {
-									if (indices [i] == value.index) {
-										indices.RemoveAt (i);
-									}
-									beginIndex = i;
-									break;
+						for (int i = 0; i < indices.Count; i++) {
+							if (indices [i] >= value.index) {
+								if (indices [i] == value.index) {
+									indices.RemoveAt (i);
 								}
+								beginIndex = i;
+								break;
 							}
 						}
 						if (indices.Count > 0) {
@@ -704,7 +710,7 @@ namespace SYVORIX {
 					}
 				}
 				if(m_UseMeasuredItemSize) {
-					itemsMeasuredSize.Remove(itemsMeasuredSize[value.index]);
+					itemsMeasuredSize.RemoveAt(value.index);
 				}
 			} else if (kind == ListChangedKind.Add || kind == ListChangedKind.Insert) {
 				if (_selectedIndices.Length > 0) {
@@ -779,9 +785,9 @@ namespace SYVORIX {
 
 		void CaptureOldInViewItem() {
 			_oldInViewItems.Clear ();
-			foreach (int index in _inViewItemIndices) {
-				_oldInViewItems.Add (_dataCollection [index]);
-			}
+			// the items on show, in their order: an index may be stale once the collection changed
+			_oldInViewItems.AddRange (inViewItemObjectDict.Keys);
+			_oldInViewItems.Sort ((a, b) => a.itemIndex.CompareTo (b.itemIndex));
 		}
 
 		void CalcInViewItems() {
@@ -1037,7 +1043,9 @@ namespace SYVORIX {
 			UpdateItems();
 			if (requestPosScrollRect) {
 				SetScrollRectEnabled();
-				scrollRect.normalizedPosition = normalizedPosition;
+				if (scrollRect != null) {
+					scrollRect.normalizedPosition = normalizedPosition;
+				}
 				requestPosScrollRect = false;
 			}
 		}
@@ -1378,7 +1386,7 @@ namespace SYVORIX {
 				scrollBarTransform.anchorMax = Vector2.right;
 				scrollBarTransform.pivot = Vector2.zero;
 				scrollBarTransform.sizeDelta = new Vector2(0.0f, 16.0f);
-				scrollBarTransform.GetComponent<Image>().color = new Color(204, 204, 204, 0.15f);
+				scrollBarTransform.GetComponent<Image>().color = new Color(0.8f, 0.8f, 0.8f, 0.15f);
 				
 				scrollBarTransform.Find("Sliding Area").GetComponent<RectTransform>().sizeDelta = new Vector2(-16.0f, -16.0f);
 				scrollBarTransform.Find("Sliding Area/Handle").GetComponent<RectTransform>().sizeDelta = new Vector2(16.0f, 16.0f);
@@ -1393,7 +1401,7 @@ namespace SYVORIX {
 				scrollBarTransform.anchorMax = Vector2.one;
 				scrollBarTransform.pivot = Vector2.one;
 				scrollBarTransform.sizeDelta = new Vector2(16.0f, 0.0f);
-				scrollBarTransform.GetComponent<Image>().color = new Color(204, 204, 204, 0.15f);
+				scrollBarTransform.GetComponent<Image>().color = new Color(0.8f, 0.8f, 0.8f, 0.15f);
 				
 				scrollBarTransform.Find("Sliding Area").GetComponent<RectTransform>().sizeDelta = new Vector2(-16.0f, -16.0f);
 				scrollBarTransform.Find("Sliding Area/Handle").GetComponent<RectTransform>().sizeDelta = new Vector2(16.0f, 16.0f);
@@ -1458,6 +1466,12 @@ namespace SYVORIX {
 				_data = item;
 				if (_data != null) {
 					_data.OnPropertyChanged += this.OnDataPropertyChanged;
+				}
+			}
+
+			protected virtual void OnDestroy() {
+				if (_data != null) {
+					_data.OnPropertyChanged -= this.OnDataPropertyChanged;
 				}
 			}
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using RalbeVex.Public;
@@ -5,6 +6,7 @@ using SYVORIX;
 using SYVORIX.UIFrame;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class NavigationTests
@@ -38,6 +40,41 @@ public class NavigationTests
         Assert.Equal("PlayGroundScreen", views.GetCurrScreenName());
         Assert.Equal(GameMode.Normal, GameApp.Mode);
         Assert.Equal(5, Actions.Core().level);
+    }
+
+    [Fact]
+    public void TheLevelGridFollowsRemovedItemsAndScrolling()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        Actions.Tap(views.GetCurrScreen(), "btn_MainLevel");
+        Harness.Frames(40);
+        Actions.TapItem(0);
+        Harness.Frames(40);
+        AY_GridView levels = Harness.Grid(views);
+        AY_GridView.GridItem first = levels.GetItem(0), last = levels.GetItem(2);
+        FieldInfo handlers = typeof(AY_GridView.GridItem).GetField("OnPropertyChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+        levels.ScrollTo(2);
+        Harness.Frames(5);
+        Assert.True(first.gameObject == null && last.gameObject != null);
+        Assert.Null(handlers.GetValue(first));
+
+        levels.allowMultipleSelection = true;
+        levels.SelectItem(0);
+        levels.SelectItem(2);
+        levels.RemoveItem(1);
+        Assert.Equal(new[] { 0, 1 }, levels.selectedIndices);
+        levels.RemoveItem(1);
+        Harness.Frames(5);
+        Assert.True(last.gameObject == null);
+        Assert.NotNull(levels.GetItem(0).gameObject);
+    }
+
+    [Fact]
+    public void TheDefaultScrollbarIsLightGray()
+    {
+        Harness.Fresh();
+        GameObject bar = AY_GridView.CreateDefaultScrollBar(new GameObject("Grid"));
+        Assert.Equal(new Color(0.8f, 0.8f, 0.8f, 0.15f), bar.GetComponent<Image>().color);
     }
 
     [Fact]
@@ -75,6 +112,74 @@ public class NavigationTests
         Actions.Tap(loading, "btn_StopLoading");
         Assert.False(loading.gameObject.activeInHierarchy);
         Assert.True(loading.IsCancelled());
+    }
+
+    [Fact]
+    public void ASubViewAddedWithoutAnEffectShows()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        AY_View help = views.GetCurrScreen().AddView(AY_ViewType.Dialog, "HelpDialog");
+        Harness.Frames(5);
+        Assert.Equal(1f, help.alpha);
+        Assert.True(help.interactable);
+    }
+
+    [Fact]
+    public void ADialogKeptInTheCacheIsMadeFromItsDialogPrefab()
+    {
+        Harness.Fresh();
+        SceneLoader.Load();
+        AY_ViewManager.main.explicitCacheDialogs = "MoreHintDialog";
+        Harness.Frames(10);
+        AY_ViewManager.main.PopupDialog("MoreHintDialog");
+        Harness.Frames(5);
+        Assert.Equal("btn_ShareF", Harness.Dialog<MoreHintDialog>("MoreHintDialog").FBSharebtn.name);
+    }
+
+    [Fact]
+    public void TwoHudsClosingAtOnceBothClose()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        var args = new Dictionary<string, object> { { "cancel_time", 1f }, { "allow_android_back_directly", false } };
+        views.AddHud("LoadingHud", AY_EffectType.None, args);
+        views.AddHud("LoadingHud", AY_EffectType.None, args);
+        views.RemoveHud(0, AY_EffectType.FadeOut);
+        views.RemoveHud(1, AY_EffectType.FadeOut);
+        Harness.Frames(40);
+        Assert.Equal(0, views.GetHudCount());
+    }
+
+    [Fact]
+    public void ASlideWithNoViewBeforeSlidesTheViewIn()
+    {
+        AY_ViewManager views = Harness.StartGame();
+        bool done = false;
+        AY_TransitionEffect.Transit(null, views.GetCurrScreen().gameObject, 2, AY_Tween.Hash("effect", AY_EffectType.SlideToLeft, "time", 0.2f), o => done = true);
+        Harness.Frames(10);
+        Assert.True(done);
+    }
+
+    [Fact]
+    public void AViewAnimationReadsNumberVarsAndStopsItsParticleAfterItsDurationAndLifetime()
+    {
+        Harness.StartGame();
+        GameObject root = new GameObject("Anim"), particle = new GameObject("P");
+        particle.transform.SetParent(root.transform);
+        ParticleSystem ps = particle.AddComponent<ParticleSystem>();
+        ps.duration = 1;
+        ps.startLifetime = 2;
+        AY_ViewAnim anim = root.AddComponent<AY_ViewAnim>();
+        typeof(AY_ViewAnim).GetField("m_EffectAsset", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(anim, new TextAsset(
+            "<Anim><Vars><Var name=\"d\" type=\"Float\" value=\"100\"/></Vars><Timeline name=\"t\"><KeyPoint time=\"0\">"
+            + "<Element type=\"Particle\" target=\"P\" action=\"play\"/><Element type=\"Position\" target=\"P\" x=\"@d+5\"/></KeyPoint></Timeline></Anim>"));
+        anim.ParseData();
+        anim.InitVars();
+        anim.Play("t");
+        Assert.Equal(105f, particle.transform.localPosition.x);
+        Harness.Frames(50);
+        Assert.True(particle.activeSelf);
+        Harness.Frames(20);
+        Assert.False(particle.activeSelf);
     }
 
     [Fact]

@@ -83,32 +83,33 @@ namespace SYVORIX.UIFrame
             Rect rect = canvas.GetComponent<RectTransform>().rect;
 
             if (effectType.StartsWith("Slide")) {
-                // add transition effect
+                // add transition effect; with no view to slide out, the view B slides in alone
+                Vector3 posA = goA != null ? goA.transform.localPosition : Vector3.zero;
 
                 if (effectType.Contains("ToRight")) {
                     argsA = CreateTweenArgs();
-                    argsA["x"] = goA.transform.localPosition.x + rect.width;
+                    argsA["x"] = posA.x + rect.width;
 
                     argsB = CreateTweenArgs();
                     argsB["x"] = goB.transform.localPosition.x - rect.width;
                 }
                 else if (effectType.Contains("ToLeft")) {
                     argsA = CreateTweenArgs();
-                    argsA["x"] = goA.transform.localPosition.x - rect.width;
+                    argsA["x"] = posA.x - rect.width;
 
                     argsB = CreateTweenArgs();
                     argsB["x"] = goB.transform.localPosition.x + rect.width;
                 }
                 else if (effectType.Contains("ToTop")) {
                     argsA = CreateTweenArgs();
-                    argsA["y"] = goA.transform.localPosition.y + rect.height;
+                    argsA["y"] = posA.y + rect.height;
 
                     argsB = CreateTweenArgs();
                     argsB["y"] = goB.transform.localPosition.y - rect.height;
                 }
                 else if (effectType.Contains("ToBottom")) {
                     argsA = CreateTweenArgs();
-                    argsA["y"] = goA.transform.localPosition.y - rect.height;
+                    argsA["y"] = posA.y - rect.height;
 
                     argsB = CreateTweenArgs();
                     argsB["y"] = goB.transform.localPosition.y + rect.height;
@@ -121,6 +122,10 @@ namespace SYVORIX.UIFrame
                     argsB["oncomplete"] = "OnTransitionComplete";
 
                     AY_Tween.MoveTo(goA.gameObject, argsA);
+                    AY_Tween.MoveFrom(goB.gameObject, argsB);
+                } else if (goB != null) {
+                    completedCount = 1;
+                    argsB["oncomplete"] = "OnTransitionComplete";
                     AY_Tween.MoveFrom(goB.gameObject, argsB);
                 }
             }

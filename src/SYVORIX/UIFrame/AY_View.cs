@@ -292,6 +292,7 @@ namespace SYVORIX.UIFrame
 				view.onLoadUpdated.AddListener (OnLoadUpdated);
 			} else {
 				// No change Content
+				view.alpha = 1;
 				OnEffectComplete(null);
 			}
 			

@@ -193,6 +193,10 @@ namespace SYVORIX.UIFrame{
 					} else if (arr [1] == "posY") {
 						curValue.value = trans.localPosition.y.ToString ();
 					}
+				} else if (curValue.type == VarType.Int || curValue.type == VarType.Float) {
+					curValue.value = EvalExpression (varValueStr).ToString ();
+				} else {
+					curValue.value = varValueStr;
 				}
 			}
 
@@ -556,7 +560,7 @@ namespace SYVORIX.UIFrame{
 		}
 
 		IEnumerator StopParticleOnComplete(ParticleSystem particle){
-			yield return new WaitForSeconds(particle.duration * particle.startLifetime);
+			yield return new WaitForSeconds(particle.duration + particle.startLifetime);
 			particle.Stop ();
 			particle.gameObject.SetActive (false);
 		}

@@ -319,7 +319,7 @@ public class AY_ViewManager : AY_View {
         }
         view.gameObject.transform.SetParent(layer.transform);
         view.alpha = initAlpha;
-        if (view.gameObject.name.Substring(view.gameObject.name.Length - 7) == "(Clone)") {
+        if (view.gameObject.name.EndsWith("(Clone)")) {
             view.gameObject.name = view.gameObject.name.Substring(0, view.gameObject.name.Length - 7);
         }
         return view;
@@ -372,7 +372,7 @@ public class AY_ViewManager : AY_View {
                     key = "Dialog-" + explicitCacheDialogList[i];
                     if (!cacheViews.ContainsKey(key)) {
                         view = null;
-                        view = AddViewToLayer(cacheLayer, AY_ViewType.Screen, explicitCacheDialogList[i]);
+                        view = AddViewToLayer(cacheLayer, AY_ViewType.Dialog, explicitCacheDialogList[i]);
                         if (view != null) {
                             cacheViews[key] = view;
                         }
@@ -1000,9 +1000,9 @@ public class AY_ViewManager : AY_View {
         }
         if (IsVaildEffectArgs(effectArgs)) {
             cv.OnExitBegin();
-            AY_TransitionEffect.Transit(cv.gameObject, _currentScreenView.gameObject, 1, effectArgs, OnHudCloseComplete);
+            AY_TransitionEffect.Transit(cv.gameObject, _currentScreenView.gameObject, 1, effectArgs, OnHudCloseComplete, cv);
         } else {
-            OnHudCloseComplete(null);
+            OnHudCloseComplete(cv);
         }
     }
 
@@ -1014,7 +1014,7 @@ public class AY_ViewManager : AY_View {
     }
 
     private void OnHudCloseComplete(object args) {
-        AY_HudView cv = hudViewList[hudClosingIndex];
+        AY_HudView cv = args as AY_HudView;
         cv.OnExitEnd();
         CloseView(cv);
         hudViewList.Remove(cv);
