@@ -31,9 +31,9 @@ public class QuestionnaireDialog : AY_DialogView
         AY_ViewUtil.TransformFullParent(rectTransform);
 
         if (m_PreloadStreamAsset) {
-            StreamTextureLoader[] s_Loaders = GetComponentsInChildren<StreamTextureLoader>(true);
-            foreach (StreamTextureLoader s_Loader in s_Loaders) {
-                s_Loader.Load();
+            StreamTextureLoader[] loaders = GetComponentsInChildren<StreamTextureLoader>(true);
+            foreach (StreamTextureLoader loader in loaders) {
+                loader.Load();
             }
         }
 

@@ -25,9 +25,9 @@ public class StackDialog : AY_DialogView {
         m_PrevBtn.gameObject.SetActive(false);
         m_NextBtn.gameObject.SetActive(false);
         if (m_PreloadStreamAsset) {
-            StreamTextureLoader[] sls = GetComponentsInChildren<StreamTextureLoader>(true);
-            foreach (var sl in sls) {
-                sl.Load();
+            StreamTextureLoader[] loaders = GetComponentsInChildren<StreamTextureLoader>(true);
+            foreach (var loader in loaders) {
+                loader.Load();
             }
         }
     }
@@ -47,11 +47,11 @@ public class StackDialog : AY_DialogView {
         }
     }
 
-    void OnArrowBtnClick(string t) {
-        if (t == "prev") {
+    void OnArrowBtnClick(string direction) {
+        if (direction == "prev") {
             scroller.DoChange(scroller.GetCurrIndex() - 1);
         }
-        else if (t == "next") {
+        else if (direction == "next") {
             scroller.DoChange(scroller.GetCurrIndex() + 1);
         }
         UpdateArrowBtnEnabled();
