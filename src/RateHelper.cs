@@ -11,13 +11,13 @@ public class RateHelper
 		private static List<int> requireRatePacks {
 				get {
 						if (!paramInited) {
-								string mainLevelReward = AY_Data.GetString ("gameparams", "req_rate_packs", ParamsUtils.GetDefault<string> ("req_rate_packs"));
-								string[] args = mainLevelReward.Split (new char[]{ ',' }, StringSplitOptions.RemoveEmptyEntries);
+								string ratePacks = AY_Data.GetString ("gameparams", "req_rate_packs", ParamsUtils.GetDefault<string> ("req_rate_packs"));
+								string[] packs = ratePacks.Split (new char[]{ ',' }, StringSplitOptions.RemoveEmptyEntries);
 								_requireRatePacks.Clear ();
-								foreach (string per in args) {
-										int rate;
-										int.TryParse (per, out rate);
-										_requireRatePacks.Add (rate);
+								foreach (string pack in packs) {
+										int mainLevel;
+										int.TryParse (pack, out mainLevel);
+										_requireRatePacks.Add (mainLevel);
 								}
 								paramInited = true;
 						}
