@@ -11,7 +11,7 @@ public class RectTweenHelper
 
     public static float default_time = 0.2f;
 
-    public static Vector2 vector2_temp = Vector2.zero;
+    public static Vector2 fromValue = Vector2.zero;
 
     public static void Tween(RectTransform tran, Vector2 to, RectTweenType type,float time = -1f, AY_Tween.EaseType easetype=AY_Tween.EaseType.linear, float delay = -1, string oncomplete_callback=null, GameObject oncomplete_target=null)
     {
@@ -26,30 +26,30 @@ public class RectTweenHelper
         {
             case RectTweenType.SizeDelta:
                 action = UpdateSizedelta(tran);
-                vector2_temp = tran.sizeDelta;
+                fromValue = tran.sizeDelta;
                 break;
             case RectTweenType.AnchorPos:
                 action = UpdateAnchorPos(tran);
-                vector2_temp = tran.anchoredPosition;
+                fromValue = tran.anchoredPosition;
                 break;
             case RectTweenType.AnchorMax:
                 action = UpdateAnchorMax(tran);
-                vector2_temp = tran.anchorMax;
+                fromValue = tran.anchorMax;
                 break;
             case RectTweenType.AnchorMin:
                 action = UpdateAnchorMin(tran);
-                vector2_temp = tran.anchorMin;
+                fromValue = tran.anchorMin;
                 break;
             case RectTweenType.Pivot:
                 action = UpdatePivot(tran);
-                vector2_temp = tran.pivot;
+                fromValue = tran.pivot;
                 break;
         }
 
         Hashtable configuration = AY_Tween.Hash(new object[]
                                                    {
                                                        "easetype", easetype,
-                                                       "from", vector2_temp,
+                                                       "from", fromValue,
                                                        "to", to,
                                                        "time", (time >= 0) ? time : default_time,
                                                        "valuecallback", action,
@@ -77,30 +77,30 @@ public class RectTweenHelper
         {
             case RectTweenType.SizeDelta:
                 action = is_x? UpdateSizedeltaX(tran):UpdateSizedeltaY(tran);
-                vector2_temp = tran.sizeDelta;
+                fromValue = tran.sizeDelta;
                 break;
             case RectTweenType.AnchorPos:
                 action = is_x ? UpdateAnchorPosX(tran) : UpdateAnchorPosY(tran);
-                vector2_temp = tran.anchoredPosition;
+                fromValue = tran.anchoredPosition;
                 break;
             case RectTweenType.AnchorMax:
                 action = is_x ? UpdateAnchorMaxX(tran) : UpdateAnchorMaxY(tran);
-                vector2_temp = tran.anchorMax;
+                fromValue = tran.anchorMax;
                 break;
             case RectTweenType.AnchorMin:
                 action = is_x ? UpdateAnchorMinX(tran) : UpdateAnchorMinY(tran);
-                vector2_temp = tran.anchorMin;
+                fromValue = tran.anchorMin;
                 break;
             case RectTweenType.Pivot:
                 action = is_x ? UpdatePivotX(tran) : UpdatePivotY(tran);
-                vector2_temp = tran.pivot;
+                fromValue = tran.pivot;
                 break;
         }
 
         Hashtable configuration = AY_Tween.Hash(new object[]
                                                    {
                                                        "easetype", easetype,
-                                                       "from", is_x ? vector2_temp.x : vector2_temp.y,
+                                                       "from", is_x ? fromValue.x : fromValue.y,
                                                        "to", to,
                                                        "time", (time >= 0) ? time : default_time,
                                                        "valuecallback", action,
@@ -163,8 +163,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.sizeDelta = new Vector2(vector, target.sizeDelta.y);
+            float value = (float)a;
+            target.sizeDelta = new Vector2(value, target.sizeDelta.y);
         }; ;
     }
 
@@ -173,8 +173,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.sizeDelta = new Vector2(target.sizeDelta.x, vector);
+            float value = (float)a;
+            target.sizeDelta = new Vector2(target.sizeDelta.x, value);
         }; ;
     }
 
@@ -192,8 +192,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.anchoredPosition = new Vector2(vector, target.anchoredPosition.y);
+            float value = (float)a;
+            target.anchoredPosition = new Vector2(value, target.anchoredPosition.y);
         }; ;
     }
 
@@ -201,8 +201,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.anchoredPosition = new Vector2(target.anchoredPosition.x, vector);
+            float value = (float)a;
+            target.anchoredPosition = new Vector2(target.anchoredPosition.x, value);
         }; ;
     }
 
@@ -219,8 +219,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.anchorMax = new Vector2(vector, target.anchorMax.y);
+            float value = (float)a;
+            target.anchorMax = new Vector2(value, target.anchorMax.y);
         }; ;
     }
 
@@ -228,8 +228,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.anchorMax = new Vector2(target.anchorMax.x, vector);
+            float value = (float)a;
+            target.anchorMax = new Vector2(target.anchorMax.x, value);
         }; ;
     }
 
@@ -246,8 +246,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.anchorMin = new Vector2(vector,  target.anchorMin.y);
+            float value = (float)a;
+            target.anchorMin = new Vector2(value,  target.anchorMin.y);
         }; ;
     }
 
@@ -255,8 +255,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.anchorMin = new Vector2(target.anchorMin.x, vector);
+            float value = (float)a;
+            target.anchorMin = new Vector2(target.anchorMin.x, value);
         }; ;
     }
 
@@ -273,8 +273,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.pivot =new Vector2(vector, target.pivot.y);
+            float value = (float)a;
+            target.pivot =new Vector2(value, target.pivot.y);
         }; ;
     }
 
@@ -282,8 +282,8 @@ public class RectTweenHelper
     {
         return (a) =>
         {
-            float vector = (float)a;
-            target.pivot = new Vector2(target.pivot.x, vector);
+            float value = (float)a;
+            target.pivot = new Vector2(target.pivot.x, value);
         }; ;
     }
     #endregion
