@@ -66,14 +66,14 @@ public class RotationAnim : MonoBehaviour
     }
 
 
-    public void StopRotate(bool reset = true,bool isImmedi = true)
+    public void StopRotate(bool reset = true,bool immediately = true)
     {
         currAngle.z += (m_Orientation == Orientation.CCW ? m_Speed : -m_Speed);
         //增加转到当前角度 不越0移动立即停止
-        if (!isImmedi && Mathf.Abs(currAngle.z) > 10f)
+        if (!immediately && Mathf.Abs(currAngle.z) > 10f)
         {
             m_Loop = false;
-            StartCoroutine(ReSetRotete());
+            StartCoroutine(ResetRotate());
             return;
         }
       
@@ -91,7 +91,7 @@ public class RotationAnim : MonoBehaviour
     }
 
 
-    private IEnumerator ReSetRotete()
+    private IEnumerator ResetRotate()
     {
         yield return new WaitForSeconds(6f / m_Speed + m_LoopInterval);
 
