@@ -150,7 +150,7 @@ public class SubLevelScreen : AY_ScreenView {
 
         int cmplCount = 0;
 
-        System.Action<Sprite> OnThumbnailChached = delegate(Sprite sp)
+        System.Action<Sprite> onThumbnailCached = delegate(Sprite sp)
         {
             cmplCount++;
             if(cmplCount >= cacheCount)
@@ -163,7 +163,7 @@ public class SubLevelScreen : AY_ScreenView {
         for(int i = cacheStart; i < cacheStart + cacheCount; i++)
         {
             LevelThumbnailCreater.instance.FetchThumbnail(levelsInfo[i].queue, levelsInfo[i].mapSize, 
-                true, OnThumbnailChached);
+                true, onThumbnailCached);
         }
     }
 
@@ -226,20 +226,20 @@ public class SubLevelScreen : AY_ScreenView {
     {
         string str;
         bool pass = false;
-        int uCount = 0;
+        int hintCount = 0;
         int main, sub;
         levelMgr.ConvertToPackAndSubLevel(level, out main, out sub);
-        GameApp.player.HintGetLevelUsedCount(main, sub, out pass, out uCount);
+        GameApp.player.HintGetLevelUsedCount(main, sub, out pass, out hintCount);
         str = pass ? AY_Localization.GetText("SubLevelA1") : AY_Localization.GetText("SubLevelA2");
-        if(uCount != 0)
+        if(hintCount != 0)
         {
-            if(uCount == 1)
+            if(hintCount == 1)
             {
-                str += "   " + string.Format(AY_Localization.GetText("SubLevel3"), uCount);
+                str += "   " + string.Format(AY_Localization.GetText("SubLevel3"), hintCount);
             }
             else
             {
-                str += "   " + string.Format(AY_Localization.GetText("SubLevel2"), uCount);
+                str += "   " + string.Format(AY_Localization.GetText("SubLevel2"), hintCount);
 
             }
         }
