@@ -145,12 +145,12 @@ public class WinSubLevelDialog : AY_DialogView {
     }
 
     void SetImageSprite(Image img, string path, bool setNativeSize = true) {
-        Texture2D iTex = StreamTextureLoader.FetchTexture(path);
-        if (iTex == null) {
-            iTex = StreamTextureLoader.GetTextureDefault();
-            StreamTextureLoader.LoadTexture(path, ref iTex, true, true);
+        Texture2D texture = StreamTextureLoader.FetchTexture(path);
+        if (texture == null) {
+            texture = StreamTextureLoader.GetTextureDefault();
+            StreamTextureLoader.LoadTexture(path, ref texture, true, true);
         }
-        img.sprite = Sprite.Create(iTex, new UnityEngine.Rect(0, 0, iTex.width, iTex.height), new Vector2(0.5f, 0.5f));
+        img.sprite = Sprite.Create(texture, new UnityEngine.Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         if (setNativeSize) {
             img.SetNativeSize();
         }
@@ -173,25 +173,25 @@ public class WinSubLevelDialog : AY_DialogView {
 
         if (isNewLevel) {
             int count = levelMgr.packs[mainLevel - 1].levelCount;
-            float percent = (((float)subLevel) / ((float)count)) * 100.0F;
+            float percent = (((float)subLevel) / count) * 100.0F;
             string desc = AY_Localization.GetText("WinSubLevelA1", string.Empty);
             m_InfoText.text = string.IsNullOrEmpty(desc) ? string.Empty  : string.Format(desc, percent.ToString("0"), mainLevelName.ToUpper());
             levelMgr.ScoreGetByLevel(mainLevel, subLevel, out scoreFrom, out scoreTo);
-            SetDistanceText(scoreFrom);
+            SetScoreText(scoreFrom);
         }
         else {
             m_InfoText.text = AY_Localization.GetText("WinSubLevelA2");
             int curLevel = GameApp.levelMgr.ConvertToLevel( GameApp.player.TopMainLevel, GameApp.player.TopSubLevel );
             levelMgr.ScoreGetByLevel(curLevel - 1, out scoreTo);
-            SetDistanceText(scoreTo);
+            SetScoreText(scoreTo);
         }
     }
 
     /// <summary>
-    /// 更新距离信息。
+    /// 更新成就点文字。
     /// </summary>
     /// <param name="score">成就点</param>
-    void SetDistanceText(int score) {
+    void SetScoreText(int score) {
         if (m_ScoreText != null) {
             m_ScoreText.text = scoreFormat + score;
         }
