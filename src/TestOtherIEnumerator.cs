@@ -8,10 +8,10 @@ public class TestOtherIEnumerator
 {
     private int count;
 
-    public IEnumerator fuck()
+    public IEnumerator LogCountAfterOneSecond()
     {
-        var tmp = count++;
+        var number = count++;
         yield return new WaitForSeconds(1);
-        Debug.Log("this is Other's IEnumerator : " + tmp);
+        Debug.Log("this is Other's IEnumerator : " + number);
     }
 }

@@ -28,9 +28,9 @@ public class TestTime : MonoBehaviour {
 		
 		// The round trip through the short date string drops the time of day, so only calendar
 		// days count. Parsing uses the current culture's date format.
-		DateTime every_dateStart= System.Convert.ToDateTime(dateStart.ToShortDateString());  
-		DateTime every_dateEnd= System.Convert.ToDateTime(dateEnd.ToShortDateString());  
-		return every_dateEnd.Subtract(every_dateStart).Days;  
+		DateTime startDay= System.Convert.ToDateTime(dateStart.ToShortDateString());  
+		DateTime endDay= System.Convert.ToDateTime(dateEnd.ToShortDateString());  
+		return endDay.Subtract(startDay).Days;  
 		
 	} 
 }
