@@ -27,40 +27,40 @@ public class U_InvitePrefab : MonoBehaviour {
 	
 	}
 
-    public static void Init(U_InvitePrefab temp)
+    public static void Init(U_InvitePrefab row)
     {
-        U_InviteToggle.Init(temp.selectToggle);
+        U_InviteToggle.Init(row.selectToggle);
     }
 
-    public static void Update(U_InvitePrefab temp, FBFriend aFriend)
+    public static void Update(U_InvitePrefab row, FBFriend aFriend)
     {
-        SetActive(temp, true);
-        temp.aFriend = aFriend;
-        SetName(temp);
-        temp.StopAllCoroutines();
-        temp.StartCoroutine(SetPic(temp));
-        U_InviteToggle.SetSelected(temp.selectToggle, false);
+        SetActive(row, true);
+        row.aFriend = aFriend;
+        SetName(row);
+        row.StopAllCoroutines();
+        row.StartCoroutine(SetPic(row));
+        U_InviteToggle.SetSelected(row.selectToggle, false);
     }
 
-    public static void SetActive(U_InvitePrefab temp, bool ifActive)
+    public static void SetActive(U_InvitePrefab row, bool ifActive)
     {
-        temp.gameObject.SetActive(ifActive);
+        row.gameObject.SetActive(ifActive);
     }
 
-    private static void SetName(U_InvitePrefab temp)
+    private static void SetName(U_InvitePrefab row)
     {
-        temp.FBName.text = temp.aFriend.name;
+        row.FBName.text = row.aFriend.name;
         // A name over 14 characters keeps its first 13 plus "...", so a 20-character name shows 16
         // characters.
-        if (temp.FBName.text.Length > 14)
+        if (row.FBName.text.Length > 14)
         {
-            temp.FBName.text = temp.FBName.text.Substring(0, 13) + "...";
+            row.FBName.text = row.FBName.text.Substring(0, 13) + "...";
         }
     }
 
-    private static IEnumerator SetPic(U_InvitePrefab temp)
+    private static IEnumerator SetPic(U_InvitePrefab row)
     {
-        WWW picWWW = new WWW(temp.aFriend.picUrl);
+        WWW picWWW = new WWW(row.aFriend.picUrl);
         while (!picWWW.isDone)
         {
             // Polls once a second, so a finished download may wait up to a second before the
@@ -70,6 +70,6 @@ public class U_InvitePrefab : MonoBehaviour {
 
         Texture2D texture = picWWW.texture;
         Rect textureRect = new Rect(0, 0, texture.width, texture.height);
-        temp.pic.sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f));
+        row.pic.sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f));
     }
 }

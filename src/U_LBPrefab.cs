@@ -28,57 +28,57 @@ public class U_LBPrefab : MonoBehaviour
 
 	public Sprite[] cupSprites = new Sprite[0];
 
-	public static void Update(U_LBPrefab temp, FBFriend friend, int rank)
+	public static void Update(U_LBPrefab row, FBFriend friend, int rank)
 	{
-		SetActive(temp, true);
-		SetInfo(temp, friend);
-		SetNameRankCup(temp, rank);
-		temp.StartCoroutine(SetPic(temp));
+		SetActive(row, true);
+		SetInfo(row, friend);
+		SetNameRankCup(row, rank);
+		row.StartCoroutine(SetPic(row));
 	}
 
-	public static void SetInfo(U_LBPrefab temp, FBFriend friend)
+	public static void SetInfo(U_LBPrefab row, FBFriend friend)
 	{
-		temp.aFriend = friend;
+		row.aFriend = friend;
 
 		//Level
-		int.TryParse(friend.property["Level"], out temp.level);
+		int.TryParse(friend.property["Level"], out row.level);
 		int scoreamount = 0;
-		GameApp.levelMgr.ScoreGetByLevel(temp.level, out scoreamount);
-		temp.info.text = AY_Localization.GetText("LeaderBoardScore") + scoreamount;
+		GameApp.levelMgr.ScoreGetByLevel(row.level, out scoreamount);
+		row.info.text = AY_Localization.GetText("LeaderBoardScore") + scoreamount;
 	}
 
-	private static void SetNameRankCup(U_LBPrefab temp, int rank)
+	private static void SetNameRankCup(U_LBPrefab row, int rank)
 	{
-		if (temp.aFriend != AY_Facebook.me)
+		if (row.aFriend != AY_Facebook.me)
 		{
-			temp.FBName.text = temp.aFriend.name;
+			row.FBName.text = row.aFriend.name;
 		}
 		else
 		{
-			temp.FBName.text = "You";
+			row.FBName.text = "You";
 		}
-		if (temp.FBName.text.Length > 14)
+		if (row.FBName.text.Length > 14)
 		{
-			temp.FBName.text = temp.FBName.text.Substring(0, 13) + "...";
+			row.FBName.text = row.FBName.text.Substring(0, 13) + "...";
 		}
-		temp.rank = rank;
+		row.rank = rank;
 		if (rank < 4)
 		{
-			temp.cap.enabled = true;
+			row.cap.enabled = true;
 			// Ranks 1 to 3 get a cup, with rank n using cupSprites[n - 1]. If there are only two
 			// sprites, rank 3 gets a cup with no sprite.
-			temp.cap.sprite = rank <= temp.cupSprites.Length ? temp.cupSprites[rank - 1] : null;
+			row.cap.sprite = rank <= row.cupSprites.Length ? row.cupSprites[rank - 1] : null;
 		}
 		else
 		{
-			temp.cap.enabled = false;
+			row.cap.enabled = false;
 		}
-		temp.rankText.text = temp.rank.ToString();
+		row.rankText.text = row.rank.ToString();
 	}
 		
-	private static IEnumerator SetPic(U_LBPrefab temp)
+	private static IEnumerator SetPic(U_LBPrefab row)
 	{
-		WWW picWWW = new WWW(temp.aFriend.picUrl);
+		WWW picWWW = new WWW(row.aFriend.picUrl);
 		while (!picWWW.isDone)
 		{
 			yield return new WaitForSeconds(1);
@@ -86,17 +86,17 @@ public class U_LBPrefab : MonoBehaviour
 
 		Texture2D texture = picWWW.texture;
 		Rect textureRect = new Rect(0, 0, texture.width, texture.height);
-		temp.pic.sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f));
+		row.pic.sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f));
 		// On a failed download, the placeholder sprite replaces the one just built from the
 		// response.
 		if (!string.IsNullOrEmpty(picWWW.error))
 		{
-			temp.pic.sprite = temp.unknowperson;
+			row.pic.sprite = row.unknowperson;
 		}
 	}
 
-	internal static void SetActive(U_LBPrefab temp, bool ifActive)
+	internal static void SetActive(U_LBPrefab row, bool ifActive)
 	{
-		temp.gameObject.SetActive(ifActive);
+		row.gameObject.SetActive(ifActive);
 	}
 }
