@@ -22,9 +22,9 @@ namespace RalbeVex.Private
 
         private bool interstitialLoading;
 		private float lastInterstitialRequestTime;
-        private int intersitialRequestTimeout = 120;
-        private int interstitialLoadFailedTime = 0;
-        private int interstitialLoadFailMaxTime = 5;
+        private int interstitialRequestTimeout = 120;
+        private int interstitialLoadFailCount = 0;
+        private int interstitialLoadFailMaxCount = 5;
         private static string adInterstitialUnitId;
         private InterstitialAd interstitial;
 
@@ -224,13 +224,13 @@ namespace RalbeVex.Private
                 bannerView.Destroy();
                 bannerView = null;
             }
-            float dpi = Screen.width * 160 / Screen.dpi;
+            float screenWidthDp = Screen.width * 160 / Screen.dpi;
 
             if (Application.platform == RuntimePlatform.IPhonePlayer) {
-                dpi = Screen.width / AY_NativeInfo.GetScreenScale();
+                screenWidthDp = Screen.width / AY_NativeInfo.GetScreenScale();
             }
 
-            int adWidth = (int)(dpi);
+            int adWidth = (int)(screenWidthDp);
             AdSize adSize = new AdSize(adWidth - 50, 50);
             bannerView = new BannerView(adBannerUnitId, adSize, AdPosition.Bottom);
 
@@ -255,7 +255,7 @@ namespace RalbeVex.Private
             }
 
             //load时间超过120秒，重新允许加载
-            if (interstitialLoading && Time.time - lastInterstitialRequestTime < intersitialRequestTimeout) {
+            if (interstitialLoading && Time.time - lastInterstitialRequestTime < interstitialRequestTimeout) {
                 AY_DebugForAY.LogWarning("ads", "AY_AdMob RequestInterstitial load busying!");
                 return;
             }
@@ -378,7 +378,7 @@ namespace RalbeVex.Private
         void HandleInterstitialLoaded(object sender, EventArgs args)
         {
             interstitialLoading = false;
-            interstitialLoadFailedTime = 0;
+            interstitialLoadFailCount = 0;
 
             AY_DebugForAY.Log("ads", "[Admob] AY_AdMob HandleInterstitialLoaded event received.");
         }
@@ -388,9 +388,9 @@ namespace RalbeVex.Private
             interstitialLoading = false;
             AY_DebugForAY.Log("ads", "[Admob] AY_AdMob HandleInterstitialFailedToLoad event received with message: " + args.Message);
 
-            if (interstitialLoadFailedTime < interstitialLoadFailMaxTime) {
+            if (interstitialLoadFailCount < interstitialLoadFailMaxCount) {
                 RequestInterstitial();
-                interstitialLoadFailedTime ++;
+                interstitialLoadFailCount ++;
             }
         }
 

@@ -82,7 +82,7 @@ namespace RalbeVex.Private
         bool interstitialLoading = false;
         bool hasInterstitial = false;
         float lastInterstitialRequestTime = 0;
-        int intersitialRequestTimeout = 120;
+        int interstitialRequestTimeout = 120;
 
         /// <summary>
         /// A request is refused only while a load is pending and started under 120 seconds ago. For
@@ -91,7 +91,7 @@ namespace RalbeVex.Private
         /// </summary>
         public override void RequestInterstitial()
         {
-            if (interstitialLoading && Time.time - lastInterstitialRequestTime < intersitialRequestTimeout)
+            if (interstitialLoading && Time.time - lastInterstitialRequestTime < interstitialRequestTimeout)
             {
                 AY_DebugForAY.LogWarning("ads", "AY_AppLovin RequestInterstitial load busying!");
                 return;
