@@ -27,7 +27,7 @@ namespace RalbeVex.Private
         private static string interstitialAdSort;
         public static bool isLastInterstitialFailed = false;
 
-        private static string rewardAdStort;
+        private static string rewardAdSort;
         public static bool isLastRewardAdFailed = false;
         #endregion
 
@@ -41,8 +41,8 @@ namespace RalbeVex.Private
         private static void AddAds()
         {
             adsMap.Add(AY_AdMob.PROVIDER_ADMOB, new AY_AdMob());
-            adsMap.Add("l", new AY_AppLovin());
-            adsMap.Add("c", new AY_Chartboost());
+            adsMap.Add(AY_AppLovin.PROVIDER_APPLOVIN, new AY_AppLovin());
+            adsMap.Add(AY_Chartboost.PROVIDER_CHARTBOOST, new AY_Chartboost());
         }
 
 		private static void OnSystem(bool pauseStatus)
@@ -86,8 +86,8 @@ namespace RalbeVex.Private
         {
             string DateFormat = "yyyy-MM-dd";
 
-            string s = AY_Data.GetString("sys", "ay_last_open_date");
-            if (string.IsNullOrEmpty(s) || s != DateTime.Now.ToString(DateFormat)) {
+            string lastOpenDate = AY_Data.GetString("sys", "ay_last_open_date");
+            if (string.IsNullOrEmpty(lastOpenDate) || lastOpenDate != DateTime.Now.ToString(DateFormat)) {
                 AY_Data.SetInt("sys", "show_interstitial_count", 0, false);
             }
 
@@ -364,13 +364,13 @@ namespace RalbeVex.Private
 
         public static string GetRewardAdSort()
         {
-            if (string.IsNullOrEmpty(rewardAdStort)) {
-                rewardAdStort = AY_Data.GetString("sys", "debug_madrv");
+            if (string.IsNullOrEmpty(rewardAdSort)) {
+                rewardAdSort = AY_Data.GetString("sys", "debug_madrv");
             }
-            if (string.IsNullOrEmpty(rewardAdStort)) {
-                rewardAdStort = AY_Data.GetString("appparams", "madrv");
+            if (string.IsNullOrEmpty(rewardAdSort)) {
+                rewardAdSort = AY_Data.GetString("appparams", "madrv");
             }
-            return rewardAdStort;
+            return rewardAdSort;
         }
         #endregion
     }

@@ -258,11 +258,11 @@ namespace RalbeVex.Private
                     if (adsEvent.Contains(EVENT_REWARD_APPROVED_INFO))
                     {
                         char[] splitter = { '|' };
-                        var sArray = adsEvent.Split(splitter);
-                        if (sArray.Length >= 3)
+                        var eventFields = adsEvent.Split(splitter);
+                        if (eventFields.Length >= 3)
                         {
-                            double amount = double.Parse(sArray[1], System.Globalization.CultureInfo.InvariantCulture);
-                            string currency = sArray[2];
+                            double amount = double.Parse(eventFields[1], System.Globalization.CultureInfo.InvariantCulture);
+                            string currency = eventFields[2];
 
                             adsReward = new AdsReward(currency, amount);
                         }

@@ -129,9 +129,9 @@ namespace RalbeVex.Private {
 				// give reward to user
 				string appParamsItemKey = AY_Data.GetString ("appparams", "reward_var", string.Empty);
 				if (!string.IsNullOrEmpty(appParamsItemKey)) {
-					int ItemId = AY_Data.GetInt ("appparams", "rv_reward", 0);
-					if (ItemId > 0) {
-						AY_ItemMgr.ReceiveItem (appParamsItemKey, ItemId);
+					int rewardCount = AY_Data.GetInt ("appparams", "rv_reward", 0);
+					if (rewardCount > 0) {
+						AY_ItemMgr.ReceiveItem (appParamsItemKey, rewardCount);
 					}
 				}
 			}
