@@ -13,8 +13,8 @@ namespace RalbeVex.Private
         {
             if (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor)
             {
-                AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"); 
+                AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"); 
             }     
         }
 
@@ -22,8 +22,8 @@ namespace RalbeVex.Private
         {
             if (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor && currentActivity == null)
             {
-                AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"); 
+                AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"); 
             }
             return currentActivity;
         }
@@ -156,9 +156,9 @@ namespace RalbeVex.Private
             {
                 if (!soundsDic.ContainsKey(soundName)) 
                 {
-                    int soudId = LoadSound(soundName);
-                    if (soudId!=-1) {
-                        soundsDic.Add(soundName, soudId);
+                    int soundId = LoadSound(soundName);
+                    if (soundId!=-1) {
+                        soundsDic.Add(soundName, soundId);
                     }
                 } 
                 if (soundsDic.ContainsKey(soundName)) 
@@ -217,9 +217,9 @@ namespace RalbeVex.Private
         {
             if (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor)
             {
-                AndroidJavaClass cls_Locale = new AndroidJavaClass("java/util/Locale");
-                AndroidJavaObject obj_Locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
-                string country = obj_Locale.Call<string>("getCountry");
+                AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale");
+                AndroidJavaObject defaultLocale = localeClass.CallStatic<AndroidJavaObject>("getDefault");
+                string country = defaultLocale.Call<string>("getCountry");
                 return country;
             }
             else
@@ -284,9 +284,9 @@ namespace RalbeVex.Private
             {
                 AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
                 AndroidJavaClass settingClass = new AndroidJavaClass("android.provider.Settings$Secure");
-                string android_id = settingClass.CallStatic<string>("getString", contentResolver, "android_id");
+                string androidId = settingClass.CallStatic<string>("getString", contentResolver, "android_id");
 
-                return AY_File.MD5Encrypt(android_id).ToUpper();
+                return AY_File.MD5Encrypt(androidId).ToUpper();
             }
             return "SIMULATOR";
         }
@@ -352,11 +352,11 @@ namespace RalbeVex.Private
         {
             if (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor)
             {
-                AndroidJavaObject pm = currentActivity.Call<AndroidJavaObject>("getPackageManager");
+                AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
                 AndroidJavaObject launchIntent = null;
                 try
                 {
-                    launchIntent = pm.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundleID);
+                    launchIntent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundleID);
                 }
                 catch (Exception)
                 {
