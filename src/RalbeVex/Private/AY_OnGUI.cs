@@ -101,13 +101,13 @@ namespace RalbeVex.Private
             {
             }
 
-            public void Init(int mMGuiId, string title, string message, Dictionary<string, Action> actions)
+            public void Init(int guiId, string title, string message, Dictionary<string, Action> actions)
             {
                 if (actions == null || actions.Count < 1)
                 {
                     return;
                 }
-                mGuiId = mMGuiId;
+                mGuiId = guiId;
                 alertTitle = title;
                 alertMessage = message;
                 alertCancelLabel = actions.Keys.ElementAt(0);
@@ -132,14 +132,14 @@ namespace RalbeVex.Private
                 int windowWidth = Screen.width * 4 / 5;
                 int windowHeight = Screen.height / 4;
                 int windowTop = (Screen.height - windowHeight) / 2;
-                int windwoLeft = (Screen.width - windowWidth) / 2;
+                int windowLeft = (Screen.width - windowWidth) / 2;
 
                 // OnGUI Label
                 GUIStyle labelGUIStyle = GUI.skin.GetStyle("Label");
                 labelGUIStyle.alignment = TextAnchor.UpperCenter;
 
-                GUI.Box(new Rect(windwoLeft, windowTop, windowWidth, windowHeight), string.Empty);
-                GUILayout.BeginArea(new Rect(windwoLeft, windowTop, windowWidth, windowHeight));
+                GUI.Box(new Rect(windowLeft, windowTop, windowWidth, windowHeight), string.Empty);
+                GUILayout.BeginArea(new Rect(windowLeft, windowTop, windowWidth, windowHeight));
                 GUILayout.Label(alertTitle, labelGUIStyle);
                 GUILayout.Space(5);
                 scrollPosition = GUILayout.BeginScrollView(scrollPosition);
@@ -151,7 +151,7 @@ namespace RalbeVex.Private
                 // OnGUI Button
                 int cancelButtonWidth = windowWidth / 2;
                 int cancelButtonHeight = windowHeight / 4;
-                int cancelButtonLeft = windwoLeft + windowWidth - cancelButtonWidth;
+                int cancelButtonLeft = windowLeft + windowWidth - cancelButtonWidth;
                 int cancelButtonTop = windowTop + windowHeight - cancelButtonHeight;
                 if (GUI.Button(new Rect(cancelButtonLeft, cancelButtonTop, cancelButtonWidth, cancelButtonHeight), alertCancelLabel)) {
                     if (alertActionCancel != null)
@@ -182,13 +182,13 @@ namespace RalbeVex.Private
             {
             }
 
-            public void Init(int mMGuiId, string title, string message, Dictionary<string, Action> actions)
+            public void Init(int guiId, string title, string message, Dictionary<string, Action> actions)
             {
                 if (actions == null || actions.Count < 2)
                 {
                     return;
                 }
-                mGuiId = mMGuiId;
+                mGuiId = guiId;
                 alertTitle = title;
                 alertMessage = message;
                 alertCancelLabel = actions.Keys.ElementAt(1);
@@ -215,14 +215,14 @@ namespace RalbeVex.Private
                 int windowWidth = Screen.width * 4 / 5;
                 int windowHeight = Screen.height / 4;
                 int windowTop = (Screen.height - windowHeight) / 2;
-                int windwoLeft = (Screen.width - windowWidth) / 2;
+                int windowLeft = (Screen.width - windowWidth) / 2;
 
                 // OnGUI Label
                 GUIStyle labelGUIStyle = GUI.skin.GetStyle("Label");
                 labelGUIStyle.alignment = TextAnchor.UpperCenter;
 
-                GUI.Box(new Rect(windwoLeft, windowTop, windowWidth, windowHeight), string.Empty);
-                GUILayout.BeginArea(new Rect(windwoLeft, windowTop, windowWidth, windowHeight));
+                GUI.Box(new Rect(windowLeft, windowTop, windowWidth, windowHeight), string.Empty);
+                GUILayout.BeginArea(new Rect(windowLeft, windowTop, windowWidth, windowHeight));
                 GUILayout.Label(alertTitle, labelGUIStyle);
                 GUILayout.Space(5);
                 scrollPosition = GUILayout.BeginScrollView(scrollPosition);
@@ -234,7 +234,7 @@ namespace RalbeVex.Private
                 // OnGUI Button
                 int okButtonWidth = windowWidth / 2;
                 int okButtonHeight = windowHeight / 4;
-                int okButtonLeft = windwoLeft;
+                int okButtonLeft = windowLeft;
                 int okButtonTop = windowTop + windowHeight - okButtonHeight;
                 if (GUI.Button(new Rect(okButtonLeft, okButtonTop, okButtonWidth, okButtonHeight), alertOkLabel)) {
                     if (alertActionOk != null)
@@ -246,7 +246,7 @@ namespace RalbeVex.Private
 
                 int cancelButtonWidth = windowWidth / 2;
                 int cancelButtonHeight = windowHeight / 4;
-                int cancelButtonLeft = windwoLeft + windowWidth - cancelButtonWidth;
+                int cancelButtonLeft = windowLeft + windowWidth - cancelButtonWidth;
                 int cancelButtonTop = windowTop + windowHeight - cancelButtonHeight;
                 if (GUI.Button(new Rect(cancelButtonLeft, cancelButtonTop, cancelButtonWidth, cancelButtonHeight), alertCancelLabel))
                 {
@@ -280,13 +280,13 @@ namespace RalbeVex.Private
             {
             }
 
-            public void Init(int mMGuiId, string title, string message, Dictionary<string, Action> actions)
+            public void Init(int guiId, string title, string message, Dictionary<string, Action> actions)
             {
                 if (actions == null || actions.Count < 3)
                 {
                     return;
                 }
-                mGuiId = mMGuiId;
+                mGuiId = guiId;
                 alertTitle = title;
                 alertMessage = message;
                 alertCancelLabel = actions.Keys.ElementAt(1);
@@ -315,14 +315,14 @@ namespace RalbeVex.Private
                 int windowWidth = Screen.width * 4 / 5;
                 int windowHeight = Screen.height / 4;
                 int windowTop = (Screen.height - windowHeight) / 2;
-                int windwoLeft = (Screen.width - windowWidth) / 2;
+                int windowLeft = (Screen.width - windowWidth) / 2;
 
                 // OnGUI Label
                 GUIStyle labelGUIStyle = GUI.skin.GetStyle("Label");
                 labelGUIStyle.alignment = TextAnchor.UpperCenter;
 
-                GUI.Box(new Rect(windwoLeft, windowTop, windowWidth, windowHeight), string.Empty);
-                GUILayout.BeginArea(new Rect(windwoLeft, windowTop, windowWidth, windowHeight));
+                GUI.Box(new Rect(windowLeft, windowTop, windowWidth, windowHeight), string.Empty);
+                GUILayout.BeginArea(new Rect(windowLeft, windowTop, windowWidth, windowHeight));
                 GUILayout.Label(alertTitle, labelGUIStyle);
                 GUILayout.Space(5);
                 scrollPosition = GUILayout.BeginScrollView(scrollPosition);
@@ -334,7 +334,7 @@ namespace RalbeVex.Private
                 // OnGUI Button
                 int okButtonWidth = windowWidth / 3;
                 int okButtonHeight = windowHeight / 4;
-                int okButtonLeft = windwoLeft;
+                int okButtonLeft = windowLeft;
                 int okButtonTop = windowTop + windowHeight - okButtonHeight;
                 if (GUI.Button(new Rect(okButtonLeft, okButtonTop, okButtonWidth, okButtonHeight), alertOkLabel))
                 {
@@ -347,7 +347,7 @@ namespace RalbeVex.Private
 
                 int cancelButtonWidth = windowWidth / 3;
                 int cancelButtonHeight = windowHeight / 4;
-                int cancelButtonLeft = windwoLeft + windowWidth - cancelButtonWidth;
+                int cancelButtonLeft = windowLeft + windowWidth - cancelButtonWidth;
                 int cancelButtonTop = windowTop + windowHeight - cancelButtonHeight;
                 if (GUI.Button(new Rect(cancelButtonLeft, cancelButtonTop, cancelButtonWidth, cancelButtonHeight), alertCancelLabel))
                 {
@@ -360,7 +360,7 @@ namespace RalbeVex.Private
 
                 int neutralButtonWidth = windowWidth / 3;
                 int neutralButtonHeight = windowHeight / 4;
-                int neutralButtonLeft = windwoLeft + windowWidth / 2 - neutralButtonWidth / 2;
+                int neutralButtonLeft = windowLeft + windowWidth / 2 - neutralButtonWidth / 2;
                 int neutralButtonTop = windowTop + windowHeight - neutralButtonHeight;
                 if (GUI.Button(new Rect(neutralButtonLeft, neutralButtonTop, neutralButtonWidth, neutralButtonHeight), alertNeutralLabel))
                 {
