@@ -23,7 +23,7 @@ namespace RalbeVex.Private
         private bool isAdShowed = false;
         private bool adHiding = false;
         private float adBannerHeight = 0;
-        private int onSystemCallTime = 0;
+        private int onSystemCallCount = 0;
         private Sprite adXSprite;
 
         public AY_ScreenAdsView()
@@ -34,8 +34,8 @@ namespace RalbeVex.Private
         {
             if (screenAdsView == null)
             {
-                GameObject screenAdsViewPrefabs = Resources.Load<GameObject>("AYPrefabs/AY_ScreenAdsView");
-                screenAdsView = Instantiate<GameObject>(screenAdsViewPrefabs).GetComponent<AY_ScreenAdsView>();
+                GameObject screenAdsViewPrefab = Resources.Load<GameObject>("AYPrefabs/AY_ScreenAdsView");
+                screenAdsView = Instantiate<GameObject>(screenAdsViewPrefab).GetComponent<AY_ScreenAdsView>();
                 // Display Ad images on popup layer
                 screenAdsView.transform.SetParent(AY_Utils.GetCanvasRoot().transform, false);
             }
@@ -99,14 +99,14 @@ namespace RalbeVex.Private
             adImageButton.onClick.AddListener(OnAdClick);
 
             int adImageCloseButtonWidth = 72;
-            int adImageButtonHeight = 72;
+            int adImageCloseButtonHeight = 72;
             int adImageCloseButtonLeft = -40;
-            int adImageCloseButtontTop = -40;
+            int adImageCloseButtonTop = -40;
 
             float scaledAdImageCloseButtonWidth = adBtnWidth * adImageCloseButtonWidth / imageWidth * 2f;
-            float scaledAdImageCloseButtonHeight = adBtnWidth * adImageButtonHeight / imageWidth * 2f;
+            float scaledAdImageCloseButtonHeight = adBtnWidth * adImageCloseButtonHeight / imageWidth * 2f;
             float scaledAdImageCloseButtonLeft = adBtnWidth * adImageCloseButtonLeft / imageWidth * 2f;
-            float scaledAdImageCloseButtonTop = adBtnWidth * adImageCloseButtontTop / imageWidth * 2f;
+            float scaledAdImageCloseButtonTop = adBtnWidth * adImageCloseButtonTop / imageWidth * 2f;
 
             adImageCloseButton.GetComponent<RectTransform>().sizeDelta = new Vector2(scaledAdImageCloseButtonWidth, scaledAdImageCloseButtonHeight);
             adImageCloseButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(scaledAdImageCloseButtonLeft, scaledAdImageCloseButtonTop);
@@ -128,48 +128,48 @@ namespace RalbeVex.Private
         private IEnumerator ShowAdAnimation()
         {
             AY_AdsUtils.PauseGame("game");
-            Vector3 orignalScale = new Vector3(0f, 0f, 1f);
+            Vector3 originalScale = new Vector3(0f, 0f, 1f);
             Vector3 destScale = new Vector3(1f, 1f, 1f);
             float canvasWidth = AY_Utils.GetCanvasRoot().GetComponent<RectTransform>().rect.width;
             float canvasHeight = AY_Utils.GetCanvasRoot().GetComponent<RectTransform>().rect.height;
-            Vector3 orignalPosition = new Vector3(-canvasWidth / 2f, canvasHeight / 2f, adImageButton.transform.position.z);
+            Vector3 originalPosition = new Vector3(-canvasWidth / 2f, canvasHeight / 2f, adImageButton.transform.position.z);
             Vector3 destPosition = new Vector3(0f, adBannerHeight / 2f, adImageButton.transform.position.z);
 
             Image maskImage = GetComponent<Image>();
             Color originalColor = new Color(maskImage.color.r, maskImage.color.g, maskImage.color.b, 0f);
             Color destColor = new Color(maskImage.color.r, maskImage.color.g, maskImage.color.b, 0.5f);
-            yield return StartCoroutine(ScreenAdAnimation(orignalScale, destScale, orignalPosition, destPosition, originalColor, destColor, 0.3f));
+            yield return StartCoroutine(ScreenAdAnimation(originalScale, destScale, originalPosition, destPosition, originalColor, destColor, 0.3f));
         }
 
         private IEnumerator CloseAdAnimation()
         {
             adHiding = true;
-            Vector3 orignalScale = adImageButton.transform.localScale;
+            Vector3 originalScale = adImageButton.transform.localScale;
             Vector3 destScale = new Vector3(0f, 0f, 1f);
             float canvasWidth = AY_Utils.GetCanvasRoot().GetComponent<RectTransform>().rect.width;
             float canvasHeight = AY_Utils.GetCanvasRoot().GetComponent<RectTransform>().rect.height;
-            Vector3 orignalPosition = adImageButton.transform.localPosition;
+            Vector3 originalPosition = adImageButton.transform.localPosition;
             Vector3 destPosition = new Vector3(canvasWidth / 2f, -canvasHeight / 2f, adImageButton.transform.position.z);
 
             Image maskImage = GetComponent<Image>();
             Color originalColor = maskImage.color;
             Color destColor = new Color(maskImage.color.r, maskImage.color.g, maskImage.color.b, 0f);
-            yield return StartCoroutine(ScreenAdAnimation(orignalScale, destScale, orignalPosition, destPosition, originalColor, destColor, 0.3f));
+            yield return StartCoroutine(ScreenAdAnimation(originalScale, destScale, originalPosition, destPosition, originalColor, destColor, 0.3f));
             screenAdsView.gameObject.SetActive(false);
             AY_AdsUtils.ResumeGame("game");
             adHiding = false;
             isAdShowed = false;
         }
 
-        private IEnumerator ScreenAdAnimation(Vector3 orignalScale, Vector3 destScale, Vector3 orignalPosition, Vector3 destPosition, Color originalColor, Color destColor, float duration)
+        private IEnumerator ScreenAdAnimation(Vector3 originalScale, Vector3 destScale, Vector3 originalPosition, Vector3 destPosition, Color originalColor, Color destColor, float duration)
         {
             float progress = 0f;
             Image maskImage = GetComponent<Image>();
             while (progress < duration)
             {
                 maskImage.color = Color.Lerp(originalColor, destColor, progress / duration);
-                adImageButton.transform.localScale = Vector3.Lerp(orignalScale, destScale, progress / duration);
-                adImageButton.transform.localPosition = Vector3.Lerp(orignalPosition, destPosition, progress / duration);
+                adImageButton.transform.localScale = Vector3.Lerp(originalScale, destScale, progress / duration);
+                adImageButton.transform.localPosition = Vector3.Lerp(originalPosition, destPosition, progress / duration);
                 progress += Time.unscaledDeltaTime;
                 yield return null;
             }
@@ -202,8 +202,8 @@ namespace RalbeVex.Private
         private void OnApplicationPause(bool pauseStatus)
         {
             // The first resume notification is ignored
-            this.onSystemCallTime = this.onSystemCallTime + 1;
-            if (this.onSystemCallTime == 1)
+            this.onSystemCallCount = this.onSystemCallCount + 1;
+            if (this.onSystemCallCount == 1)
             {
                 if (pauseStatus == false)
                 {
