@@ -12,12 +12,12 @@ namespace RalbeVex.Private
 
 		public static void Init()
 		{
-			string ajsid = AY_Data.GetString("appcfg", "adj_id", string.Empty);
-			if ( string.IsNullOrEmpty(ajsid) == true ) return;
+			string adjustAppToken = AY_Data.GetString("appcfg", "adj_id", string.Empty);
+			if ( string.IsNullOrEmpty(adjustAppToken) == true ) return;
 
 			new GameObject("Adjust", typeof(Adjust));
 			
-			AdjustConfig adjConfig = new AdjustConfig(ajsid, AdjustEnvironment.Production);
+			AdjustConfig adjConfig = new AdjustConfig(adjustAppToken, AdjustEnvironment.Production);
 			
 			adjConfig.setLogLevel(AdjustLogLevel.Info);
 			adjConfig.setAttributionChangedDelegate(responseDelegate, "Adjust");
