@@ -82,7 +82,7 @@ namespace RalbeVex.Private
         bool interstitialLoading = false;
         bool hasInterstitial = false;
         float lastInterstitialRequestTime = 0;
-        int intersitialRequestTimeout = 120;
+        int interstitialRequestTimeout = 120;
 
         /// <summary>
         /// A request is refused only while a load is pending and started under 120 seconds ago. For
@@ -91,7 +91,7 @@ namespace RalbeVex.Private
         /// </summary>
         public override void RequestInterstitial()
         {
-            if (interstitialLoading && Time.time - lastInterstitialRequestTime < intersitialRequestTimeout)
+            if (interstitialLoading && Time.time - lastInterstitialRequestTime < interstitialRequestTimeout)
             {
                 AY_DebugForAY.LogWarning("ads", "AY_AppLovin RequestInterstitial load busying!");
                 return;
@@ -258,11 +258,11 @@ namespace RalbeVex.Private
                     if (adsEvent.Contains(EVENT_REWARD_APPROVED_INFO))
                     {
                         char[] splitter = { '|' };
-                        var sArray = adsEvent.Split(splitter);
-                        if (sArray.Length >= 3)
+                        var eventFields = adsEvent.Split(splitter);
+                        if (eventFields.Length >= 3)
                         {
-                            double amount = double.Parse(sArray[1], System.Globalization.CultureInfo.InvariantCulture);
-                            string currency = sArray[2];
+                            double amount = double.Parse(eventFields[1], System.Globalization.CultureInfo.InvariantCulture);
+                            string currency = eventFields[2];
 
                             adsReward = new AdsReward(currency, amount);
                         }
