@@ -99,16 +99,16 @@ public class LevelThumbnailCreater : MonoBehaviour
     /// <summary>
     /// Returns the first queued item with the same queue string, or null if none is pending.
     /// </summary>
-    private ThumbnailItem GetThumnailItem( string queue )
+    private ThumbnailItem GetThumbnailItem( string queue )
     {
-        ThumbnailItem removeItem = null;
+        ThumbnailItem pendingItem = null;
         for (int i = 0; i < thumbnailQueue.Count; i++)
         {
-            var arg = thumbnailQueue[i];
-            if (arg.queue == queue) { removeItem = arg; break; }
+            var queuedItem = thumbnailQueue[i];
+            if (queuedItem.queue == queue) { pendingItem = queuedItem; break; }
         }
 
-        return removeItem;
+        return pendingItem;
     }
 
     private IEnumerator CreateNext()
@@ -180,7 +180,7 @@ public class LevelThumbnailCreater : MonoBehaviour
             {
                 // A null entry means the same queue is still pending, so the callback joins that
                 // request instead of queueing it again.
-                GetThumnailItem( queue ).callback += callback;
+                GetThumbnailItem( queue ).callback += callback;
             }
         }
         else
