@@ -16,8 +16,8 @@ public class P_ScrollCenterOnItem : ScrollRect, IPointerDownHandler, IPointerUpH
     private SpringPosition ContentSpring;
     private int CurIndex;
     private PageIconsAndText Icons;
-    private Sprite pageIconG;
-    private Sprite pageIconW;
+    private Sprite pageIconOff;
+    private Sprite pageIconOn;
 
     protected override void Awake()
     {
@@ -34,20 +34,20 @@ public class P_ScrollCenterOnItem : ScrollRect, IPointerDownHandler, IPointerUpH
         this.decelerationRate = 0f;
         ContentSpring = this.content.GetComponent<SpringPosition>();
         Icons = this.GetComponent<PageIconsAndText>();
-        pageIconG = Icons.PageIconOff;
-        pageIconW = Icons.PageIconOn;
+        pageIconOff = Icons.PageIconOff;
+        pageIconOn = Icons.PageIconOn;
         GetCenterInfo();
-        SrollReset();
+        ScrollReset();
     }
-    public void SrollReset()
+    public void ScrollReset()
     {
         this.content.localPosition = new Vector3(CenterPosition[0],
                                                 this.content.localPosition.y);
         CurIndex = 0;
-        Icons.PageIcon[0].sprite = pageIconW;
+        Icons.PageIcon[0].sprite = pageIconOn;
         for (int i = 1; i < Icons.PageIcon.Length; i++)
         {
-            Icons.PageIcon[i].sprite = pageIconG;
+            Icons.PageIcon[i].sprite = pageIconOff;
         }
 
         Icons.Title.text = AY_Localization.GetText(Icons.TextTpye + "A1");// Init Info
@@ -134,8 +134,8 @@ public class P_ScrollCenterOnItem : ScrollRect, IPointerDownHandler, IPointerUpH
         // and "B3".
         if (curP != newP)
         {
-            Icons.PageIcon[curP].sprite = pageIconG;
-            Icons.PageIcon[newP].sprite = pageIconW;
+            Icons.PageIcon[curP].sprite = pageIconOff;
+            Icons.PageIcon[newP].sprite = pageIconOn;
 
             Icons.Title.text = AY_Localization.GetText(Icons.TextTpye + "A" + (newP + 1));
             Icons.Contenet.text = AY_Localization.GetText(Icons.TextTpye + "B" + (newP + 1));
