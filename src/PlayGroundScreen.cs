@@ -101,7 +101,7 @@ public class PlayGroundScreen : AY_ScreenView {
 		BtnActions.Add("btn_Solution", OnSolutionBtnClick);
 		BtnActions.Add("btn_Back", BtnBack);
 		BtnActions.Add("btn_AndroidBack",BtnBack);
-		BtnActions.Add("btn_GuidHint", OnSGuidHintBtnClick);
+		BtnActions.Add("btn_GuidHint", OnGuidHintBtnClick);
 		base.InitButton();
 	}
 
@@ -117,10 +117,10 @@ public class PlayGroundScreen : AY_ScreenView {
 		base.OnInit();
 		string tutorialLevelsStr=AY_Data.GetString("gameparams","tutorial_levels",ParamsUtils.GetDefault<string>("tutorial_levels"));
 		string[] arr=tutorialLevelsStr.Split(new char[]{','},System.StringSplitOptions.RemoveEmptyEntries);
-		foreach(string numStr in arr){
-			int num;
-			int.TryParse(numStr,out num);
-			tutorialLevels.Add(num);
+		foreach(string levelStr in arr){
+			int level;
+			int.TryParse(levelStr,out level);
+			tutorialLevels.Add(level);
 		}
 		
 		//add Listener for hint
@@ -175,7 +175,7 @@ public class PlayGroundScreen : AY_ScreenView {
 		viewManager.RemoveListener("adinterstitial_hide",OnADMouseUp);
 	}
 	
-	private void OnSGuidHintBtnClick()
+	private void OnGuidHintBtnClick()
 	{
 		if(m_CoreController.levelInfo == null || !m_CoreController.IsAllAnswerRight())
 		{
@@ -291,8 +291,8 @@ public class PlayGroundScreen : AY_ScreenView {
 		{
 			return;
 		}
-		bool ret = m_CoreController.UseHint(true);
-		if (ret) HintMgr.DecreaseHint(1);
+		bool hintUsed = m_CoreController.UseHint(true);
+		if (hintUsed) HintMgr.DecreaseHint(1);
 		HintCountUpdate();
 		
 		UpdateHintButton();
@@ -496,25 +496,25 @@ public class PlayGroundScreen : AY_ScreenView {
 			m_TitleUpdater.UpdateDisplay();
 		}
 		LevelInfo _levelInfo=m_CoreController.levelInfo; 
-		int _levelIndex=1;
-		string usedFrenList=string.Empty;
+		int _trackLevelIndex=1;
+		string levelWords=string.Empty;
 		if(GameApp.Mode == GameMode.Normal)
 		{
 			// Load from player Normal Level
-			_levelIndex = levelIndex;
+			_trackLevelIndex = levelIndex;
 		}
 		else if(GameApp.Mode == GameMode.Daily)
 		{
-			_levelIndex = 990000 + levelIndex;
+			_trackLevelIndex = 990000 + levelIndex;
 		}
 		else if(GameApp.Mode == GameMode.Fetched)
 		{
-			_levelIndex = player.fetchedPuzzleID_Base10 * -1;
+			_trackLevelIndex = player.fetchedPuzzleID_Base10 * -1;
 		}
 		if(_levelInfo.words != null && _levelInfo.words.Length > 0){
-			usedFrenList = string.Join(",",_levelInfo.words);
+			levelWords = string.Join(",",_levelInfo.words);
 		}
-		AY_GTA.TrackeventLevelBegin(_levelIndex,_levelInfo.mapSize,usedFrenList);
+		AY_GTA.TrackeventLevelBegin(_trackLevelIndex,_levelInfo.mapSize,levelWords);
 		
 		WaitForFramesDo(2, ()=>{
 			m_CoreController.InitAnswer();
@@ -1066,11 +1066,11 @@ public class PlayGroundScreen : AY_ScreenView {
 		int _mapSize = m_CoreController.levelInfo.mapSize;
 		float _aswHeight = _layoutParams[_mapSize - 1].answerSize.y;
 		float _spaceY=_layoutParams[_mapSize - 1].spacing.y;
-		var _AnswerHight = (_spaceY+_aswHeight) * m_CoreController.CalcAnswerLineCount()- _spaceY;
+		var _AnswerHeight = (_spaceY+_aswHeight) * m_CoreController.CalcAnswerLineCount()- _spaceY;
 		var _canvasRoot = AY_Utils.GetCanvasRoot().GetComponent<RectTransform>();
 
-		float _currcanvHight = _canvasRoot.rect.height;
-		float _allMaxHeight = _currcanvHight -_CntHeightOutAnswer -_AnswerHight;
+		float _currCanvasHeight = _canvasRoot.rect.height;
+		float _allMaxHeight = _currCanvasHeight -_CntHeightOutAnswer -_AnswerHeight;
 		return _allMaxHeight;
 	}
 
