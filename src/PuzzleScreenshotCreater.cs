@@ -43,13 +43,13 @@ public class PuzzleScreenshotCreater : MonoBehaviour
 
         for (int i = 0; i < maxSize * maxSize; i++)
         {
-            U_CreatePuzzle obj = Instantiate(CharItemPrefab).GetComponent<U_CreatePuzzle>();
-            obj.transform.SetParent(PuzzleGird.transform, true);
-            obj.transform.localScale = Vector3.one;
-            obj.position = new CharVector2(i / maxSize, i % maxSize);
-            obj.Close();
+            U_CreatePuzzle cell = Instantiate(CharItemPrefab).GetComponent<U_CreatePuzzle>();
+            cell.transform.SetParent(PuzzleGird.transform, true);
+            cell.transform.localScale = Vector3.one;
+            cell.position = new CharVector2(i / maxSize, i % maxSize);
+            cell.Close();
 
-            CPs[i / maxSize, i % maxSize] = obj;
+            CPs[i / maxSize, i % maxSize] = cell;
         }
     }
 
@@ -96,10 +96,10 @@ public class PuzzleScreenshotCreater : MonoBehaviour
         // hands back the texture.
         ScreenshotCapturer.instance.CaptureGameObject( gameObject, (transform as RectTransform).sizeDelta, TextureFormat.RGB24, false, ( Texture2D texture ) =>
          {
-             var Bytes = texture.EncodeToPNG();
+             var bytes = texture.EncodeToPNG();
              // Writes straight to path without creating its folder, so the folder must already
              // exist.
-             File.WriteAllBytes( path, Bytes );
+             File.WriteAllBytes( path, bytes );
          } );
     }
 }
