@@ -129,7 +129,7 @@ public class LevelFactory : MonoBehaviour {
         }
 
         // 获取嫁接列表
-        List<CharVector2> grafeList = new List<CharVector2>();
+        List<CharVector2> graftList = new List<CharVector2>();
         for (int i = -1; i <= 1; i++) {
             for (int j = -1; j <= 1; j++) {
                 // 当前判断位置在地图内
@@ -141,7 +141,7 @@ public class LevelFactory : MonoBehaviour {
                         if (WillCutMap(ParentPos.y + j) == false) {
                             if (ParentPos.x + i <= fillCountInLines[ParentPos.y + j]) {
                                 if (ParentPos.x + i > highestPosInLines[ParentPos.y + j]) {
-                                    grafeList.Add(new CharVector2(ParentPos.x + i, ParentPos.y + j));
+                                    graftList.Add(new CharVector2(ParentPos.x + i, ParentPos.y + j));
                                 }
                             }
                         }
@@ -150,15 +150,15 @@ public class LevelFactory : MonoBehaviour {
             }
         }
 
-        if (grafeList.Count == 0) {
+        if (graftList.Count == 0) {
             return false;
         }
 
         // 走嫁接列表
-        while (grafeList.Count != 0) {
+        while (graftList.Count != 0) {
 
             // 使用随机列表位置
-            CharVector2 newChar = grafeList[GetRandomInt(grafeList.Count)];
+            CharVector2 newChar = graftList[GetRandomInt(graftList.Count)];
 
             curWordPos.Add(newChar);
             highestPosInLines[newChar.y] = newChar.x;
@@ -182,11 +182,11 @@ public class LevelFactory : MonoBehaviour {
             }
             highestPosInLines[newChar.y] = shiftChar;
             fillCountInLines[newChar.y]--;
-            grafeList.Remove(newChar);
+            graftList.Remove(newChar);
         }
 
         // 如果走到这一步 表示无法嫁接
-        if (grafeList.Count == 0) {
+        if (graftList.Count == 0) {
             return false;
         }
 
@@ -257,8 +257,8 @@ public class LevelFactory : MonoBehaviour {
         }
         return false;
     }
-    public static int GetRandomInt(int y) {
-        return randomInt.Next(y);
+    public static int GetRandomInt(int max) {
+        return randomInt.Next(max);
     }
     /// <summary>
     /// 获取方法
@@ -413,20 +413,20 @@ public class LevelFactory : MonoBehaviour {
 
     public static bool FindWordRecursion(char[,] thisStepMap, List<CharVector2> WordPosList, string Word, int BeforeCharIndex,
         CharVector2 ParentPos, int wordLength, ref bool useFirstWord, ref bool useWordInThisStep, ref bool badAnswer, List<string> LastWordList) {
-        List<CharVector2> grafeList = new List<CharVector2>();
+        List<CharVector2> graftList = new List<CharVector2>();
 
         // 寻找能使用的下一个子节点
-        FindCharAround(WordPosList, grafeList, ParentPos, Word[BeforeCharIndex + 1]);
+        FindCharAround(WordPosList, graftList, ParentPos, Word[BeforeCharIndex + 1]);
 
-        Console.WriteLine(grafeList.Count + "  " + Word[BeforeCharIndex + 1] + "  Around  " + Word[BeforeCharIndex]);
-        if (grafeList.Count == 0) {
+        Console.WriteLine(graftList.Count + "  " + Word[BeforeCharIndex + 1] + "  Around  " + Word[BeforeCharIndex]);
+        if (graftList.Count == 0) {
             return true;
         }
 
         // 走嫁接列表
-        while (grafeList.Count != 0) {
+        while (graftList.Count != 0) {
             // 记录当前字母状态
-            CharVector2 newChar = grafeList[0];
+            CharVector2 newChar = graftList[0];
             WordPosList.Add(newChar);
 
             // 如果本次寻找词汇最后一个字母
@@ -459,7 +459,7 @@ public class LevelFactory : MonoBehaviour {
                 }
             }
             WordPosList.Remove(newChar);
-            grafeList.Remove(newChar);
+            graftList.Remove(newChar);
         }
         return true;
     }
