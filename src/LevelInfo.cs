@@ -105,9 +105,9 @@ public class LevelInfo
 
 		queue = leveljsn ["queue"].ToString ().Trim (new char[] { '"' });
 
-		for (int _i = 2; _i < 9; _i++) {
-			if (queue.Length <= _i * _i) {
-				mapSize = _i;
+		for (int size = 2; size < 9; size++) {
+			if (queue.Length <= size * size) {
+				mapSize = size;
 				break;
 			}   
 		}
