@@ -52,7 +52,7 @@ public class LeaderBoardScreen : AY_ScreenView
 		AY_Api.GetNewLeaderBoards ("Level", UpdateLBPool, true, curLv);
     }
 
-	public void UpdateLBPool(List<FBFriend> ret)
+	public void UpdateLBPool(List<FBFriend> friends)
 	{
 		AY_ViewManager.main.SetEnable ();
 		AY_ViewManager.SetLoadingHud (false, 8);
@@ -62,7 +62,7 @@ public class LeaderBoardScreen : AY_ScreenView
 		{
             RectTransform rt = LBPool.gameObject.GetComponent<RectTransform>();
             // Caps the list at fifty. Ranks come from i+1, so they run from 1 to 50.
-            int count = ret.Count > 50 ? 50 : ret.Count;
+            int count = friends.Count > 50 ? 50 : friends.Count;
             for (int i = 0; i < count; i++)
 			{
 				U_LBPrefab LB = null;
@@ -70,7 +70,7 @@ public class LeaderBoardScreen : AY_ScreenView
 				LB.transform.SetParent (LBPool, true);
 				LB.transform.localScale = Vector3.one;
 				AllLBs.Add(LB);
-				U_LBPrefab.Update(LB, ret[i], i+1);	
+				U_LBPrefab.Update(LB, friends[i], i+1);	
 			}
 
 		}
