@@ -33,7 +33,7 @@ public static class NotificationMgr
 	/// <summary>
 	/// 更新已经设定的每日一题提示 -- 在每次程序打开时设定/修改
 	/// </summary>
-	private static void ModifyDailyNotificationOnRun (JSONArray notifacationMessages)
+	private static void ModifyDailyNotificationOnRun (JSONArray notificationMessages)
 	{
         string[] time = AY_Data.GetString("appparams", "dp_nt_t", ParamsUtils.GetDefault <string>("dp_nt_t")).Split(new char[] { ':' }, System.StringSplitOptions.RemoveEmptyEntries);
         int.TryParse(time[0], out notifyHour);
@@ -42,7 +42,7 @@ public static class NotificationMgr
 		var title = AY_Localization.GetText ("NotifacationAndroidTitle");
 		var ticker = AY_Localization.GetText ("NotifacationAndroidTicker");
 
-	    var content = (string)notifacationMessages[Random.Range (0, notifacationMessages.Count)];
+	    var content = (string)notificationMessages[Random.Range (0, notificationMessages.Count)];
 
 	    
 	    var repeat = true;
