@@ -539,9 +539,9 @@ public class Player {
 		void PostRecoderToRemote ()
 		{
 				if (AY_Facebook.GetUserId () != null) {
-						Dictionary<string, int> pramsInt = new Dictionary<string, int> ();
-						pramsInt.Add (RecordKey.Level, remoteRecoder.Level - 1);
-						AY_Api.SetLargeFBData (AY_Facebook.GetUserId (), pramsInt, "levelend", String.Empty);          
+						Dictionary<string, int> paramsInt = new Dictionary<string, int> ();
+						paramsInt.Add (RecordKey.Level, remoteRecoder.Level - 1);
+						AY_Api.SetLargeFBData (AY_Facebook.GetUserId (), paramsInt, "levelend", String.Empty);          
 				}
 		}
 		
