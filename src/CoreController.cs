@@ -81,23 +81,23 @@ public class CoreController : MonoBehaviour {
     [System.NonSerialized]
     public int TryPressCount;
 
-    IEnumerator ToWaitForFramesDo(int frameCount, System.Action fuc) {
+    IEnumerator ToWaitForFramesDo(int frameCount, System.Action action) {
         while (frameCount-- > 0)
             yield return null;
-        fuc();
+        action();
     }
 
-    void WaitForFramesDo(int frameCount = 1, System.Action fuc = null) {
-        StartCoroutine(ToWaitForFramesDo(frameCount, fuc));
+    void WaitForFramesDo(int frameCount = 1, System.Action action = null) {
+        StartCoroutine(ToWaitForFramesDo(frameCount, action));
     }
 
-    IEnumerator ToWaitForSecondsDo(float seconds, System.Action fuc) {
+    IEnumerator ToWaitForSecondsDo(float seconds, System.Action action) {
         yield return new WaitForSeconds(seconds);
-        fuc();
+        action();
     }
 
-    void WaitForSecondsDo(float seconds = 1.0f, System.Action fuc = null) {
-        StartCoroutine(ToWaitForSecondsDo(seconds, fuc));
+    void WaitForSecondsDo(float seconds = 1.0f, System.Action action = null) {
+        StartCoroutine(ToWaitForSecondsDo(seconds, action));
     }
 
     void Update() {
@@ -451,11 +451,11 @@ public class CoreController : MonoBehaviour {
     }
 
     void CharIntoBoxTween(CharButton charBtn, AnswerBox answerBox, Vector3 toScale) {
-        var tf = answerBox.transform.parent;
+        var parent = answerBox.transform.parent;
         answerBox.transform.SetParent(m_AnimLayer.transform);
         var rt = answerBox.GetComponent<RectTransform>();
         Vector3 destPos = rt.localPosition;
-        answerBox.transform.SetParent(tf);
+        answerBox.transform.SetParent(parent);
 
         charBtn.TweenOnToAnswerBox(destPos, toScale, m_TweenParam.charRevealTime, m_AnimLayer.transform);
         StartCoroutine(HandleCharIntoBoxTween(answerBox.WordIndex, answerBox.CharIndex));
@@ -477,8 +477,8 @@ public class CoreController : MonoBehaviour {
                             map[nextPos, j] = map[i, j];
                             map[i, j] = temp;
                             CharButton charBtnLast = FindCharBtn(nextPos, j);
-                            Vector3 charLast = FindCharBtn(i, j).mPos;
-                            charBtnLast.TweenOnFall(charLast, m_TweenParam.charFallTime, m_AnimLayer.transform);
+                            Vector3 fallToPos = FindCharBtn(i, j).mPos;
+                            charBtnLast.TweenOnFall(fallToPos, m_TweenParam.charFallTime, m_AnimLayer.transform);
                             break;
                         } else {
                             if (nextPos == _levelInfo.mapSize - 1) {
@@ -526,11 +526,11 @@ public class CoreController : MonoBehaviour {
             allCharButtons = new CharButton[_levelInfo.mapSize * _levelInfo.mapSize];
             for (int i = 0; i < _levelInfo.mapSize; i++) {
                 for (int j = 0; j < _levelInfo.mapSize; j++) {
-                    int _index_ = i * _levelInfo.mapSize + j;
-                    string pos_ = i.ToString() + j.ToString();
+                    int index = i * _levelInfo.mapSize + j;
+                    string pos = i.ToString() + j.ToString();
                     GameObject charButtonInstance = null;
                     for (int k = 0; k < m_CharButtonPool.Count; k++) {
-                        if (m_CharButtonPool.Pool[k].name == pos_) {
+                        if (m_CharButtonPool.Pool[k].name == pos) {
                             charButtonInstance = m_CharButtonPool.Pool[k];
                             break;
                         }
@@ -539,7 +539,7 @@ public class CoreController : MonoBehaviour {
                     charButtonInstance.transform.SetParent(m_CharContainer.transform, true);
                     charButtonInstance.transform.localScale = Vector3.one;
                     SetCBPosition(charButtonInstance, i, j);
-                    allCharButtons[_index_] = charButtonInstance.GetComponent<CharButton>();
+                    allCharButtons[index] = charButtonInstance.GetComponent<CharButton>();
                 }
             }
         } else {
@@ -620,15 +620,15 @@ public class CoreController : MonoBehaviour {
                     int wordIdx = allAnswerBoxes[i].WordIndex;
                     int charIdxOfAll = allAnswerBoxes[i].CharIndexOfAll;
                     string value = allAnswerInfos[wordIdx][charIdxOfAll].value;
-                    int _idx_ = _levelInfo.mapSize - 1;
-                    LayoutParam lp = m_LayoutParams[_idx_];
+                    int paramIdx = _levelInfo.mapSize - 1;
+                    LayoutParam lp = m_LayoutParams[paramIdx];
                     Vector2 answerCharSize = lp.answerSize;
                     if (LevelInfo.PUNCTUATION_SET.Contains(value)) {
                         answerCharSize.x = answerCharSize.x * lp.punctuationSize.x;
                     } else if (value == LevelInfo.NULL_CHAR.ToString()) {
                         answerCharSize.x = answerCharSize.x * lp.spaceSize.x;
                     }
-                    m_AnswerCharStyle.fontSize = m_AnswerCharStyle.fontSizes[_idx_];
+                    m_AnswerCharStyle.fontSize = m_AnswerCharStyle.fontSizes[paramIdx];
                     allAnswerBoxes[i].Init(value, _levelInfo.mapSize, m_AnswerCharStyle, answerCharSize);
                     if (allAnswerBoxes[i].CharIndex < 0) {
                         allAnswerBoxes[i].SetInactiveDisplay();
@@ -666,7 +666,7 @@ public class CoreController : MonoBehaviour {
             GameObject charGObj;
             AnswerBox answerBox = null;
             for (int j = 0; j < wordAInfo.Count; j++) {
-                charGObj = (GameObject)Instantiate(m_AnswerCharPrefab);
+                charGObj = Instantiate(m_AnswerCharPrefab);
                 charGObj.transform.SetParent(lineGObj.transform, true);
                 charGObj.transform.localScale = Vector3.one;
                 charGObj.name = allAnswerInfos[beginWordIdx][j].value;
@@ -684,7 +684,7 @@ public class CoreController : MonoBehaviour {
             sumWidth -= m_LayoutParams[paramIdx].spacing.x;
             //spaceBox
             if (k < wordsInLine.Count - 1) {
-                charGObj = (GameObject)Instantiate(m_AnswerCharPrefab);
+                charGObj = Instantiate(m_AnswerCharPrefab);
                 charGObj.transform.SetParent(lineGObj.transform, true);
                 charGObj.transform.localScale = Vector3.one;
                 charGObj.name = "Space_" + (-k);
@@ -839,11 +839,11 @@ public class CoreController : MonoBehaviour {
     }
 
     public Vector2 FristAnswerAnchorPosition() {
-        Vector2 vector2 = Vector2.zero;
+        Vector2 position = Vector2.zero;
         if (answerLines.Count > 0) {
-            vector2 = answerLines[0].GetComponent<RectTransform>().anchoredPosition;
+            position = answerLines[0].GetComponent<RectTransform>().anchoredPosition;
         }
-        return vector2;
+        return position;
     }
 
     void GetUnrevealedAnswerIndices(ref List<int> indices) {
@@ -1094,15 +1094,15 @@ public class CoreController : MonoBehaviour {
 
     void SaveRecordInfo() {
         if (gameMode == GameMode.Normal) {
-            AY_Data.SetString("hintrecorder", _level.ToString(), FromatRecordInfo(), true);
+            AY_Data.SetString("hintrecorder", _level.ToString(), FormatRecordInfo(), true);
         } else if (gameMode == GameMode.Daily) {
-            AY_Data.SetString("dailyrecorder", _level.ToString(), FromatRecordInfo(), true);
+            AY_Data.SetString("dailyrecorder", _level.ToString(), FormatRecordInfo(), true);
         } else if (gameMode == GameMode.Fetched) {
-            AY_Data.SetString("create_puzzle_recorder", GameApp.player.fetchedPuzzleID, FromatRecordInfo(), true);
+            AY_Data.SetString("create_puzzle_recorder", GameApp.player.fetchedPuzzleID, FormatRecordInfo(), true);
         }
     }
 
-    private string FromatRecordInfo() {
+    private string FormatRecordInfo() {
         if (!recordInfo.isSolved) {
             recordInfo.isSolved = IsSolved();
         }
@@ -1327,7 +1327,7 @@ public class CoreController : MonoBehaviour {
     private Coroutine simulateCoroutine;
     private bool simulatePlaying = false;
 
-    private List<CharVector2> userPressdList = new List<CharVector2>();
+    private List<CharVector2> userPressedList = new List<CharVector2>();
 
     public IEnumerator TestSolution() {
         Reset(null, false, false);
@@ -1481,7 +1481,7 @@ public class CoreController : MonoBehaviour {
         m_solutionIndex = 0;
         tutorialSln = new List<List<CharVector2>>();
         LevelFactory.GetSimpleLevelSolutionEntrance(ref tutorialSln, levelInfo.words, map, levelInfo.mapSize);
-        GameObject go = (GameObject)Instantiate(m_GuideHandPrefab);
+        GameObject go = Instantiate(m_GuideHandPrefab);
         go.name = "GuideHand";
         guideHand = go.GetComponent<RectTransform>();
         guideHand.SetParent(m_AnimLayer.transform);
@@ -1528,13 +1528,13 @@ public class CoreController : MonoBehaviour {
 
     #region Char layout
     private Vector2 GetCharBoxSize(int mapSize, Vector2 charSize, Vector2 charSpace) {
-        Vector2 vector2 = Vector2.zero;
-        vector2.x = (0.75f * mapSize + 0.25f) * charSize.x + (mapSize - 1) * charSpace.x;
-        vector2.y = (mapSize + 0.5f) * charSize.y + (mapSize - 0.5f) * charSpace.y;
-        return vector2;
+        Vector2 boxSize = Vector2.zero;
+        boxSize.x = (0.75f * mapSize + 0.25f) * charSize.x + (mapSize - 1) * charSpace.x;
+        boxSize.y = (mapSize + 0.5f) * charSize.y + (mapSize - 0.5f) * charSpace.y;
+        return boxSize;
     }
 
-    void SetCBPosition(GameObject CBPrefab, int row, int col) {
+    void SetCBPosition(GameObject charButton, int row, int col) {
         Vector3 position = Vector3.zero;
         int mapSize = _levelInfo.mapSize;
         LayoutParam lp = m_LayoutParams[mapSize - 1];
@@ -1554,9 +1554,9 @@ public class CoreController : MonoBehaviour {
                 (1 + row) * charSize.y - charBoxSize.y * 0.5f + charSpace.y * (row + 0.5f));
         }
 
-        CBPrefab.transform.localPosition = position;
-        CBPrefab.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 0.5f);
-        CBPrefab.GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, 0.5f);
+        charButton.transform.localPosition = position;
+        charButton.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 0.5f);
+        charButton.GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, 0.5f);
     }
     #endregion
 
