@@ -8,32 +8,32 @@ public class GameUtils
 	/// 间隔几帧执行动作
 	/// </summary>
 	/// <param name="frameCount">帧数</param>
-	/// <param name="fuc">回调</param>
-	public static void WaitForFramesDo (int frameCount = 1, Action fuc = null)
+	/// <param name="action">回调</param>
+	public static void WaitForFramesDo (int frameCount = 1, Action action = null)
 	{
-		GameApp.Instance.StartCoroutine (ToWaitForFramesDo (frameCount, fuc));
+		GameApp.Instance.StartCoroutine (ToWaitForFramesDo (frameCount, action));
 	}
 
 	/// <summary>
 	/// 间隔几秒执行动作
 	/// </summary>
 	/// <param name="seconds">秒数</param>
-	/// <param name="fuc">回调</param>
-	public static void WaitForSecondsDo (float seconds = 1.0f, Action fuc = null)
+	/// <param name="action">回调</param>
+	public static void WaitForSecondsDo (float seconds = 1.0f, Action action = null)
 	{
-		GameApp.Instance.StartCoroutine (ToWaitForSecondsDo (seconds, fuc));
+		GameApp.Instance.StartCoroutine (ToWaitForSecondsDo (seconds, action));
 	}
 
 	/// <summary>
 	/// 间隔几秒执行动作
 	/// </summary>
 	/// <param name="seconds">秒数</param>
-	/// <param name="fuc">回调</param>
-	static IEnumerator ToWaitForSecondsDo (float seconds, Action fuc)
+	/// <param name="action">回调</param>
+	static IEnumerator ToWaitForSecondsDo (float seconds, Action action)
 	{
 		yield return new WaitForSeconds (seconds);
-		if (fuc != null) {
-			fuc ();
+		if (action != null) {
+			action ();
 		}
 	}
 
@@ -41,14 +41,14 @@ public class GameUtils
 	/// （协程）间隔几帧执行动作
 	/// </summary>
 	/// <param name="frameCount">帧数</param>
-	/// <param name="fuc">回调</param>
-	static IEnumerator ToWaitForFramesDo (int frameCount, Action fuc)
+	/// <param name="action">回调</param>
+	static IEnumerator ToWaitForFramesDo (int frameCount, Action action)
 	{
 		while (frameCount-- > 0) {
 			yield return null;
 		}
-		if (fuc != null) {
-			fuc ();
+		if (action != null) {
+			action ();
 		}
 	}
 
@@ -90,10 +90,10 @@ public class GameUtils
 		}
 
 		string result = string.Empty;
-		int temp = 0;
+		int digit = 0;
 		while (n > 0) {
-			temp = n % 32;
-			result = createPuzzleBase32Code [temp] + result;
+			digit = n % 32;
+			result = createPuzzleBase32Code [digit] + result;
 			n /= 32;
 		}
 
@@ -103,17 +103,17 @@ public class GameUtils
 	/// <summary>
 	/// 将32进制转换为10进制
 	/// </summary>
-	/// <param name="n">32进制数</param>
+	/// <param name="code">32进制数</param>
 	/// <returns>10进制数</returns>
-	public static int Base32To10 (string n)
+	public static int Base32To10 (string code)
 	{
 		int result = 0;
-		int i = n.Length - 1;
+		int i = code.Length - 1;
 		int pow = 1;
 		int index = 0;
 
 		while (i >= 0) {
-			index = createPuzzleBase32Code.IndexOf (n [i]);
+			index = createPuzzleBase32Code.IndexOf (code [i]);
 			if (index > 0) {
 				result += index * pow;
 			} else if (index < 0) {
