@@ -102,30 +102,30 @@ public class CreatePuzzleScreen : AY_ScreenView {
     }
 
 
-    private void UpdateScreenUI(int _state) {
+    private void UpdateScreenUI(int state) {
         WordLengthError.SetActive(false);
         InputLengthError.SetActive(false);
         NoGridText.SetActive(false);
         Btns.SetActive(false);
         //0:没输入 1:输入失败(下溢出) 2：输入失败(上溢出) 3：存在单词超出限制 4：单词正确，但有单词不合规则 5：单词正确，单词规则正确
-        if (_state == 5) {//没问题
+        if (state == 5) {//没问题
             Btns.SetActive(true);
             if (!PuzzleGird.gameObject.activeInHierarchy) {
                 PuzzleGird.gameObject.SetActive(true);
             }
-        } else if (_state == 4) {//输入存在，但不符合规则
+        } else if (state == 4) {//输入存在，但不符合规则
             WordLengthError.SetActive(true);
             if (!PuzzleGird.gameObject.activeInHierarchy) {
                 PuzzleGird.gameObject.SetActive(true);
             }
-        } else if (_state == 2) { //input length overflow
+        } else if (state == 2) { //input length overflow
             InputLengthError.SetActive(true);
-        } else if (_state == 1) {//输入有问题
+        } else if (state == 1) {//输入有问题
             WordLengthError.SetActive(true);
-        } else if (_state == 0) {//没输入
+        } else if (state == 0) {//没输入
             PuzzleGird.gameObject.SetActive(false);
             NoGridText.SetActive(true);
-        } else if (_state == 3) {
+        } else if (state == 3) {
             if (!PuzzleGird.gameObject.activeInHierarchy) {
                 PuzzleGird.gameObject.SetActive(true);
             }
@@ -174,14 +174,14 @@ public class CreatePuzzleScreen : AY_ScreenView {
         }
 
         //数值处理过的字串
-        string TCString = TrimToCapital(input, out charCount);
+        string trimmedInput = TrimToCapital(input, out charCount);
 
-        if (CreateInputField.text != TCString) {
-            CreateInputField.text = TCString;
+        if (CreateInputField.text != trimmedInput) {
+            CreateInputField.text = trimmedInput;
             return;
         }
 
-        OnInputResultChanged(charCount, TCString, out isLevelChanged);
+        OnInputResultChanged(charCount, trimmedInput, out isLevelChanged);
 
         if (isLevelChanged) {
             SetLevelSimulation(createdLevel);
@@ -323,11 +323,10 @@ public class CreatePuzzleScreen : AY_ScreenView {
     }
 
     static LevelInfo RebuildLevel(LevelInfo old) {
-        LevelInfo new_one = new LevelInfo();
+        LevelInfo newLevel = new LevelInfo();
         LevelFactory.GenerateMap(old.mapSize, old.words);
-        new_one.FromJson(LevelFactory.GenerateMap(old.mapSize, old.words));
-        old = new_one;
-        return old;
+        newLevel.FromJson(LevelFactory.GenerateMap(old.mapSize, old.words));
+        return newLevel;
     }
 
 
@@ -366,12 +365,12 @@ public class CreatePuzzleScreen : AY_ScreenView {
         int count = 7;
         CPs = new U_CreatePuzzle[count, count];
         for (int i = 0; i < count * count; i++) {
-            U_CreatePuzzle temp = Instantiate(CharItemPrefab).GetComponent<U_CreatePuzzle>();
-            temp.transform.SetParent(PuzzleGird.transform, true);
-            temp.transform.localScale = Vector3.one;
-            temp.position = new CharVector2(i / count, i % count);
-            temp.Close();
-            CPs[i / count, i % count] = temp;
+            U_CreatePuzzle cell = Instantiate(CharItemPrefab).GetComponent<U_CreatePuzzle>();
+            cell.transform.SetParent(PuzzleGird.transform, true);
+            cell.transform.localScale = Vector3.one;
+            cell.position = new CharVector2(i / count, i % count);
+            cell.Close();
+            CPs[i / count, i % count] = cell;
         }
     }
 
@@ -412,7 +411,7 @@ public class CreatePuzzleScreen : AY_ScreenView {
 
     void Share(int type, string screenshotPath) {
         string title = AY_Localization.GetText("CreatePuzzleShareTitle");
-        string text1 = string.Format(AY_Localization.GetText("CreatePuzzleShareMessage"), puzzleID);
+        string shareMessage = string.Format(AY_Localization.GetText("CreatePuzzleShareMessage"), puzzleID);
 
         if (type == 1) { //facebook
             AY_Share.ShareWithFacebook(screenshotPath, null);
@@ -420,9 +419,9 @@ public class CreatePuzzleScreen : AY_ScreenView {
             string twMsg = string.Format(AY_Localization.GetText("CreatePuzzleTWShareMessage"), puzzleID);
             AY_Share.ShareWithTwitter(twMsg, screenshotPath, null);
         } else if (type == 3) { //email
-            AY_Share.ShareWithEMail(title, text1 + " \n " + AY_Share.GetBaseShareLink("app"), screenshotPath, null);
+            AY_Share.ShareWithEMail(title, shareMessage + " \n " + AY_Share.GetBaseShareLink("app"), screenshotPath, null);
         } else if (type == 4) { //sms
-            AY_Share.ShareWithSMS(text1 + " \n " + AY_Share.GetBaseShareLink("app"), null, null);
+            AY_Share.ShareWithSMS(shareMessage + " \n " + AY_Share.GetBaseShareLink("app"), null, null);
         }
     }
 
