@@ -50,13 +50,13 @@ public class CreatePuzzleScreenshot : MonoBehaviour
         // One pass covers all cells: with maxSize 3, i = 5 lands at [1, 2].
         for (int i = 0; i < maxSize * maxSize; i++)
         {
-            U_CreatePuzzle obj = Instantiate(createPuzzlePrefab).GetComponent<U_CreatePuzzle>();
-            obj.transform.SetParent(PuzzleGird.transform, true);
-            obj.transform.localScale = Vector3.one;
-            obj.position = new CharVector2(i / maxSize, i % maxSize);
-            obj.Close();
+            U_CreatePuzzle cell = Instantiate(createPuzzlePrefab).GetComponent<U_CreatePuzzle>();
+            cell.transform.SetParent(PuzzleGird.transform, true);
+            cell.transform.localScale = Vector3.one;
+            cell.position = new CharVector2(i / maxSize, i % maxSize);
+            cell.Close();
 
-            CPs[i / maxSize, i % maxSize] = obj;
+            CPs[i / maxSize, i % maxSize] = cell;
         }
     }
 
@@ -90,33 +90,32 @@ public class CreatePuzzleScreenshot : MonoBehaviour
 
     private void SetAllPrefabPosition(int size)
     {
-        for (int Yvalue = 0; Yvalue < size; Yvalue++)
+        for (int y = 0; y < size; y++)
         {
-            for (int Xvalue = 0; Xvalue < size; Xvalue++)
+            for (int x = 0; x < size; x++)
             {
-                CPs[Xvalue, Yvalue].GetComponent<RectTransform>().anchoredPosition = PuzzleGird.GetCellPositon(Xvalue, Yvalue);
+                CPs[x, y].GetComponent<RectTransform>().anchoredPosition = PuzzleGird.GetCellPositon(x, y);
             }
         }
     }
 
     public void TakeScreenshot()
     {
-        Camera OCamera = OVcamera;
         RenderTexture currentRT = RenderTexture.active;
         // ReadPixels reads from the active render texture, so the camera's target is made active
         // for the read and the previous one is restored afterwards. A camera without a target
         // texture fails here.
-        RenderTexture.active = OCamera.targetTexture;
+        RenderTexture.active = OVcamera.targetTexture;
 
-        OCamera.Render();
+        OVcamera.Render();
         // RGB24 keeps no alpha, and the texture size matches the render texture.
-        Texture2D Image = new Texture2D(OCamera.targetTexture.width, OCamera.targetTexture.height, TextureFormat.RGB24, false);
-        Image.ReadPixels(new Rect(0, 0, OCamera.targetTexture.width, OCamera.targetTexture.height), 0, 0);
-        Image.Apply();
+        Texture2D texture = new Texture2D(OVcamera.targetTexture.width, OVcamera.targetTexture.height, TextureFormat.RGB24, false);
+        texture.ReadPixels(new Rect(0, 0, OVcamera.targetTexture.width, OVcamera.targetTexture.height), 0, 0);
+        texture.Apply();
         RenderTexture.active = currentRT;
 
-        var Bytes = Image.EncodeToPNG();
-        Destroy(Image);
+        var bytes = texture.EncodeToPNG();
+        Destroy(texture);
         // The file name never changes, so each capture overwrites the previous one.
         path = Path.Combine(AY_File.GetInternalStoragePath(), "images/" + this.PicName);
 
@@ -126,7 +125,7 @@ public class CreatePuzzleScreenshot : MonoBehaviour
             Directory.CreateDirectory(dirPath);
         }
 
-        File.WriteAllBytes(this.path, Bytes);
+        File.WriteAllBytes(this.path, bytes);
     }
 
     public void Share(int type)
