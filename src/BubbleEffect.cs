@@ -47,19 +47,19 @@ public class BubbleEffect : ISimpleEffect
 		}
 	}
 
-	void LoopRandomMove (GameObject a)
+	void LoopRandomMove (GameObject bubble)
 	{
 		// Each move ends by calling this method again on the same bubble, with a new offset of up
 		// to 270 in x and y, so the drift never stops.
-		AY_Tween.MoveTo (a, AY_Tween.Hash (
-			"x", a.transform.localPosition.x + Random.Range (-270f, 270f),
-			"y", a.transform.localPosition.y + Random.Range (-270f, 270f),
+		AY_Tween.MoveTo (bubble, AY_Tween.Hash (
+			"x", bubble.transform.localPosition.x + Random.Range (-270f, 270f),
+			"y", bubble.transform.localPosition.y + Random.Range (-270f, 270f),
 			"isLocal", true,
 			"time", 2f,
 			"easetype", AY_Tween.EaseType.linear,
 			"oncompletetarget", gameObject,
 			"oncomplete", "LoopRandomMove",
-			"oncompleteparams", a
+			"oncompleteparams", bubble
 		));
 	}
 
