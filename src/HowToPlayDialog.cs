@@ -17,9 +17,9 @@ public class HowToPlayDialog : AY_DialogView
 		m_PrevBtn.gameObject.SetActive(false);
 		m_NextBtn.gameObject.SetActive(false);
 		if (m_PreloadStreamAsset) {
-			StreamTextureLoader[] s_Loaders = GetComponentsInChildren<StreamTextureLoader>(true);
-			foreach (StreamTextureLoader s_Loader in s_Loaders) {
-				s_Loader.Load();
+			StreamTextureLoader[] loaders = GetComponentsInChildren<StreamTextureLoader>(true);
+			foreach (StreamTextureLoader loader in loaders) {
+				loader.Load();
 			}
 		}
 	}
