@@ -47,13 +47,13 @@ public class AY_Notification_Test : MonoBehaviour
             int repeatDays = 0;
             int hour = System.DateTime.Now.Hour;
             int min = System.DateTime.Now.Minute + 1;
-            string sorceData = "normal_puzzle";
+            string sourceData = "normal_puzzle";
             if (min >= 60)
             {
                 hour = (hour + 1) % 24;
                 min = 0;
             }
-            AY_Notification.AddNotification(subTitle, body, title, body, interval, repeatDays, hour, min, true, sorceData);
+            AY_Notification.AddNotification(subTitle, body, title, body, interval, repeatDays, hour, min, true, sourceData);
         }
 
         if (GUILayout.Button("get open source", GUILayout.Height(Screen.height / 10)))
