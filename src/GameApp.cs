@@ -35,8 +35,8 @@ public class GameApp : AY_BaseGameApp
         // The stored value is a range split on a dash. With "3-7", a player updating from any
         // version from 3 through 6 has the notification request marked as shown. A part that is
         // not a number leaves its bound at 0.
-        string notifOrNot = AY_Data.GetString("gameparams", "nt_reqshown_ver", ParamsUtils.GetDefault<string>("nt_reqshown_ver"));
-        string[] limits = notifOrNot.Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+        string shownVersionRange = AY_Data.GetString("gameparams", "nt_reqshown_ver", ParamsUtils.GetDefault<string>("nt_reqshown_ver"));
+        string[] limits = shownVersionRange.Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
 
         int min;
         int.TryParse(limits[0], out min);
