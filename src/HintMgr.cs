@@ -91,7 +91,7 @@ public class HintMgr
 			    || source == (int)AY_ItemMgr.ItemSource.Gm) {
 				AY_ViewManager.ShowMessage ("Hint", GetHintMsg (data ["item_count"].AsInt));
 				if (source == (int)AY_ItemMgr.ItemSource.Gm) {
-					onHintIncrease.Invoke ((int)data ["item_count"].AsInt);
+					onHintIncrease.Invoke (data ["item_count"].AsInt);
 				}
 			}
 		}
