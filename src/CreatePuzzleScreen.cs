@@ -334,7 +334,7 @@ public class CreatePuzzleScreen : AY_ScreenView {
         CreateInputField.DeactivateInputField();
 
         if (Application.internetReachability == NetworkReachability.NotReachable) {
-            OpenFetchFailedBar(0);
+            OpenCreateFailedBar(0);
             return;
         }
 
@@ -349,7 +349,7 @@ public class CreatePuzzleScreen : AY_ScreenView {
                     procedure = 2;      //puzzle id
                 } else {
                     procedure = 0;      //create puzzle
-                    OpenFetchFailedBar(1);
+                    OpenCreateFailedBar(1);
                 }
             }
         });
@@ -502,11 +502,11 @@ public class CreatePuzzleScreen : AY_ScreenView {
     }
 
     private Coroutine failedBarCoroutine;
-    void OpenFetchFailedBar(int errortype) {
+    void OpenCreateFailedBar(int errorType) {
 
-        if (errortype == 0) {
+        if (errorType == 0) {
             CreateFailedBar.GetComponentInChildren<Text>().text = AY_Localization.GetText("NetUnreachable");
-        } else if (errortype == 1) {
+        } else if (errorType == 1) {
             CreateFailedBar.GetComponentInChildren<Text>().text = AY_Localization.GetText("CreatePuzzle10");
         }
 
