@@ -147,7 +147,7 @@ namespace SYVORIX {
 		List<int> _inViewItemIndices = new List<int>();
 		List<GridItem> _oldInViewItems = new List<GridItem>();
 
-		int _layoutVertial = 0;
+		int _layoutVertical = 0;
 		int _layoutHorizontal = 1;
 		string itemSelectMethodName = "OnItemSelect";
 		string itemDeselectMethodName = "OnItemDeselect";
@@ -261,7 +261,7 @@ namespace SYVORIX {
 			}
 
 			if (animInfo != null) {
-				bool inWaitting = (animInfo.waittingQueue.Count > 0);
+				bool inWaiting = (animInfo.waittingQueue.Count > 0);
 
 				List<AY_GridItemViewBase> beginQueue = new List<AY_GridItemViewBase> ();
 				if (animInfo.waittingQueue.Count > 1) {
@@ -381,7 +381,7 @@ namespace SYVORIX {
 			requestUpdateItems = true;
 		}
 
-		void CreateTyItemView() {
+		void CreateTypicalItemView() {
 			GameObject itemObj;
 			if (m_itemPrefab) {
 				itemObj = MonoBehaviour.Instantiate (m_itemPrefab);
@@ -414,7 +414,7 @@ namespace SYVORIX {
 				itemPanel.SetParent(content);
 				SetContTransform(itemPanel);
 
-				CreateTyItemView ();
+				CreateTypicalItemView ();
 
 				Transform vVerticalScrollbarTrans = transform.Find("Scrollbar Vertical");
 				Transform vHorizontalScrollbarTrans = transform.Find("Scrollbar Horizontal");
@@ -445,7 +445,7 @@ namespace SYVORIX {
 						scrollRect.verticalScrollbarVisibility = ScrollRect.ScrollbarVisibility.Permanent;
 					}
 					scrollRect.enabled = scrollEnabled;
-					scrollRect.onValueChanged.AddListener(OnScrollChagned);
+					scrollRect.onValueChanged.AddListener(OnScrollChanged);
 				}
 
 				viewportSize = GetElementSize(viewport);
@@ -460,7 +460,7 @@ namespace SYVORIX {
 			}
 		}
 
-		void SetDefaultTransfrom(RectTransform transform) {
+		void SetDefaultTransform(RectTransform transform) {
 			transform.localScale = Vector3.one;
 			transform.anchorMin = new Vector2(0.0f, 1.0f);
 			transform.anchorMax = new Vector2(0.0f, 1.0f);
@@ -513,7 +513,7 @@ namespace SYVORIX {
 			}
 		}
 
-		bool IsVertialLayout() {
+		bool IsVerticalLayout() {
 			return (layoutVertical <= 0 && layoutHorizontal == 1);
 		}
 
@@ -739,7 +739,7 @@ namespace SYVORIX {
 			requestUpdateItems = true;
 		}
 
-		Vector2 CalcScrollPostion(Vector2 normalizedPos) {
+		Vector2 CalcScrollPosition(Vector2 normalizedPos) {
 			Vector2 currScrollPos = Vector2.zero;
 			currScrollPos.x = normalizedPos.x * (contentSize.x - viewportSize.x);
 			currScrollPos.y = (1 - normalizedPos.y) * (contentSize.y - viewportSize.y);
@@ -749,7 +749,7 @@ namespace SYVORIX {
 			return currScrollPos;
 		}
 
-		void OnScrollChagned(Vector2 normalizedPos) {
+		void OnScrollChanged(Vector2 normalizedPos) {
 			if (requestPosScrollRect) {
 				return;
 			}
@@ -762,7 +762,7 @@ namespace SYVORIX {
 
 		GameObject CreateDefaultItemView(GameObject parent) {
 			GameObject original = AY_UIAssets.GetGridViewItem();
-			GameObject itemObj = (GameObject)MonoBehaviour.Instantiate(original);
+			GameObject itemObj = MonoBehaviour.Instantiate(original);
 			RalbeVex.Utils.AY_GameObjectUtils.SetParentAndAlign(itemObj, parent);
 
 			return itemObj;
@@ -796,7 +796,7 @@ namespace SYVORIX {
 
 			_inViewItemIndices.Clear();
 
-			Vector2 currScrollPos = CalcScrollPostion(normalizedPosition);
+			Vector2 currScrollPos = CalcScrollPosition(normalizedPosition);
 
 			if (IsHorizontalLayout()) {
 				float posX = m_padding.left;
@@ -888,7 +888,7 @@ namespace SYVORIX {
 				}
 				ILayoutElement layoutElement = itemObj.GetComponent<ILayoutElement>();
 				if (layoutElement == null) {
-					layoutElement = itemObj.AddComponent<LayoutElement>() as ILayoutElement;
+					layoutElement = itemObj.AddComponent<LayoutElement>();
 					(layoutElement as LayoutElement).minWidth = m_itemSize.x;
 					(layoutElement as LayoutElement).minHeight = m_itemSize.y;
 				}
@@ -1058,10 +1058,10 @@ namespace SYVORIX {
 
 		public int layoutVertical {
 			get {
-				return _layoutVertial;
+				return _layoutVertical;
 			}
 			set {
-				this._layoutVertial = value;
+				this._layoutVertical = value;
 				ChangeLayout();
 			}
 		}
@@ -1172,10 +1172,10 @@ namespace SYVORIX {
 
 		public void ScrollTo(int itemIndex) {
 			itemIndex = Mathf.Max(0, Mathf.Min(itemCount - 1, itemIndex));
-			Vector2 normailizedPos = Vector2.one;
+			Vector2 normalizedPos = Vector2.one;
 			Vector2 contentPos = Vector2.zero;
 
-			if (IsVertialLayout ()) {
+			if (IsVerticalLayout ()) {
 				if (m_UseMeasuredItemSize) {
 					for (int i = 0; i < itemIndex; i++) {
 						contentPos.y += itemsMeasuredSize [i].y + m_spacing.y;
@@ -1183,19 +1183,19 @@ namespace SYVORIX {
 				} else {
 					contentPos.y = itemIndex * (m_itemSize.y + m_spacing.y);
 				}
-				normailizedPos.y = 1.0f - contentPos.y / (contentSize.y - viewportSize.y);
-				normailizedPos.y = Mathf.Max (-0.0f, Mathf.Min (1f, normailizedPos.y));
+				normalizedPos.y = 1.0f - contentPos.y / (contentSize.y - viewportSize.y);
+				normalizedPos.y = Mathf.Max (-0.0f, Mathf.Min (1f, normalizedPos.y));
 			} else if (IsHorizontalLayout ()) {
-				normailizedPos.x = itemIndex * (m_itemSize.x + m_spacing.x) / (contentSize.x - viewportSize.x);
-				normailizedPos.x = Mathf.Max (-0.0f, Mathf.Min (1f, normailizedPos.x));
+				normalizedPos.x = itemIndex * (m_itemSize.x + m_spacing.x) / (contentSize.x - viewportSize.x);
+				normalizedPos.x = Mathf.Max (-0.0f, Mathf.Min (1f, normalizedPos.x));
 			} else if (IsGridLayout ()) {
 				int[] layoutIndex = ItemLayoutIndexOf(itemIndex);
-				normailizedPos.x = layoutIndex [0] * (m_itemSize.x + m_spacing.x) / (contentSize.x - viewportSize.x);
-				normailizedPos.y = 1.0f - layoutIndex [1] * (m_itemSize.y + m_spacing.y) / (contentSize.y - viewportSize.y);
-				normailizedPos.x = Mathf.Max (-0.0f, Mathf.Min (1f, normailizedPos.x));
-				normailizedPos.y = Mathf.Max (-0.0f, Mathf.Min (1f, normailizedPos.y));
+				normalizedPos.x = layoutIndex [0] * (m_itemSize.x + m_spacing.x) / (contentSize.x - viewportSize.x);
+				normalizedPos.y = 1.0f - layoutIndex [1] * (m_itemSize.y + m_spacing.y) / (contentSize.y - viewportSize.y);
+				normalizedPos.x = Mathf.Max (-0.0f, Mathf.Min (1f, normalizedPos.x));
+				normalizedPos.y = Mathf.Max (-0.0f, Mathf.Min (1f, normalizedPos.y));
 			}
-			normalizedPosition = normailizedPos;
+			normalizedPosition = normalizedPos;
 			requestPosScrollRect = true;
 			requestUpdateItems = true;
 		}
