@@ -303,7 +303,7 @@ public class AY_ViewManager : AY_View {
         }
     }
 
-    private bool IsVaildEffectArgs(Hashtable args) {
+    private bool IsValidEffectArgs(Hashtable args) {
         return args.ContainsKey("enteranim") || args.ContainsKey("exitanim") || args["effect"].ToString() != "None";
     }
 
@@ -524,7 +524,7 @@ public class AY_ViewManager : AY_View {
         }
         SetDisable();
         nextScreenEffArgs = effectArgs;
-        if (IsVaildEffectArgs(effectArgs)) {
+        if (IsValidEffectArgs(effectArgs)) {
             _nextScreenView = AddViewToLayer(screenLayer, AY_ViewType.Screen, viewName, 0f) as AY_ScreenView;
             _nextScreenView.OnLoad(args);
             _nextScreenView.onLoadUpdated.AddListener(OnNextScreenViewLoadUpdated);
@@ -558,12 +558,12 @@ public class AY_ViewManager : AY_View {
         return _currentScreenView;
     }
 
-    public void GotoScreenForward(string Screen , object args = null){
-        GotoScreen(Screen,  AY_Tween.Hash("name", "screenForward"), args);
+    public void GotoScreenForward(string viewName , object args = null){
+        GotoScreen(viewName,  AY_Tween.Hash("name", "screenForward"), args);
     }
 
-    public void GotoScreenBack(string Screen, object args = null){
-        GotoScreen(Screen, AY_Tween.Hash("name", "screenBack"), args);
+    public void GotoScreenBack(string viewName, object args = null){
+        GotoScreen(viewName, AY_Tween.Hash("name", "screenBack"), args);
     }
 
     #endregion Goto_Screen_Impl
@@ -682,7 +682,7 @@ public class AY_ViewManager : AY_View {
                 }
             }
         };
-        if (IsVaildEffectArgs(effectArgs)) {
+        if (IsValidEffectArgs(effectArgs)) {
             SetDisable();
             closingGroup.view.OnExitBegin();
             if (effectArgs.Contains("enteranim") || effectArgs.Contains("exitanim")) {
@@ -851,7 +851,7 @@ public class AY_ViewManager : AY_View {
         SetDisable();
 
         UpdateADBanner(dlgView);
-        if (IsVaildEffectArgs(effectArgs)) {
+        if (IsValidEffectArgs(effectArgs)) {
             dlgView.onLoadUpdated.AddListener(OnDlgViewLoadUpdated);
         } else {
             dlgView.OnEnterBegin();
@@ -929,17 +929,17 @@ public class AY_ViewManager : AY_View {
         if (effectArgs.ContainsKey("name")) {
             effectArgs = GetPredefineEffect(effectArgs["name"].ToString());
         }
-        AY_HudView hv = AddViewToLayer(hudLayer, AY_ViewType.Hud, viewName, 0f) as AY_HudView;
-        hv.OnLoad(args);
-        hudViewList.Add(hv);
-        if (IsVaildEffectArgs(effectArgs)) {
-            hv.OnEnterBegin();
-            hv.alpha = 1f;
-            AY_TransitionEffect.Transit(_currentScreenView.gameObject, hv.gameObject, 2, effectArgs, OnHudOpenComplete);
+        AY_HudView hudView = AddViewToLayer(hudLayer, AY_ViewType.Hud, viewName, 0f) as AY_HudView;
+        hudView.OnLoad(args);
+        hudViewList.Add(hudView);
+        if (IsValidEffectArgs(effectArgs)) {
+            hudView.OnEnterBegin();
+            hudView.alpha = 1f;
+            AY_TransitionEffect.Transit(_currentScreenView.gameObject, hudView.gameObject, 2, effectArgs, OnHudOpenComplete);
         } else {
-            hv.alpha = 1f;
-            hv.OnEnterBegin();
-            hv.OnEnterEnd();
+            hudView.alpha = 1f;
+            hudView.OnEnterBegin();
+            hudView.OnEnterEnd();
         }
     }
 
@@ -991,18 +991,18 @@ public class AY_ViewManager : AY_View {
             return;
         }
         hudClosingIndex = index;
-        AY_HudView cv = hudViewList[index];
+        AY_HudView hudView = hudViewList[index];
         if (effectArgs == null) {
             effectArgs = AY_Tween.Hash("effect", AY_EffectType.None);
         }
         if (effectArgs.ContainsKey("name")) {
             effectArgs = GetPredefineEffect(effectArgs["name"].ToString());
         }
-        if (IsVaildEffectArgs(effectArgs)) {
-            cv.OnExitBegin();
-            AY_TransitionEffect.Transit(cv.gameObject, _currentScreenView.gameObject, 1, effectArgs, OnHudCloseComplete, cv);
+        if (IsValidEffectArgs(effectArgs)) {
+            hudView.OnExitBegin();
+            AY_TransitionEffect.Transit(hudView.gameObject, _currentScreenView.gameObject, 1, effectArgs, OnHudCloseComplete, hudView);
         } else {
-            OnHudCloseComplete(cv);
+            OnHudCloseComplete(hudView);
         }
     }
 
@@ -1014,10 +1014,10 @@ public class AY_ViewManager : AY_View {
     }
 
     private void OnHudCloseComplete(object args) {
-        AY_HudView cv = args as AY_HudView;
-        cv.OnExitEnd();
-        CloseView(cv);
-        hudViewList.Remove(cv);
+        AY_HudView hudView = args as AY_HudView;
+        hudView.OnExitEnd();
+        CloseView(hudView);
+        hudViewList.Remove(hudView);
     }
 
     public AY_HudView GetHud(int index) {
@@ -1049,14 +1049,14 @@ public class AY_ViewManager : AY_View {
         return hudViewList.Count;
     }
 
-    public void DefAddHud(string Hud, object args = null)
+    public void DefAddHud(string viewName, object args = null)
     {
-        AddHud(Hud, AY_Tween.Hash("name", "hudOpen"), args);
+        AddHud(viewName, AY_Tween.Hash("name", "hudOpen"), args);
     }
 
-    public void DefRemoveHud(string Hud)
+    public void DefRemoveHud(string viewName)
     {
-        RemoveHud(Hud, AY_Tween.Hash("name", "hudClose"));
+        RemoveHud(viewName, AY_Tween.Hash("name", "hudClose"));
     }
 
     #endregion Manage_Huds_Impl
@@ -1124,8 +1124,8 @@ public class AY_ViewManager : AY_View {
 
     private void DoPopupMessage(MessageEntity msgEntity) {
         msgViewId++;
-        GameObject tLayer = GetLayer("msg");
-        IAY_MessageView msgView = main.AddViewToLayer(tLayer, AY_ViewType.Message, msgEntity.kind + "Message") as IAY_MessageView;
+        GameObject layer = GetLayer("msg");
+        IAY_MessageView msgView = main.AddViewToLayer(layer, AY_ViewType.Message, msgEntity.kind + "Message") as IAY_MessageView;
         (msgView as AY_View).SetViewName(msgEntity.kind + "Message_" + msgViewId);
         msgViewList.Add(msgView);
         msgView.Show(msgEntity.msg, msgEntity.title, msgEntity.args );
