@@ -178,8 +178,8 @@ namespace SYVORIX.UIFrame{
 
         // 初始化变量的值
 		public void InitVars(){
-			foreach (var key1 in varDict.Keys) {
-				var curValue = varDict [key1];
+			foreach (var varName in varDict.Keys) {
+				var curValue = varDict [varName];
 				string varValueStr = curValue.valueExp;
 				if (varValueStr.Substring (0, 1) == "@") {
 					varValueStr = varValueStr.Substring (1, varValueStr.Length - 1);
@@ -223,7 +223,7 @@ namespace SYVORIX.UIFrame{
 			}
 		}
 
-		AY_Tween.EaseType ConvertEasyType(string name)
+		AY_Tween.EaseType ConvertEaseType(string name)
         {
             string[] names = System.Enum.GetNames(typeof(AY_Tween.EaseType));
             int index = -1;
@@ -283,27 +283,27 @@ namespace SYVORIX.UIFrame{
             {
 				get
                 {
-					float temp;
-					float.TryParse(value, out temp);
-					return temp;
+					float result;
+					float.TryParse(value, out result);
+					return result;
 				}
 			}
 			public int AsInt
             {
 				get
                 {
-					int temp;
-					int.TryParse(value, out temp);
-					return temp;
+					int result;
+					int.TryParse(value, out result);
+					return result;
 				}
 			}
             public bool AsBool
             {
 				get
                 {
-					bool temp;
-					bool.TryParse(value, out temp);
-					return temp;
+					bool result;
+					bool.TryParse(value, out result);
+					return result;
 				}
 			}
 		}
@@ -384,7 +384,7 @@ namespace SYVORIX.UIFrame{
 					if (param.value.StartsWith ("@")) {
 						tableTween [param.name] = GetAnimCurve (param.value.Substring (1, param.value.Length - 1));
 					} else {
-						tableTween [param.name] = ConvertEasyType (param.value);
+						tableTween [param.name] = ConvertEaseType (param.value);
 					}
 				} else {
 					tableTween [param.name] = AnimParam.AsFloat (param);
@@ -490,20 +490,20 @@ namespace SYVORIX.UIFrame{
 				}
 				elem.target.transform.localRotation = Quaternion.Euler (locaRot);
 			} else if (elem.type == AnimType.SCALE) {
-				var localSacle = elem.target.transform.localScale;
+				var localScale = elem.target.transform.localScale;
 				var paramX = GetAnimParam (elem, "x");
 				var paramY = GetAnimParam (elem, "y");
 				var paramZ = GetAnimParam (elem, "z");
 				if (paramX != null) {
-					localSacle.x = AnimParam.AsFloat (paramX);
+					localScale.x = AnimParam.AsFloat (paramX);
 				}
 				if (paramY != null) {
-					localSacle.y = AnimParam.AsFloat (paramY);
+					localScale.y = AnimParam.AsFloat (paramY);
 				}
 				if (paramZ != null) {
-					localSacle.z = AnimParam.AsFloat (paramZ);
+					localScale.z = AnimParam.AsFloat (paramZ);
 				}
-				elem.target.transform.localScale = localSacle;
+				elem.target.transform.localScale = localScale;
 			} else if (elem.type == AnimType.COLOR) {
 				var uiGraphic = elem.target.GetComponent<Graphic> ();
 				if (uiGraphic != null) {
@@ -633,18 +633,18 @@ namespace SYVORIX.UIFrame{
 			public string value;
 			public static float AsFloat(AnimParam param)
             {
-                float.TryParse(param.value, out var num);
-				return num;
+                float.TryParse(param.value, out var result);
+				return result;
 			}
 			public static int AsInt(AnimParam param)
             {
-                int.TryParse(param.value, out var num);
-                return num;
+                int.TryParse(param.value, out var result);
+                return result;
             }
 			public static bool AsBool(AnimParam param)
             {
-                bool.TryParse(param.value, out var num);
-                return num;
+                bool.TryParse(param.value, out var result);
+                return result;
             }
 		}
 
