@@ -25,14 +25,14 @@ namespace SYVORIX.UIFrame
 
         public static void Transit(GameObject goA, GameObject goB, int reference, Hashtable args, System.Action<object> onComplete = null, object onCompleteParam = null)
         {
-            AY_TransitionEffect ptr = goB.AddComponent<AY_TransitionEffect>();
-            ptr.DoTransit(goA, goB, reference, args, onComplete, onCompleteParam);
+            AY_TransitionEffect transition = goB.AddComponent<AY_TransitionEffect>();
+            transition.DoTransit(goA, goB, reference, args, onComplete, onCompleteParam);
         }
 
         public static void TransitWithViewAnim(GameObject goA, GameObject goB, bool hideBAtBeginning, Hashtable args, System.Action<object> onComplete = null, object onCompleteParam = null)
         {
-            AY_TransitionEffect ptr = goB.AddComponent<AY_TransitionEffect>();
-            ptr.DoTransitWithViewAnim(goA, goB, hideBAtBeginning, args, onComplete, onCompleteParam);
+            AY_TransitionEffect transition = goB.AddComponent<AY_TransitionEffect>();
+            transition.DoTransitWithViewAnim(goA, goB, hideBAtBeginning, args, onComplete, onCompleteParam);
         }
 
         private Hashtable CreateTweenArgs()
