@@ -660,14 +660,14 @@ namespace SYVORIX {
 					contentSize.y = (m_itemSize.y + m_spacing.y) * layoutVertical - m_spacing.y
 					+ m_padding.top + m_padding.bottom;
                     contentSize.y = Mathf.Max(contentSize.y, viewportSize.y);
-					int hCount = Mathf.CeilToInt ((float)_dataCollection.Count / (float)layoutVertical);
+					int hCount = Mathf.CeilToInt ((float)_dataCollection.Count / layoutVertical);
 					contentSize.x = (m_itemSize.x + m_spacing.x) * hCount - m_spacing.x
 						+ m_padding.left + m_padding.right;
 				} else {
 					contentSize.x = (m_itemSize.x + m_spacing.x) * layoutHorizontal - m_spacing.x
 						+ m_padding.left + m_padding.right;
 					contentSize.x = Mathf.Max(contentSize.x, viewportSize.x);
-					int vCount = Mathf.CeilToInt ((float)_dataCollection.Count / (float)layoutHorizontal);
+					int vCount = Mathf.CeilToInt ((float)_dataCollection.Count / layoutHorizontal);
 					contentSize.y = (m_itemSize.y + m_spacing.y) * vCount - m_spacing.y
 						+ m_padding.top + m_padding.bottom;
 				}

@@ -140,7 +140,7 @@ namespace SYVORIX.UIFrame
                 }
                 distance = Mathf.Abs(distance);
 
-                Vector2 targetPos = (Vector2)tgtObj.transform.localPosition;
+                Vector2 targetPos = tgtObj.transform.localPosition;
 
                 if (effectType.StartsWith("From") || effectType.StartsWith("To"))
                 {
