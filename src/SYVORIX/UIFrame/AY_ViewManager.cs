@@ -1105,9 +1105,9 @@ public class AY_ViewManager : AY_View {
 
     private void onMsgAnimComplete(string msgViewName) {
         IAY_MessageView msgView = null;
-        foreach(IAY_MessageView tmpMsg in msgViewList){
-            if((tmpMsg as AY_View).viewName == msgViewName){
-                msgView = tmpMsg;
+        foreach(IAY_MessageView listedView in msgViewList){
+            if((listedView as AY_View).viewName == msgViewName){
+                msgView = listedView;
                 break;
             }
         }
