@@ -14,14 +14,14 @@ namespace RalbeVex.Public
     {
         private const string logTag = "api";
 
-        private static Action<string> doResponeCallback;
+        private static Action<string> doResponseCallback;
         private static bool sendingFlag = false;
         private static int requestFailedCount;
 
         public static void Init(Action<string> callback = null)
         {
             sendingFlag = false;
-            doResponeCallback = callback;
+            doResponseCallback = callback;
         }
 
         public static void RequestSend()
@@ -375,12 +375,12 @@ namespace RalbeVex.Public
             RequestDelaySend(10f * Mathf.Pow(2f, requestFailedCount));
         }
 
-        private static void DoRequestSuccess(string respone)
+        private static void DoRequestSuccess(string response)
         {
             sendingFlag = false;
             requestFailedCount = 0;
-            if (doResponeCallback != null)
-                doResponeCallback(respone);
+            if (doResponseCallback != null)
+                doResponseCallback(response);
         }
 
         public static void RequestDelaySend(float time = 2f)

@@ -113,10 +113,10 @@ namespace RalbeVex.Public
 				foreach(int id in notificationDatas.Keys)
 				{
 					AY_NotificationData data = notificationDatas[id];
-					if (string.IsNullOrEmpty(data.andoridImagePath))
+					if (string.IsNullOrEmpty(data.androidImagePath))
 						SendNotification(data.androidTitle, data.androidMessage, data.androidTicker, id, data.afterDays, data.hour, data.minute, data.isRepeat, data.notificationSource);
 					else
-						SendNotificationWithImage(data.androidTitle, data.androidMessage, data.androidTicker, id, data.afterDays, data.hour, data.minute, data.isRepeat, data.andoridImagePath, data.andoridTextColor, data.notificationSource);
+						SendNotificationWithImage(data.androidTitle, data.androidMessage, data.androidTicker, id, data.afterDays, data.hour, data.minute, data.isRepeat, data.androidImagePath, data.androidTextColor, data.notificationSource);
 				}
 			}
 			else

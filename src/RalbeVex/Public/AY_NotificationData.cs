@@ -8,8 +8,8 @@ namespace RalbeVex.Public {
         public string androidTitle { get; private set; }
         public string androidMessage { get; private set; }
         public string androidTicker { get; private set; }
-        public string andoridImagePath { get; private set; }
-        public string andoridTextColor { get; private set; }
+        public string androidImagePath { get; private set; }
+        public string androidTextColor { get; private set; }
         public string iosTitle { get; private set; }
         public string iosSubTitle { get; private set; }
         public string iosMessage { get; private set; }
@@ -45,8 +45,8 @@ namespace RalbeVex.Public {
             androidTitle = mAndroidTitle != null ? mAndroidTitle : string.Empty;
             androidMessage = mAndroidMessage != null ? mAndroidMessage : string.Empty;
             androidTicker = mAndroidTicker != null ? mAndroidTicker : string.Empty;
-            andoridImagePath = mAndroidImagePath;
-            andoridTextColor = mAndroidTextColor;
+            androidImagePath = mAndroidImagePath;
+            androidTextColor = mAndroidTextColor;
             iosTitle = miOSTitle;
             iosSubTitle = miOSSubTitle;
             iosMessage = miOSMessage;

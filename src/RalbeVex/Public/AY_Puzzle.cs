@@ -6,7 +6,7 @@ using UnityEngine;
 namespace RalbeVex.Public {
     public class AY_Puzzle {
         private const string logTag = "puzzle";
-        private const string severUrl = "https://game-server.example/p/";
+        private const string serverUrl = "https://game-server.example/p/";
 
         public static void CreatePuzzle(string puzzleJson, Action<string> callback) {
             JSONNode jsonInfo = JSONNode.Parse("{}");
@@ -25,7 +25,7 @@ namespace RalbeVex.Public {
             int timeout = 10;
             WWWForm form = new WWWForm();
             form.AddField("createpuzzle", jsonInfo.ToString());
-            AY_Helper.NetworkHelper(severUrl, timeout, form, (www) => {
+            AY_Helper.NetworkHelper(serverUrl, timeout, form, (www) => {
                 int ret = 1;
                 if (www.isDone) {
                     AY_DebugForAY.Log(logTag, "CreatePuzzle: " + www.text);
@@ -68,7 +68,7 @@ namespace RalbeVex.Public {
             int timeout = 10;
             WWWForm form = new WWWForm();
             form.AddField("fetchpuzzle", jsonInfo.ToString());
-            AY_Helper.NetworkHelper(severUrl, timeout, form, (www) => {
+            AY_Helper.NetworkHelper(serverUrl, timeout, form, (www) => {
                 int ret = 1;
                 string puzzleInfo = string.Empty;
                 if (www.isDone) {
@@ -116,7 +116,7 @@ namespace RalbeVex.Public {
             jsonInfo["ver"] = AY_Data.GetString("appcfg", "ver", string.Empty);
             WWWForm form = new WWWForm();
             form.AddField("passpuzzle", jsonInfo.ToString());
-            AY_Helper.NetworkHelper(severUrl, form, (www) => {
+            AY_Helper.NetworkHelper(serverUrl, form, (www) => {
                 bool ret = false;
                 if (string.IsNullOrEmpty(www.error)) {
                     JSONNode infoNode = JSONNode.Parse(www.text);

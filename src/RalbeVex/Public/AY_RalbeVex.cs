@@ -175,20 +175,20 @@ namespace RalbeVex.Public
         {
             float keyboardHeight = 0.0f;
             float progress = 0.0f;
-            float lastKeyboartHeight = 0.0f;
+            float lastKeyboardHeight = 0.0f;
 
             while (progress < detectDuration)
             {
                 keyboardHeight = GetKeyboardHeight();
                 progress += Time.unscaledDeltaTime;
-                if (keyboardHeight > lastKeyboartHeight)
+                if (keyboardHeight > lastKeyboardHeight)
                 {
-                    lastKeyboartHeight = keyboardHeight;
+                    lastKeyboardHeight = keyboardHeight;
                     if (Application.platform == RuntimePlatform.Android)
                     {
-                        lastKeyboartHeight += 170f;
+                        lastKeyboardHeight += 170f;
                     }
-                    float scaledKeyboardHeight = lastKeyboartHeight / Screen.height * AY_Utils.GetCanvasRoot().GetComponent<RectTransform>().sizeDelta.y;
+                    float scaledKeyboardHeight = lastKeyboardHeight / Screen.height * AY_Utils.GetCanvasRoot().GetComponent<RectTransform>().sizeDelta.y;
                     if (callback != null)
                     {
                         callback(scaledKeyboardHeight);

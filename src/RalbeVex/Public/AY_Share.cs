@@ -95,7 +95,7 @@ namespace RalbeVex.Public {
         public static void ShareFromExteral(string message, string imagePath, Action<int> callback = null) {
             AY_GTA.TrackeventShare("classics", message, string.Empty);
             callback = CreateCallback(logTag, callback);
-            ShareFromExteralAndroid(message, imagePath, callback);
+            ShareFromExternalAndroid(message, imagePath, callback);
         }
 
         public static void RequestExternalPermission(Action<int> callback = null){
@@ -104,7 +104,7 @@ namespace RalbeVex.Public {
         }
 
         public static bool CheckExternalPermission(){
-            return CheckExternalPermissionAndorid();
+            return CheckExternalPermissionAndroid();
         }
 
         public static int GetDeviceBuildVersion(){
@@ -228,7 +228,7 @@ namespace RalbeVex.Public {
             NativeShareClassCallStatic("RequestExternalPermission", actionID.ToString());
         }
 
-        private static bool CheckExternalPermissionAndorid(){
+        private static bool CheckExternalPermissionAndroid(){
             if(nativeShareClass != null){
                 bool isGrant = nativeShareClass.CallStatic<bool>("CheckExternalPermission");
                 return isGrant;
@@ -253,7 +253,7 @@ namespace RalbeVex.Public {
             NativeShareClassCallStatic("ShareAllContentFromExternal", actionID.ToString(), title, message, url, imagePath, "Choose to share...");
         }
 
-        private static void ShareFromExteralAndroid(string message, string imagePath, Action<int> callback){
+        private static void ShareFromExternalAndroid(string message, string imagePath, Action<int> callback){
             int actionID = AY_ShareHelper.AddAction(callback);
             NativeShareClassCallStatic("ShareFromExternal", actionID.ToString(), message, imagePath, "Choose to share...");
         }

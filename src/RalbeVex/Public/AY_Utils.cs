@@ -72,20 +72,19 @@ namespace RalbeVex.Public
         /// </summary>
         private static void FindCanvasRoot()
         {
-            Canvas[] array = UnityEngine.Object.FindObjectsOfType<Canvas>();
-            List<string> list = new List<string>(new string[2] { "RootCanvas", "UpperCanvas" });
-            Canvas[] array2 = array;
-            foreach (Canvas canvas in array2)
+            Canvas[] canvases = UnityEngine.Object.FindObjectsOfType<Canvas>();
+            List<string> rootNames = new List<string>(new string[2] { "RootCanvas", "UpperCanvas" });
+            foreach (Canvas canvas in canvases)
             {
-                if (list.Contains(canvas.name))
+                if (rootNames.Contains(canvas.name))
                 {
                     canvasRoot = canvas;
                     return;
                 }
             }
-            if (canvasRoot == null && array.Length > 0)
+            if (canvasRoot == null && canvases.Length > 0)
             {
-                canvasRoot = array[0];
+                canvasRoot = canvases[0];
             }
         }
 
@@ -95,11 +94,11 @@ namespace RalbeVex.Public
         /// </summary>
         public static string GetStoreTarget()
         {
-            string[] array = new string[4] { "apple", "google", "amazon", "facebook" };
+            string[] stores = new string[4] { "apple", "google", "amazon", "facebook" };
             string result = "apple";
-            if (GetTargetType() <= array.Length)
+            if (GetTargetType() <= stores.Length)
             {
-                result = array[GetTargetType() - 1];
+                result = stores[GetTargetType() - 1];
             }
             return result;
         }
@@ -139,7 +138,7 @@ namespace RalbeVex.Public
         public static string GetDevice()
         {
             string result = string.Empty;
-            if ((float)Screen.width / Screen.dpi > 5f || (float)Screen.height / Screen.dpi > 5f)
+            if (Screen.width / Screen.dpi > 5f || Screen.height / Screen.dpi > 5f)
             {
                 result = "tablet";
             }
@@ -183,12 +182,12 @@ namespace RalbeVex.Public
         {
             if (string.IsNullOrEmpty(AY_Data.GetString("sys", "did2", string.Empty)))
             {
-                string text = AY_Android.GetDeviceUuid();
-                if (string.IsNullOrEmpty(text))
+                string uuid = AY_Android.GetDeviceUuid();
+                if (string.IsNullOrEmpty(uuid))
                 {
-                    text = Guid.NewGuid().ToString();
+                    uuid = Guid.NewGuid().ToString();
                 }
-                AY_Data.SetString("sys", "did2", text, true);
+                AY_Data.SetString("sys", "did2", uuid, true);
             }
             return AY_Data.GetString("sys", "did2", string.Empty);
         }
@@ -241,13 +240,13 @@ namespace RalbeVex.Public
         /// </summary>
         public static int GetPlaySeconds()
         {
-            int num = AY_Data.GetInt("sys", "playseconds", 0);
-            string @string = AY_Data.GetString("sys", "time_session_start", string.Empty);
-            if (!string.IsNullOrEmpty(@string))
+            int seconds = AY_Data.GetInt("sys", "playseconds", 0);
+            string sessionStart = AY_Data.GetString("sys", "time_session_start", string.Empty);
+            if (!string.IsNullOrEmpty(sessionStart))
             {
-                num = (int)(DateTime.UtcNow - DateTime.Parse(@string)).TotalSeconds + num;
+                seconds = (int)(DateTime.UtcNow - DateTime.Parse(sessionStart)).TotalSeconds + seconds;
             }
-            return num;
+            return seconds;
         }
 
         /// <summary>
@@ -322,9 +321,9 @@ namespace RalbeVex.Public
             dictionary.Add("fa", AY_Data.GetString("appcfg", "aid", string.Empty));
             dictionary.Add("ta", data["aid"]);
             dictionary.Add("am", data["ad_method"]);
-            string text = "https://links.example/l/?" + ArrayToUrlValuePair(dictionary);
-            AY_DebugForAY.Log(logTag, "OpenAdUrl\n" + text);
-            Application.OpenURL(text);
+            string url = "https://links.example/l/?" + ArrayToUrlValuePair(dictionary);
+            AY_DebugForAY.Log(logTag, "OpenAdUrl\n" + url);
+            Application.OpenURL(url);
         }
 
         public static string ArrayToUrlValuePair(Dictionary<string, string> paramsDic)
@@ -349,16 +348,16 @@ namespace RalbeVex.Public
         /// </summary>
         public static string Md5Sum(string strToEncrypt)
         {
-            UTF8Encoding uTF8Encoding = new UTF8Encoding();
-            byte[] bytes = uTF8Encoding.GetBytes(strToEncrypt);
-            MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            byte[] array = mD5CryptoServiceProvider.ComputeHash(bytes);
-            string text = string.Empty;
-            for (int i = 0; i < array.Length; i++)
+            UTF8Encoding encoding = new UTF8Encoding();
+            byte[] bytes = encoding.GetBytes(strToEncrypt);
+            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+            byte[] hash = md5.ComputeHash(bytes);
+            string hex = string.Empty;
+            for (int i = 0; i < hash.Length; i++)
             {
-                text += Convert.ToString(array[i], 16).PadLeft(2, '0');
+                hex += Convert.ToString(hash[i], 16).PadLeft(2, '0');
             }
-            return text.PadLeft(32, '0');
+            return hex.PadLeft(32, '0');
         }
 
         /// <summary>
@@ -379,16 +378,16 @@ namespace RalbeVex.Public
                 AY_DebugForAY.LogError(logTag, "response headers has no STATUS.");
                 return result;
             }
-            string text = www.responseHeaders["STATUS"];
-            string[] array = text.Split(' ');
-            if (array.Length < 3)
+            string status = www.responseHeaders["STATUS"];
+            string[] parts = status.Split(' ');
+            if (parts.Length < 3)
             {
-                AY_DebugForAY.LogError(logTag, "invalid response status: " + text);
+                AY_DebugForAY.LogError(logTag, "invalid response status: " + status);
                 return result;
             }
-            if (!int.TryParse(array[1], out result))
+            if (!int.TryParse(parts[1], out result))
             {
-                AY_DebugForAY.LogError(logTag, "invalid response code: " + array[1]);
+                AY_DebugForAY.LogError(logTag, "invalid response code: " + parts[1]);
             }
             return result;
         }
