@@ -2103,7 +2103,7 @@ namespace RalbeVex.Public
 		}
 
 		static bool initialized = false;
-		static Action<bool> mt;
+		static Action<bool> pauseHandler;
 
 		static void InitTrackeventDescTable() {
 
@@ -2197,7 +2197,7 @@ namespace RalbeVex.Public
 
 			TrackeventOpen (0);
 
-			mt = (bool pauseStatus) => {
+			pauseHandler = (bool pauseStatus) => {
 				SetCurrentPlaySeconds (pauseStatus);
 				SetCurrLevelPlaySeconds (pauseStatus);
 				SetCurrentChallengePlaySeconds(pauseStatus);
@@ -2208,12 +2208,12 @@ namespace RalbeVex.Public
 					TrackeventOpen (1);
 				}
 			};
-			AY_Helper.AddOnSystem (logTag, mt, 2);
+			AY_Helper.AddOnSystem (logTag, pauseHandler, 2);
 
-			int checkIntevalSec = 10;
+			int checkIntervalSec = 10;
 			JSONNode recDt = JSONNode.Parse ("{ hour : 23, min : 59, sec : 59 }");
 			bool didSendCheckClose = false;
-			Action di = () => {
+			Action dayEndCheck = () => {
 				DateTime dt = GetUtcDt();
 				if (AY_Data.GetBool("sys", "tclose", false)) {
 					// for Test only ===========
@@ -2233,7 +2233,7 @@ namespace RalbeVex.Public
 				}
 				if (dt.Hour == recDt["hour"].AsInt &&
 					dt.Minute == recDt["min"].AsInt &&
-					Mathf.Abs(dt.Second - recDt["sec"].AsInt) < checkIntevalSec) {
+					Mathf.Abs(dt.Second - recDt["sec"].AsInt) < checkIntervalSec) {
 					TrackeventClose ();
 					SetCurrPlaySeconds (GetUtcDtSec ());
 					SetTodayPlaySecond (0);
@@ -2244,7 +2244,7 @@ namespace RalbeVex.Public
 					}
 				}
 			};
-			AY_Helper.PerformWithDelay(checkIntevalSec, di, -1);
+			AY_Helper.PerformWithDelay(checkIntervalSec, dayEndCheck, -1);
 		}
 
 		static void InitTrackEventExtension()
