@@ -2269,11 +2269,11 @@ namespace RalbeVex.Public
 				} else if (eventJson ["event_name"].Value == "iap_end") {
 					float availableIapPrice = 0;
 					float.TryParse (eventJson ["v3"].Value, out availableIapPrice);
-					string questionId = "1";
+					string maxLevel = "1";
 					if (paramsJson != null && paramsJson ["max_level"] != null) {
-						questionId = paramsJson ["max_level"].Value;
+						maxLevel = paramsJson ["max_level"].Value;
 					}
-					AY_Facebook.LogEventPurchase (availableIapPrice, "USD", (string)eventJson ["v2"], questionId);
+					AY_Facebook.LogEventPurchase (availableIapPrice, "USD", eventJson ["v2"], maxLevel);
 				}
 			}
 		}
