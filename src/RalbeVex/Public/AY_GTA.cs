@@ -31,9 +31,9 @@ namespace RalbeVex.Public
 			if (paramsTrans == null) {
 				paramsTrans = JSONNode.Parse ("{}");
 			}
-			JSONNode dt = paramsTrans [eventName];
-			if (dt != null) {
-				return JSONNode.Parse (dt.ToString ());
+			JSONNode descTable = paramsTrans [eventName];
+			if (descTable != null) {
+				return JSONNode.Parse (descTable.ToString ());
 			}
 			return null;
 		}
@@ -63,12 +63,11 @@ namespace RalbeVex.Public
 		}
 
 		public static void TrackeventSetEventFrom(string eventFromName, string viewName) {
-			string curViewName = viewName;
 			string eventFromViewAndName = string.Empty;
 			if (gtaIAPFrom == null) {
 				gtaIAPFrom = JSONNode.Parse ("{}");
 			}
-			eventFromViewAndName = curViewName + "." + eventFromName;
+			eventFromViewAndName = viewName + "." + eventFromName;
 			gtaIAPFrom ["prev_event_from"] = gtaIAPFrom ["curr_event_from"];
 			gtaIAPFrom ["curr_event_from"] = eventFromViewAndName;
 		}
