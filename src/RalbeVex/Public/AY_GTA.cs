@@ -1870,12 +1870,12 @@ namespace RalbeVex.Public
 			AY_File.WriteToFile (paramsName, paramsJson.ToString(), false);
 		}
 
-		static void SetTodayPlaySecond(int utcDtSec) {
-			paramsJson ["curr_time_session_total"].AsInt = utcDtSec;
+		static void SetTodayPlaySecond(int todaySeconds) {
+			paramsJson ["curr_time_session_total"].AsInt = todaySeconds;
 		}
 
-		static void AddTodayPlaySecond(int utcDtSec) {
-			int currWhole = GetTodayPlaySeconds () + utcDtSec;
+		static void AddTodayPlaySecond(int playSeconds) {
+			int currWhole = GetTodayPlaySeconds () + playSeconds;
 			SetTodayPlaySecond(currWhole);
 		}
 
@@ -1953,9 +1953,9 @@ namespace RalbeVex.Public
 
 		// return seconds
 		public static int GetUtcDtSec() {
-			DateTime t1111970 = DateTime.Parse ("1970-01-01");
+			DateTime unixEpoch = DateTime.Parse ("1970-01-01");
 			DateTime utcTime = System.DateTime.UtcNow;
-			TimeSpan dt = (utcTime - t1111970);
+			TimeSpan dt = (utcTime - unixEpoch);
 			return (int)dt.TotalSeconds;
 		}
 
