@@ -712,19 +712,19 @@ namespace RalbeVex.Public
 		}
 
 		// adKey很随意，优先匹配最前面出现的结果
-		public static string TrackeventGetAdData(string adKey, string adType)
+		public static string TrackeventGetAdData(string adKey, string adName)
 		{
-			if (adKey == null || adType == null) {
+			if (adKey == null || adName == null) {
 				return null;
 			}
 			if (paramsJson ["ad"] [adKey] == null) {
 				return null;
 			}
 			JSONNode adMap = paramsJson ["ad"] [adKey];
-			string typeLowerCase = adType.ToLower ();
+			string nameLowerCase = adName.ToLower ();
 			foreach (string key in adMap.Keys) {
 				string subLowerCase = key.ToLower ();
-				if (typeLowerCase.Contains(subLowerCase)) {
+				if (nameLowerCase.Contains(subLowerCase)) {
 					return adMap [key].Value;
 				}
 			}
@@ -848,15 +848,15 @@ namespace RalbeVex.Public
 		// v1 event_from
 		// v2 completed
 		// v3 closeBtn: Done | Later
-		// v4 AnswerCount
-		public static void TrackeventQuestionnaireEnd(string closeBtn, int AnswerCount, int isAllCompleted)
+		// v4 answerCount
+		public static void TrackeventQuestionnaireEnd(string closeBtn, int answerCount, int isAllCompleted)
 		{
 			JSONNode eventJson = JSONNode.Parse ("{}");
 			eventJson ["event_name"] = "qu_complete";
 			eventJson ["v1"] = TrackeventGetEventFrom ();
 			eventJson ["v2"].AsInt = isAllCompleted;
 			eventJson ["v3"] = closeBtn;
-			eventJson ["v4"].AsInt = AnswerCount;
+			eventJson ["v4"].AsInt = answerCount;
 			TrackEvent (eventJson);
 		}
 
