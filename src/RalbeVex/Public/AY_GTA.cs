@@ -31,9 +31,9 @@ namespace RalbeVex.Public
 			if (paramsTrans == null) {
 				paramsTrans = JSONNode.Parse ("{}");
 			}
-			JSONNode dt = paramsTrans [eventName];
-			if (dt != null) {
-				return JSONNode.Parse (dt.ToString ());
+			JSONNode descTable = paramsTrans [eventName];
+			if (descTable != null) {
+				return JSONNode.Parse (descTable.ToString ());
 			}
 			return null;
 		}
@@ -63,12 +63,11 @@ namespace RalbeVex.Public
 		}
 
 		public static void TrackeventSetEventFrom(string eventFromName, string viewName) {
-			string curViewName = viewName;
 			string eventFromViewAndName = string.Empty;
 			if (gtaIAPFrom == null) {
 				gtaIAPFrom = JSONNode.Parse ("{}");
 			}
-			eventFromViewAndName = curViewName + "." + eventFromName;
+			eventFromViewAndName = viewName + "." + eventFromName;
 			gtaIAPFrom ["prev_event_from"] = gtaIAPFrom ["curr_event_from"];
 			gtaIAPFrom ["curr_event_from"] = eventFromViewAndName;
 		}
@@ -713,19 +712,19 @@ namespace RalbeVex.Public
 		}
 
 		// adKey很随意，优先匹配最前面出现的结果
-		public static string TrackeventGetAdData(string adKey, string adType)
+		public static string TrackeventGetAdData(string adKey, string adName)
 		{
-			if (adKey == null || adType == null) {
+			if (adKey == null || adName == null) {
 				return null;
 			}
 			if (paramsJson ["ad"] [adKey] == null) {
 				return null;
 			}
 			JSONNode adMap = paramsJson ["ad"] [adKey];
-			string typeLowerCase = adType.ToLower ();
+			string nameLowerCase = adName.ToLower ();
 			foreach (string key in adMap.Keys) {
 				string subLowerCase = key.ToLower ();
-				if (typeLowerCase.Contains(subLowerCase)) {
+				if (nameLowerCase.Contains(subLowerCase)) {
 					return adMap [key].Value;
 				}
 			}
@@ -849,15 +848,15 @@ namespace RalbeVex.Public
 		// v1 event_from
 		// v2 completed
 		// v3 closeBtn: Done | Later
-		// v4 AnswerCount
-		public static void TrackeventQuestionnaireEnd(string closeBtn, int AnswerCount, int isAllCompleted)
+		// v4 answerCount
+		public static void TrackeventQuestionnaireEnd(string closeBtn, int answerCount, int isAllCompleted)
 		{
 			JSONNode eventJson = JSONNode.Parse ("{}");
 			eventJson ["event_name"] = "qu_complete";
 			eventJson ["v1"] = TrackeventGetEventFrom ();
 			eventJson ["v2"].AsInt = isAllCompleted;
 			eventJson ["v3"] = closeBtn;
-			eventJson ["v4"].AsInt = AnswerCount;
+			eventJson ["v4"].AsInt = answerCount;
 			TrackEvent (eventJson);
 		}
 
@@ -1871,12 +1870,12 @@ namespace RalbeVex.Public
 			AY_File.WriteToFile (paramsName, paramsJson.ToString(), false);
 		}
 
-		static void SetTodayPlaySecond(int utcDtSec) {
-			paramsJson ["curr_time_session_total"].AsInt = utcDtSec;
+		static void SetTodayPlaySecond(int todaySeconds) {
+			paramsJson ["curr_time_session_total"].AsInt = todaySeconds;
 		}
 
-		static void AddTodayPlaySecond(int utcDtSec) {
-			int currWhole = GetTodayPlaySeconds () + utcDtSec;
+		static void AddTodayPlaySecond(int playSeconds) {
+			int currWhole = GetTodayPlaySeconds () + playSeconds;
 			SetTodayPlaySecond(currWhole);
 		}
 
@@ -1954,9 +1953,9 @@ namespace RalbeVex.Public
 
 		// return seconds
 		public static int GetUtcDtSec() {
-			DateTime t1111970 = DateTime.Parse ("1970-01-01");
+			DateTime unixEpoch = DateTime.Parse ("1970-01-01");
 			DateTime utcTime = System.DateTime.UtcNow;
-			TimeSpan dt = (utcTime - t1111970);
+			TimeSpan dt = (utcTime - unixEpoch);
 			return (int)dt.TotalSeconds;
 		}
 
@@ -2103,7 +2102,7 @@ namespace RalbeVex.Public
 		}
 
 		static bool initialized = false;
-		static Action<bool> mt;
+		static Action<bool> pauseHandler;
 
 		static void InitTrackeventDescTable() {
 
@@ -2197,7 +2196,7 @@ namespace RalbeVex.Public
 
 			TrackeventOpen (0);
 
-			mt = (bool pauseStatus) => {
+			pauseHandler = (bool pauseStatus) => {
 				SetCurrentPlaySeconds (pauseStatus);
 				SetCurrLevelPlaySeconds (pauseStatus);
 				SetCurrentChallengePlaySeconds(pauseStatus);
@@ -2208,12 +2207,12 @@ namespace RalbeVex.Public
 					TrackeventOpen (1);
 				}
 			};
-			AY_Helper.AddOnSystem (logTag, mt, 2);
+			AY_Helper.AddOnSystem (logTag, pauseHandler, 2);
 
-			int checkIntevalSec = 10;
+			int checkIntervalSec = 10;
 			JSONNode recDt = JSONNode.Parse ("{ hour : 23, min : 59, sec : 59 }");
 			bool didSendCheckClose = false;
-			Action di = () => {
+			Action dayEndCheck = () => {
 				DateTime dt = GetUtcDt();
 				if (AY_Data.GetBool("sys", "tclose", false)) {
 					// for Test only ===========
@@ -2233,7 +2232,7 @@ namespace RalbeVex.Public
 				}
 				if (dt.Hour == recDt["hour"].AsInt &&
 					dt.Minute == recDt["min"].AsInt &&
-					Mathf.Abs(dt.Second - recDt["sec"].AsInt) < checkIntevalSec) {
+					Mathf.Abs(dt.Second - recDt["sec"].AsInt) < checkIntervalSec) {
 					TrackeventClose ();
 					SetCurrPlaySeconds (GetUtcDtSec ());
 					SetTodayPlaySecond (0);
@@ -2244,7 +2243,7 @@ namespace RalbeVex.Public
 					}
 				}
 			};
-			AY_Helper.PerformWithDelay(checkIntevalSec, di, -1);
+			AY_Helper.PerformWithDelay(checkIntervalSec, dayEndCheck, -1);
 		}
 
 		static void InitTrackEventExtension()
@@ -2269,11 +2268,11 @@ namespace RalbeVex.Public
 				} else if (eventJson ["event_name"].Value == "iap_end") {
 					float availableIapPrice = 0;
 					float.TryParse (eventJson ["v3"].Value, out availableIapPrice);
-					string questionId = "1";
+					string maxLevel = "1";
 					if (paramsJson != null && paramsJson ["max_level"] != null) {
-						questionId = paramsJson ["max_level"].Value;
+						maxLevel = paramsJson ["max_level"].Value;
 					}
-					AY_Facebook.LogEventPurchase (availableIapPrice, "USD", (string)eventJson ["v2"], questionId);
+					AY_Facebook.LogEventPurchase (availableIapPrice, "USD", eventJson ["v2"], maxLevel);
 				}
 			}
 		}
