@@ -26,7 +26,7 @@ namespace RalbeVex.Public
 		private const string SOURCE_ITEM = "source_item";
 		private const string DEST_ITEM = "dest_item";
 		private const string SOURCE_COUNT = "source_count";
-		private const string DEST_COUONT = "dest_count";
+		private const string DEST_COUNT = "dest_count";
 		
 		public const string EVENT_RECEIVE_ITEM = "event_receive_item";
 		
@@ -84,14 +84,14 @@ namespace RalbeVex.Public
 				goods.isIAP = int.Parse (jsonNodeItem [key] ["is_iap"].Value);
 				goods.sourceItem = jsonNodeItem [key][SOURCE_ITEM].Value;
 				goods.destItem = jsonNodeItem [key][DEST_ITEM].Value;
-				int tempCount;
-				if (int.TryParse(jsonNodeItem [key][SOURCE_COUNT].Value, out tempCount))
+				int parsedCount;
+				if (int.TryParse(jsonNodeItem [key][SOURCE_COUNT].Value, out parsedCount))
 				{
-					goods.sourceCount = tempCount;
+					goods.sourceCount = parsedCount;
 				}
-				if (int.TryParse(jsonNodeItem [key][DEST_COUONT].Value, out tempCount))
+				if (int.TryParse(jsonNodeItem [key][DEST_COUNT].Value, out parsedCount))
 				{
-					goods.destCount = tempCount;
+					goods.destCount = parsedCount;
 				}
 				if (!allItemIds.Contains(goods.destItem))
 				{
@@ -176,10 +176,10 @@ namespace RalbeVex.Public
 			{
 				itemState += subscriptionItemRecorder.ToString();
 
-				JSONNode tempItemJson = JSONNode.Parse(subscriptionItemRecorder.ToString());
-				foreach (string itemId in tempItemJson.Keys)
+				JSONNode readableItemJson = JSONNode.Parse(subscriptionItemRecorder.ToString());
+				foreach (string itemId in readableItemJson.Keys)
 				{
-					foreach (JSONNode itemNode in tempItemJson[itemId][KEY_VALIDITY_PERIODS].Childs)
+					foreach (JSONNode itemNode in readableItemJson[itemId][KEY_VALIDITY_PERIODS].Childs)
 					{
 						if (itemNode[KEY_PURCHASE_TIME] != null 
 							&& itemNode[KEY_ITEM_EXPIRED_TIME] != null)
@@ -196,7 +196,7 @@ namespace RalbeVex.Public
 					}
 				}
 
-				itemState += "\n" + tempItemJson.ToString();
+				itemState += "\n" + readableItemJson.ToString();
 			}
 			return itemState;
 		}
@@ -253,11 +253,11 @@ namespace RalbeVex.Public
 			int defaultValue = -1;
 			foreach(string itemId in itemIds)
 			{
-				int tempCount = AY_Data.GetInt(oldItemRecorder, itemId, defaultValue);
+				int oldCount = AY_Data.GetInt(oldItemRecorder, itemId, defaultValue);
 				int itemCount = AY_Data.GetInt(ITEM_RECORDER, itemId, defaultValue);
-				if (tempCount != defaultValue && tempCount >= 0 && itemCount == defaultValue)
+				if (oldCount != defaultValue && oldCount >= 0 && itemCount == defaultValue)
 				{
-					SetItemCount(itemId, tempCount);
+					SetItemCount(itemId, oldCount);
 				}
 			}
 		}
@@ -327,7 +327,7 @@ namespace RalbeVex.Public
 			{
 				if (callback != null)
 				{
-					callback(1);
+					callback(AY_IAPMgr.PURCHASE_RESULT_FAILED);
 				}
 				return;
 			}
@@ -359,7 +359,7 @@ namespace RalbeVex.Public
 					ReceiveItem(goods.destItem, goods.destCount, null, GET_ITEM_SOURCE_EXCHANGE);
 					if (callback != null)
 					{
-						callback(0);
+						callback(AY_IAPMgr.PURCHASE_RESULT_SUCCESSED);
 					}
 				}
 			}
