@@ -112,7 +112,7 @@ namespace RalbeVex.Public
         {
             AY_DebugForAY.Log(logTag, "AY_Facebook Connect");
             AY_GTA.TrackeventFbConnBegin();
-            System.Action<bool> callback2 = delegate (bool isSuccess)
+            System.Action<bool> trackingCallback = delegate (bool isSuccess)
             {
                 if (isSuccess)
                 {
@@ -125,9 +125,9 @@ namespace RalbeVex.Public
             };
             if (callback != null)
             {
-                callback2 += callback;
+                trackingCallback += callback;
             }
-            CheckConnect(callback2);
+            CheckConnect(trackingCallback);
         }
 
         public static void ConnectWithoutFriends(System.Action<bool> callback = null)
@@ -700,33 +700,32 @@ namespace RalbeVex.Public
             // 2 friends
             if(dic.TryGetValue("friends", out locValue))
             {
-                List<object> listData = new List<object>();
-                listData = (List<object>)((Dictionary<string,object>)locValue)["data"];
-                foreach (object obj in listData)
+                List<object> listData = (List<object>)((Dictionary<string,object>)locValue)["data"];
+                foreach (object friendEntry in listData)
                 {
                     FBFriend friend = new FBFriend();
-                    Dictionary<string, object> tmpdic = obj as Dictionary<string, object>;
-                    if (tmpdic.TryGetValue("first_name", out locValue))
+                    Dictionary<string, object> friendData = friendEntry as Dictionary<string, object>;
+                    if (friendData.TryGetValue("first_name", out locValue))
                     {
                         friend.firstName = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("middle_name", out locValue))
+                    if (friendData.TryGetValue("middle_name", out locValue))
                     {
                         friend.middleName = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("last_name", out locValue))
+                    if (friendData.TryGetValue("last_name", out locValue))
                     {
                         friend.lastName = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("name", out locValue))
+                    if (friendData.TryGetValue("name", out locValue))
                     {
                         friend.name = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("id", out locValue))
+                    if (friendData.TryGetValue("id", out locValue))
                     {
                         friend.fbId = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("picture", out locValue))
+                    if (friendData.TryGetValue("picture", out locValue))
                     {
                         object picObj = ((Dictionary<string,object>)locValue)["data"];
                         friend.picUrl = (string)((Dictionary<string,object>)picObj)["url"];
@@ -739,33 +738,32 @@ namespace RalbeVex.Public
             // 3 invitable_friends
             if(dic.TryGetValue("invitable_friends", out locValue))
             {
-                List<object> listData = new List<object>();
-                listData = (List<object>)((Dictionary<string,object>)locValue)["data"];
-                foreach (object obj in listData)
+                List<object> listData = (List<object>)((Dictionary<string,object>)locValue)["data"];
+                foreach (object friendEntry in listData)
                 {
                     FBFriend friend = new FBFriend();
-                    Dictionary<string, object> tmpdic = obj as Dictionary<string, object>;
-                    if (tmpdic.TryGetValue("first_name", out locValue))
+                    Dictionary<string, object> friendData = friendEntry as Dictionary<string, object>;
+                    if (friendData.TryGetValue("first_name", out locValue))
                     {
                         friend.firstName = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("middle_name", out locValue))
+                    if (friendData.TryGetValue("middle_name", out locValue))
                     {
                         friend.middleName = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("last_name", out locValue))
+                    if (friendData.TryGetValue("last_name", out locValue))
                     {
                         friend.lastName = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("name", out locValue))
+                    if (friendData.TryGetValue("name", out locValue))
                     {
                         friend.name = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("id", out locValue))
+                    if (friendData.TryGetValue("id", out locValue))
                     {
                         friend.fbId = (string)locValue;
                     }
-                    if (tmpdic.TryGetValue("picture", out locValue))
+                    if (friendData.TryGetValue("picture", out locValue))
                     {
                         object picObj = ((Dictionary<string,object>)locValue)["data"];
                         friend.picUrl = (string)((Dictionary<string,object>)picObj)["url"];
@@ -794,7 +792,7 @@ namespace RalbeVex.Public
         private static void Login(FacebookDelegate<ILoginResult> callback)
         {
             bool loginDone = false;
-            FacebookDelegate<ILoginResult> loginCallback = delegate(ILoginResult iloginResult)
+            FacebookDelegate<ILoginResult> loginCallback = delegate(ILoginResult iLoginResult)
             {
                 if (loginDone) return;
                 loginDone = true;
@@ -805,7 +803,7 @@ namespace RalbeVex.Public
                 {
                     AY_Data.SetString("sys", FB_USER_ID, AccessToken.CurrentAccessToken.UserId, true);
                 }
-                if(callback != null) callback(iloginResult);
+                if(callback != null) callback(iLoginResult);
             };
             processingLoginDelegate = loginCallback;
             SetAudioMuteForiOS(true);
