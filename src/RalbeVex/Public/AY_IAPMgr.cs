@@ -464,19 +464,19 @@ namespace RalbeVex.Public
             {
                 if(!purchaseBusying && !updatingPrice)
                 {
-                    Action act = ()=>{
+                    Action queryAction = ()=>{
                         if(!purchaseBusying && !updatingPrice)
                         {                        
-                            string updatetime = AY_Data.GetString("sys", "iap_update_time");
-                            if(string.IsNullOrEmpty(updatetime) 
-                               || (DateTime.UtcNow - DateTime.Parse(updatetime)).TotalSeconds > 600)
+                            string updateTime = AY_Data.GetString("sys", "iap_update_time");
+                            if(string.IsNullOrEmpty(updateTime) 
+                               || (DateTime.UtcNow - DateTime.Parse(updateTime)).TotalSeconds > 600)
                             {
                                 QueryInventoryForStart();
                             }
 
                         }
                     };
-                    AY_Helper.PerformWithDelay(0.5f, act);
+                    AY_Helper.PerformWithDelay(0.5f, queryAction);
                 }
             }
         }
@@ -491,7 +491,7 @@ namespace RalbeVex.Public
             {
                 JSONNode info = JSONNode.Parse("{}");
                 info["iap_key"] = iapKey;
-                AY_ItemMgr.ReceiveItem(GetIapVarName(iapKey), GetIapVarValue(iapKey), null, isRestore? 2 : 1, info);
+                AY_ItemMgr.ReceiveItem(GetIapVarName(iapKey), GetIapVarValue(iapKey), null, isRestore? AY_ItemMgr.GET_ITEM_SOURCE_RESTORE : AY_ItemMgr.GET_ITEM_SOURCE_PURCHASE, info);
                 return true;
             }
 
@@ -672,8 +672,7 @@ namespace RalbeVex.Public
                 iapUpdateDatas[sku.Sku] = JSONNode.Parse("{}");
                 if(sku.Price != null)
                 {
-                    string localizedPrice = sku.Price;
-                    iapUpdateDatas[sku.Sku]["localized_price"] = localizedPrice;
+                    iapUpdateDatas[sku.Sku]["localized_price"] = sku.Price;
                 }
                 iapUpdateDatas[sku.Sku]["price"] = sku.PriceValue;
                 iapUpdateDatas[sku.Sku]["description"] = sku.Description;
@@ -1127,32 +1126,32 @@ namespace RalbeVex.Public
 
         private static void MapSku()
         {
-            string prefferStore = OpenIAB_iOS.STORE;
+            string preferredStore = OpenIAB_iOS.STORE;
 
             if(AY_Utils.GetTargetType() == AY_Utils.TARGET_TYPE_IOS)
             {
                 AY_DebugForAY.Log(logTag, "AY_Iap MapSku for apple store.");
                 productIdField = "iap_id_apple";
-                prefferStore = OpenIAB_iOS.STORE;
+                preferredStore = OpenIAB_iOS.STORE;
 
             }
             else if(AY_Utils.GetTargetType() == AY_Utils.TARGET_TYPE_ANDROID_GOOGLE)
             {
                 AY_DebugForAY.Log(logTag, "AY_Iap MapSku for google play.");
                 productIdField = "iap_id_google";
-                prefferStore = OpenIAB_Android.STORE_GOOGLE;
+                preferredStore = OpenIAB_Android.STORE_GOOGLE;
             }
             else if(AY_Utils.GetTargetType() == AY_Utils.TARGET_TYPE_ANDROID_AMAZON)
             {
                 AY_DebugForAY.Log(logTag, "AY_Iap MapSku for amazon app store.");
                 productIdField = "iap_id_amazon";
-                prefferStore = OpenIAB_Android.STORE_AMAZON;
+                preferredStore = OpenIAB_Android.STORE_AMAZON;
             }
             else
             {
                 AY_DebugForAY.Log(logTag, "AY_Iap MapSku for apple store.");
                 productIdField = "iap_id_apple";
-                prefferStore = OpenIAB_iOS.STORE;
+                preferredStore = OpenIAB_iOS.STORE;
             }
 
             // Map SKUs
@@ -1160,7 +1159,7 @@ namespace RalbeVex.Public
             {
                 if(jsonNodeIAP[iapKey][productIdField] != null && !string.IsNullOrEmpty(jsonNodeIAP[iapKey][productIdField].Value))
                 {
-                    OpenIAB.mapSku(iapKey, prefferStore, jsonNodeIAP[iapKey][productIdField].Value);
+                    OpenIAB.mapSku(iapKey, preferredStore, jsonNodeIAP[iapKey][productIdField].Value);
                 }
             }
         }
