@@ -176,10 +176,10 @@ namespace RalbeVex.Public
 			{
 				itemState += subscriptionItemRecorder.ToString();
 
-				JSONNode readableItemJson = JSONNode.Parse(subscriptionItemRecorder.ToString());
-				foreach (string itemId in readableItemJson.Keys)
+				JSONNode tempItemJson = JSONNode.Parse(subscriptionItemRecorder.ToString());
+				foreach (string itemId in tempItemJson.Keys)
 				{
-					foreach (JSONNode itemNode in readableItemJson[itemId][KEY_VALIDITY_PERIODS].Childs)
+					foreach (JSONNode itemNode in tempItemJson[itemId][KEY_VALIDITY_PERIODS].Childs)
 					{
 						if (itemNode[KEY_PURCHASE_TIME] != null 
 							&& itemNode[KEY_ITEM_EXPIRED_TIME] != null)
@@ -196,7 +196,7 @@ namespace RalbeVex.Public
 					}
 				}
 
-				itemState += "\n" + readableItemJson.ToString();
+				itemState += "\n" + tempItemJson.ToString();
 			}
 			return itemState;
 		}
@@ -327,7 +327,7 @@ namespace RalbeVex.Public
 			{
 				if (callback != null)
 				{
-					callback(AY_IAPMgr.PURCHASE_RESULT_FAILED);
+					callback(1);
 				}
 				return;
 			}
@@ -359,7 +359,7 @@ namespace RalbeVex.Public
 					ReceiveItem(goods.destItem, goods.destCount, null, GET_ITEM_SOURCE_EXCHANGE);
 					if (callback != null)
 					{
-						callback(AY_IAPMgr.PURCHASE_RESULT_SUCCESSED);
+						callback(0);
 					}
 				}
 			}
